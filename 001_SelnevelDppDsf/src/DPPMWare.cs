@@ -5,7 +5,7 @@ namespace Selnevel.Dpp.Dsf
     /// <summary>
     /// DPPMWare constants
     /// </summary>
-    public class DPPMWare
+    public partial class DPPMWare
     {
         /// <summary>
         /// Integer booleans rather than bool, so a value passed to or read from the engine keeps a

@@ -5,7 +5,8 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Selnevel.Dpp.Common.Win32;
-using static DPPMWare;
+using static Selnevel.Dpp.Dsf.DPPMWare;
+using NativeMethods = Selnevel.Dpp.Common.Win32.NativeMethods;
 
 namespace Selnevel.Dpp.Dsf
 {

@@ -188,7 +188,8 @@ namespace Selnevel.Dpp.Dsf
 		{
 			None,
 			Thumbnail,
-			Preview
+			Preview,
+			AllRequestedImages //Thumbnail and Preview
 		}
 
 		/// <summary>Represents a definition to determine type of collection.</summary>

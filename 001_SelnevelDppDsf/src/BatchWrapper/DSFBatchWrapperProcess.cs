@@ -11,7 +11,7 @@ namespace Selnevel.Dpp.Dsf.BatchWrapper {
 		/// <summary>
 		/// 進捗更新イベント
 		/// </summary>
-		public event EventHandler<Common.Utility.DPPEventArgs<UInt32>> ProgressUpdated;
+		public event EventHandler<Selnevel.Dpp.Common.Utility.DPPEventArgs<UInt32>> ProgressUpdated;
 
 		/// <summary>
 		/// 処理完了イベント
@@ -78,7 +78,7 @@ namespace Selnevel.Dpp.Dsf.BatchWrapper {
 				if (ProgressUpdated != null) {
 					ProgressUpdated(
 							this,
-							new Common.Utility.DPPEventArgs<UInt32>(
+							new Selnevel.Dpp.Common.Utility.DPPEventArgs<UInt32>(
 										percent
 								)
 						);

@@ -135,7 +135,7 @@ namespace Selnevel.Dpp.Dsf.Image
             -2147418096,
         };
 
-        public int defaultSortKey = (int)DSFSortKey.Name;
+        public int defaultSortKey = (int)DSFSortKey.FileName;
         public bool defaultSortOrder = true;
 
         private int filterKey0 = 1;
@@ -542,7 +542,7 @@ namespace Selnevel.Dpp.Dsf.Image
                         {
                             err = DppMWCreateThumbnailProcess(
                                 shortPath,
-                                createFromExpCompositeScript ? DppPathAttribute.ExpComposite : DppPathAttribute.NonAttribute,
+                                createFromExpCompositeScript ? DppPathAttribute.ExpCompositeScript : DppPathAttribute.Folder,
                                 this.thumbnailEventHandler,
                                 (IntPtr)0,
                                 out process);
@@ -1969,7 +1969,7 @@ namespace Selnevel.Dpp.Dsf.Image
             }
 
             // ファイル名
-            if ((int)sortKey == (int)DSFSortKey.Name)
+            if ((int)sortKey == (int)DSFSortKey.FileName)
             {
                 str = image.Name;
             }

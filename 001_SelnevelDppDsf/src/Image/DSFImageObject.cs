@@ -104,7 +104,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// </summary>
         /// <param name="handle">the current context handle</param>
         public DSFImageObject(IntPtr handle)
-            : base(handle)
+            : base(handle, 0)
         { }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// </summary>
         /// <param name="image">another image as data source</param>
         public DSFImageObject(DSFImageObject image)
-            : base(image.procHandle)
+            : base(image.procHandle, 0)
         {
             this.IsConvertedToSDR = image.IsConvertedToSDR;
         }

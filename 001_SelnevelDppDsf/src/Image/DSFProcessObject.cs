@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using DAPStrings.Properties;
 using Selnevel.Dpp.Common.Model.Constants;
 using Selnevel.Dpp.Common.Utility;
-using Selnevel.Dpp.DPPMWare;
+using static Selnevel.Dpp.Dsf.DPPMWare;
 using Selnevel.Dpp.Dsf.Utility;
 
 namespace Selnevel.Dpp.Dsf.Image
@@ -2071,7 +2071,7 @@ namespace Selnevel.Dpp.Dsf.Image
             }
             if (DPPMWare.IsOK(err))
             {
-                err = DPPMWare.DppMWCallPropertyChangedCallback(ProcessHandle, outNumber64Array, DppMWCallImageChangedCallbackParam.DPP_MWA_CAL_ALL);
+                err = DPPMWare.DppMWCallPropertyChangedCallback(ProcessHandle, outNumber64Array, DppMWCallImageChangedCallbackParam.AllRequestedImages);
             }
             if (outNumber64Array != IntPtr.Zero)
             {
@@ -2588,7 +2588,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 {
                     return err;
                 }
-                err = DPPMWare.DppMWGetClickWhiteBalanceRecipe(ProcessHandle, thumbnailID, imagePoint, (isPreview ? DppImageSource.DPP_MWC_IMAGE_SOURCE_PREVIEW : DppImageSource.DPP_MWC_IMAGE_SOURCE_FULL), pOutRecipe);
+                err = DPPMWare.DppMWGetClickWhiteBalanceRecipe(ProcessHandle, thumbnailID, imagePoint, (isPreview ? DppImageSource.Preview : DppImageSource.FullView), pOutRecipe);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
@@ -2647,8 +2647,8 @@ namespace Selnevel.Dpp.Dsf.Image
                 }
                 // Gray maps to middle luminance and Shadow to shadow; every other click type, not
                 // just highlight, maps to highlight.
-                DppLuminanceType luminanceType = (clickType == DSFClickType.Gray ? DppLuminanceType.DPP_MWC_LUMINANCE_MIDDLE : (clickType == DSFClickType.Shadow ? DppLuminanceType.DPP_MWC_LUMINANCE_SHADOW : DppLuminanceType.DPP_MWC_LUMINANCE_HIGHLIGHT));
-                err = DPPMWare.DppMWGetClickRGBGammaRecipe(ProcessHandle, thumbnailID, imagePoint, luminanceType, (isPreview ? DppImageSource.DPP_MWC_IMAGE_SOURCE_PREVIEW : DppImageSource.DPP_MWC_IMAGE_SOURCE_FULL), pOutRecipe);
+                DppLuminanceType luminanceType = (clickType == DSFClickType.Gray ? DppLuminanceType.Gray : (clickType == DSFClickType.Shadow ? DppLuminanceType.Shadow : DppLuminanceType.Hilight));
+                err = DPPMWare.DppMWGetClickRGBGammaRecipe(ProcessHandle, thumbnailID, imagePoint, luminanceType, (isPreview ? DppImageSource.Preview : DppImageSource.FullView), pOutRecipe);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
@@ -3102,7 +3102,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                         (extensionType == (ulong) DppExtensionType.DPP_MWPROC_TYPE_MOV ? DSFFileType.Mov :
                                         (extensionType == (ulong) DppExtensionType.DPP_MWPROC_TYPE_TIFF ? DSFFileType.Tiff :
                                         (extensionType == (ulong) DppExtensionType.DPP_MWPROC_TYPE_MP4 ? DSFFileType.Mp4 :
-                                                DSFFileType.Unknown)))))))));
+                                                DSFFileType.Invalid)))))))));
 
             return DPPError.DPP_ERROR_NONE;
         }
@@ -3725,7 +3725,7 @@ namespace Selnevel.Dpp.Dsf.Image
             DppRational ShutterSpeedValue;
             ShutterSpeedValue = default(DppRational);
             this.GetPropertyDataWithID((uint)DppMWPropID.DPP_MWPROP_SHUTTER_SPEED_VALUE, out ShutterSpeedValue);
-            UInt32 exposureTimeNumerator = ShutterSpeedValue.Numerator;
+            UInt32 exposureTimeNumerator = (UInt32)ShutterSpeedValue.Numerator;
             UInt32 exposureTimeDenominator = ShutterSpeedValue.Denominator;
             shutterSpeedValueString = exposureTimeNumerator.ToString() + "/" + exposureTimeDenominator.ToString();
             return shutterSpeedValueString;

@@ -1439,7 +1439,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                 // Only the custom key has a file list. Its order is forced to
                                 // ascending so that the index tie-break in ApplySort keeps the
                                 // stored sequence.
-                                if ((int)DPPConst.SortKeyIndex.Custom == key)
+                                if ((int)DSFSortKey.Custom == key)
                                 {
                                     this.LoadSortedDataFileToPath(manageInfo, ref list);
                                     order = true;
@@ -1540,7 +1540,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                         {
                                             manageInfo.sortKey = key;
                                             manageInfo.sortOrder = ((!order) ? 1 : 0);
-                                            if ((int)DPPConst.SortKeyIndex.Custom == key)
+                                            if ((int)DSFSortKey.Custom == key)
                                             {
                                                 this.SaveSortedDataFileToPath(manageInfo, fullNameList);
                                             }
@@ -1575,7 +1575,7 @@ namespace Selnevel.Dpp.Dsf.Image
                             this.SaveManageItem(binWriter, manageInfo);
                             // A file list is written for a new folder only under the custom key
                             // and only when the list is not empty.
-                            if ((int)DPPConst.SortKeyIndex.Custom == key && 0 < fullNameList.Count)
+                            if ((int)DSFSortKey.Custom == key && 0 < fullNameList.Count)
                             {
                                 this.SaveSortedDataFileToPath(manageInfo, fullNameList);
                             }
@@ -1637,7 +1637,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                     manageInfo.folderPath = Encoding.Unicode.GetString(binReader.ReadBytes(manageInfo.dataSize));
                                     manageInfo.uuid = new System.Guid(binReader.ReadBytes(UuidSize));
                                     manageInfo.dateTime = Encoding.ASCII.GetString(binReader.ReadBytes(DateTimeSize));
-                                    manageInfo.sortKey = (int)Selnevel.Dpp.Common.Utility.DPPConst.SortKeyIndex.Custom;
+                                    manageInfo.sortKey = (int)DSFSortKey.Custom;
                                     manageInfo.sortOrder = 0;
                                     manageInfo.infoSize = 0x3F + (manageInfo.dataSize);
 
@@ -2210,9 +2210,9 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             // For checkmark, rating and PSF score, supported files always come first whatever the
             // direction, because true sorts before false here.
-            if ((int)DPPConst.SortKeyIndex.Checkmark == info.SortKeyIndex ||
-                (int)DPPConst.SortKeyIndex.Rating == info.SortKeyIndex ||
-                (int)DPPConst.SortKeyIndex.PSFScore == info.SortKeyIndex) {
+            if ((int)DSFSortKey.Checkmark == info.SortKeyIndex ||
+                (int)DSFSortKey.Rating == info.SortKeyIndex ||
+                (int)DSFSortKey.PSFScore == info.SortKeyIndex) {
                 return new Comparison<DSFImage>((a, b) => {
                     // デフォルトは降順だが、OrderDescendが入ってこないため、ここで判定
                     return (b.IsSupportedFile).CompareTo(a.IsSupportedFile);

@@ -128,7 +128,7 @@ namespace Selnevel.Dpp.Dsf.RawBurstMode {
                 else {
                     // No image came back, so the cache is marked invalid and listeners are told at
                     // High quality with the invalid flag set.
-                    this.PreviewCacheInvalidImage((UInt64)0, (UInt64)0);
+                    this.PreviewCacheInvalidImage(0, 0);
 
                     this.EventPreviewReadyImage.Request(Utility.DSFDevelopQuality.High, true);
                 }

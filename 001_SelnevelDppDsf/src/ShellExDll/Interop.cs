@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Selnevel.Dpp.Common.Win32.NativeDefinitions;
+using static Selnevel.Dpp.Common.Win32.NativeDefinitions;
 
 namespace Selnevel.Dpp.Dsf.ShellExDll {
 	/// <summary>

@@ -17,7 +17,7 @@ namespace Selnevel.Dpp.Dsf.Utility
     /// <summary>
     /// DSF系封装の便利機能
     /// </summary>
-    public static class DSFUtility
+    public static partial class DSFUtility
     {
         /// <summary>
         /// 別AppDomain間の通信に使用するポート名

@@ -10,8 +10,8 @@ namespace Selnevel.Dpp.Dsf.Utility
     public enum DppEuCommandID : int
     {
         /// <summary>
-        /// Numbering has gaps (14, 15 and 19 are unused), so a code cannot be found by position;
-        /// cast to and from int only through these named values.
+        /// A code cannot be found by position; cast to and from int only through these named
+        /// values.
         /// </summary>
         non = -1,                       //The command which can not be defined.
         WakeUp = 0,                     //Request starting of DPP from EU to DPP.
@@ -29,9 +29,12 @@ namespace Selnevel.Dpp.Dsf.Utility
         Message = 12,                   //Notice message from DPP to EU.
 
         SetProtocolVersion = 13,        //Request setting protocol version from EU to DPP.
+        FocusFrameInfo = 14,            //Focus frame information (received, not forwarded).
+        FocusLevel = 15,                //Focus level (received, not forwarded).
         RequestFileNameRuleText = 16,   //Request of file name rule text transmitted from EU to DPP.
         SendFileNameRuleText = 17,      //Notification of file name rule text transmitted from DPP to EU.
         FileNameRuleSettingWindow = 18, //Request of displaying FileName Rule setting Window from EU to DPP.
+        RequestManualWBList = 19,       //Request of ManualWBList (received, not forwarded).
         SendManualWBList = 20,          //ManualWBList send from EU to DPP.
         SetWBCoeffs = 21,               //Set WB Coeffs from EU to DPP.
         RequestWindowRect = 22,         //Request Window Rect from EU to DPP.

@@ -8,7 +8,7 @@ using Selnevel.Dpp.Common.Utility;
 using Selnevel.Dpp.Dsf.Event;
 using Selnevel.Dpp.Dsf.HDR;
 using Selnevel.Dpp.Dsf.Utility;
-using static DPPMWare;
+using static Selnevel.Dpp.Dsf.DPPMWare;
 
 namespace Selnevel.Dpp.Dsf.Image.Preview
 {
@@ -1767,12 +1767,12 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public uint CopyStampSetMask(bool useBrush, int radius)
 		{
-			return DppMWSetCopyStampMask(this.procHandle, useBrush ? DppStampPenType.Soft : DppStampPenType.Edge, (uint)radius);
+			return DppMWSetCopyStampMask(this.procHandle, useBrush ? DppStampPenType.Brush : DppStampPenType.Solid, (uint)radius);
 		}
 
 		public uint CopyStampSetMaskEx(bool useBrush, int radius, int feather)
 		{
-			return DppMWSetCopyStampMaskEx(this.procHandle, useBrush ? DppStampPenType.Soft : DppStampPenType.Edge, (uint)radius, (uint)feather);
+			return DppMWSetCopyStampMaskEx(this.procHandle, useBrush ? DppStampPenType.Brush : DppStampPenType.Solid, (uint)radius, (uint)feather);
 		}
 
 		public uint CopyStampApply(Point srcStampPoint, Point dstStampPoint)
@@ -1876,7 +1876,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				IntPtr zero = IntPtr.Zero;
 				try
 				{
-					DppDustReductionType mode = isDustReductionLight ? DppDustReductionType.B : DppDustReductionType.A;
+					DppDustReductionType mode = isDustReductionLight ? DppDustReductionType.Light : DppDustReductionType.Dark;
 					DppPoint position = dstStampPoint.ConvertToDppPoint();
 					num = DppMWApplyDustReduction(this.procHandle, mode, position, inAreaRect, inDstImageSize, out zero);
 					if (IsError(num))

@@ -35,7 +35,7 @@ namespace Selnevel.Dpp.Dsf.Tether.Interface
 
         public DSFTetherInterface()
         {
-            status = DSFTetherStatus.Non;
+            status = 0;
         }
 
         #region IDisposable Members
