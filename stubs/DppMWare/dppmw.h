@@ -170,6 +170,9 @@ void dpp_post_call(dpp_obj *o, void (*fn)(dpp_obj *o, void *arg), void *arg);
  * ID (NULL: the process's own generation) */
 extern uint32_t (*dpp_image_generation)(dpp_obj *process, uint64_t id);
 
+/* exports that other source files of the stand-in call too */
+dpp_err DppMWCreateProcessSnapshot(void *process, uint64_t id, void **out);
+
 /* ---- arrays (number, number64, string, path, point, AF frame) ---- */
 extern const dpp_kind dpp_kind_number_array, dpp_kind_number64_array, dpp_kind_string_array,
     dpp_kind_path_array, dpp_kind_point_array, dpp_kind_afframe_array;
@@ -204,6 +207,90 @@ dpp_err dpp_load_file(dpp_obj *o, const wchar16 *path);
 
 /* ---- recipes: a property set, handed between images ---- */
 extern const dpp_kind dpp_kind_recipe;
+
+
+/* ---- thumbnail processes (thumbnail.c): the images of a folder, a collection or a script ---- */
+extern const dpp_kind dpp_kind_thumbnail;
+
+/* DPPMWare.cs, object events */
+#define EV_LIST_CHANGED   0x00
+#define EV_READY_IMAGE    0x01
+#define EV_LIST_DELETED   0x02
+#define EV_LIST_COMPLETED 0x03
+#define EV_IMAGE_CHANGED  0x04
+#define EV_PROP_CHANGED   0x05
+#define EV_LIST_ADDED     0x06
+#define EV_LIST_RENAMED   0x07
+#define EV_BATCH_PROGRESS 0x0A
+#define EV_BATCH_COMPLETED 0x0B
+#define EV_READY_PROPERTY 0x0C
+#define EV_PREVIEW_SETUP  0x0D
+
+/* DPPMWare.DppPathAttribute */
+#define PATH_FOLDER     0
+#define PATH_COLLECTION 1
+
+typedef struct {
+    uint64_t id;
+    wchar16 *path;
+    uint32_t type;        /* DPPMWare.DppFileExtensionType */
+    uint32_t generation;  /* of the image; snapshots of this ID compare it */
+    uint64_t pair;        /* the ID of its RAW or JPEG partner (same name, other type), 0 if none */
+} dpp_image;
+
+typedef struct {
+    dpp_obj base;
+    wchar16 *path;        /* the folder, collection name or script path it was created for */
+    uint32_t attribute;   /* DPPMWare.DppPathAttribute */
+    dpp_image *images;
+    size_t count, cap;
+    uint64_t next_id;
+    int enumerated;
+    uint64_t pinned, candidate;
+    uint32_t focus, region_start, region_end;
+} dpp_thumbnail;
+
+dpp_thumbnail *dpp_thumbnail_get(const void *handle);
+/* the image with that ID, NULL when the process has none (call with the lock held) */
+dpp_image *dpp_thumbnail_image(dpp_thumbnail *t, uint64_t id);
+/* adds a file to the list; returns its new ID (call with the lock held) */
+uint64_t dpp_thumbnail_add(dpp_thumbnail *t, const wchar16 *path);
+/* a snapshot of the process (id 0) or of one image, owned by the caller */
+void *dpp_thumbnail_snapshot(dpp_thumbnail *t, uint64_t id);
+/* posts a list event (changed, completed, added, deleted, renamed) carrying these IDs */
+void dpp_thumbnail_post_list(dpp_thumbnail *t, uint32_t event, const uint64_t *ids, size_t n);
+/* posts an event about one image (ready image, image changed, ready property ...) */
+void dpp_thumbnail_post_image(dpp_thumbnail *t, uint32_t event, uint64_t id, void *ref,
+                              void *task_context);
+
+/* The paths a thumbnail process lists for a path attribute other than a folder: set by the source
+ * files that keep collections and scripts. Fills paths (a path array); returns a status. */
+extern dpp_err (*dpp_list_source)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
+
+/* ---- scripts (script.c): a list of files with their destinations and recipes ---- */
+extern const dpp_kind dpp_kind_script;
+
+typedef struct {
+    wchar16 *src, *dst;
+    uint32_t type;        /* the destination image type, or what the script kind keeps there */
+} dpp_entry;
+
+typedef struct {
+    dpp_obj base;
+    char type[32];        /* what script: "batch", "rename", "print" ... */
+    dpp_entry *entries;
+    size_t count, cap;
+} dpp_script;
+
+/* a new script of that type; scripts keep their properties (id 0) and, per entry, the recipe of
+ * that entry under ID index + 1 */
+dpp_script *dpp_script_new(const char *type, void **out);
+dpp_script *dpp_script_get(const void *handle, const char *type);
+/* adds an entry, copying the recipe's properties when one is given (call with the lock held) */
+size_t dpp_script_add(dpp_script *s, const wchar16 *src, const wchar16 *dst, uint32_t type,
+                      dpp_obj *recipe);
+/* reads a script saved to a file (any type); NULL on failure with *err set */
+dpp_script *dpp_script_load(const wchar16 *path, dpp_err *err);
 
 /* ---- files ---- */
 /* the file type of a path by its extension (DPPMWare.DppFileExtensionType), 0 when unsupported */

@@ -208,7 +208,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             this.OriginalImageList = new List<DSFImage>();
 
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 this.OriginalImageList.Clear();
                 this.sortFilteredImageList.Clear();
@@ -515,7 +515,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             uint err = 2u;
 
-            this.Dispatcher.Invoke((Action)(() =>
+            DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
                 // The process is rebuilt only for a non-empty path that differs from the current
                 // one, or when forceCreate is set. Otherwise only the stored path is updated.
@@ -572,7 +572,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             uint err = 2u;
 
-            this.Dispatcher.Invoke((Action)(() =>
+            DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
                 {
                     // Unlike the folder variants, a collection always recreates the process, even
@@ -615,7 +615,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             uint err = 2u;
 
-            this.Dispatcher.Invoke((Action)(() =>
+            DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
                 if (!scriptPath.IsNullOrEmpty() && scriptPath != this.thumbnailFolderPath)
                 {
@@ -653,7 +653,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             uint err = 2u;
 
-            Dispatcher.Invoke(() =>
+            DSFDispatcher.Invoke(Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
                 if (!scriptPath.IsNullOrEmpty() && scriptPath != this.thumbnailFolderPath)
                 {
@@ -678,7 +678,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 }
 
                 this.thumbnailFolderPath = scriptPath;
-            });
+            }));
 
             return err;
         }
@@ -690,7 +690,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             uint err = 2u;
 
-            this.Dispatcher.Invoke((Action)(() =>
+            DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
                 if (!scriptPath.IsNullOrEmpty() && scriptPath != this.thumbnailFolderPath)
                 {
@@ -3140,7 +3140,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 DppMWRetain(inSnapshot);
 
                 // 要求されたスナップショットと比較して妥当性チェックする
-                this.Dispatcher.BeginInvoke(new Action(() =>
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                     {
                         try
                         {
@@ -3419,7 +3419,7 @@ namespace Selnevel.Dpp.Dsf.Image
                             DppMWRelease(inDataRef);
                             DppMWRelease(inProcessHandle);
                         }
-                    }), new object[] { });
+                    }));
             }
             // サムネイル・プロパティ処理の完了
             else if (inEvent == 4 || inEvent == 1 || inEvent == 12)
@@ -3438,14 +3438,14 @@ namespace Selnevel.Dpp.Dsf.Image
                     // snapshotValidation releases one reference each to the snapshot and process
                     // handle in its finally. The extra Retain pair just above pays for that, so
                     // the three references kept for the worker stay valid.
-                    var validationResult = this.Dispatcher.BeginInvoke(snapshotValidation);
+                    var validationResult = this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, snapshotValidation);
 
                     // This is the fallback when the pool does not take the work item. It waits for
                     // the dispatcher validation so that call has finished with its own references,
                     // then drops the three kept for the worker.
                     Action executeAction = () =>
                     {
-                        validationResult.Wait();
+                        DSFDispatcher.Wait(validationResult);
 
                         DppMWRelease(inSnapshot);
                         DppMWRelease(inDataRef);
@@ -3483,13 +3483,13 @@ namespace Selnevel.Dpp.Dsf.Image
                                         // Validation is already running or done, so it releases
                                         // its own references. Waiting lets it finish before the
                                         // worker's finally releases the rest.
-                                        status = validationResult.Wait();
+                                        status = DSFDispatcher.Wait(validationResult);
                                     }
                                     return;
                                 }
                                 else
                                 {
-                                    status = validationResult.Wait(PreviewSnapshotValidationTimeout);
+                                    status = DSFDispatcher.Wait(validationResult, PreviewSnapshotValidationTimeout);
                                 }
                             }
                             while (status != DispatcherOperationStatus.Completed);
@@ -3592,7 +3592,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                             image.SetThumbnail(bitmap, generation, true);
 
                                             // Get reference to snapshot from the UI thread and compare it to current one.
-                                            validationResult.Wait();
+                                            DSFDispatcher.Wait(validationResult);
 
                                             if ((bool)validationResult.Result == false) { return; }
                                         }
@@ -3651,11 +3651,11 @@ namespace Selnevel.Dpp.Dsf.Image
                     // release.
                     DppMWRetain(inProcessHandle);
                     DppMWRetain(inSnapshot);
-                    var validationResult = this.Dispatcher.BeginInvoke(snapshotValidation);
+                    var validationResult = this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, snapshotValidation);
 
                     Action executeAction = () =>
                     {
-                        validationResult.Wait();
+                        DSFDispatcher.Wait(validationResult);
 
                         DppMWRelease(inSnapshot);
                         DppMWRelease(inDataRef);
@@ -3679,13 +3679,13 @@ namespace Selnevel.Dpp.Dsf.Image
                                     }
                                     else
                                     {
-                                        status = validationResult.Wait();
+                                        status = DSFDispatcher.Wait(validationResult);
                                     }
                                     return;
                                 }
                                 else
                                 {
-                                    status = validationResult.Wait(PreviewSnapshotValidationTimeout);
+                                    status = DSFDispatcher.Wait(validationResult, PreviewSnapshotValidationTimeout);
                                 }
                             }
                             while (status != DispatcherOperationStatus.Completed);

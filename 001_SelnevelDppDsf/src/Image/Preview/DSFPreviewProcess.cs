@@ -2518,7 +2518,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 								// released here if the operation is aborted before it runs.
 								DppMWRetain(inProcessHandle);
 								DppMWRetain(inSnapshot);
-								DispatcherOperation dispatcherOperation = this.dispatcherObject.Dispatcher.BeginInvoke(processSnapshotValidation, new object[0]);
+								DispatcherOperation dispatcherOperation = this.dispatcherObject.Dispatcher.BeginInvoke(DispatcherPriority.Normal, processSnapshotValidation);
 								DispatcherOperationStatus dispatcherOperationStatus = DispatcherOperationStatus.Pending;
 								// Waits in short intervals so disposal can stop the wait. A
 								// pending operation is aborted, and its references are released
@@ -2535,11 +2535,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 										}
 										else
 										{
-											dispatcherOperationStatus = dispatcherOperation.Wait();
+											dispatcherOperationStatus = DSFDispatcher.Wait(dispatcherOperation);
 										}
 										return;
 									}
-									dispatcherOperationStatus = dispatcherOperation.Wait(DPPConst.PreviewSnapshotValidationTimeout);
+									dispatcherOperationStatus = DSFDispatcher.Wait(dispatcherOperation, DPPConst.PreviewSnapshotValidationTimeout);
 								}
 								// A stale snapshot means the image was developed for outdated
 								// parameters and is dropped.

@@ -1,0 +1,66 @@
+using System;
+using System.Threading;
+using System.Windows.Threading;
+
+namespace Selnevel.Dpp.Dsf.Utility
+{
+    /// <summary>
+    /// Dispatcher.Invoke and DispatcherOperation.Wait written with the dispatcher members that
+    /// every WindowsBase implements (BeginInvoke, CheckAccess, Status and the Completed and Aborted
+    /// events), with the meaning they have on .NET. Mono's WindowsBase leaves those two
+    /// unimplemented: its Invoke never returns, and its Wait throws NotImplementedException.
+    /// </summary>
+    internal static class DSFDispatcher
+    {
+        /// <summary>
+        /// Runs the action on the dispatcher's thread and returns when it has run: at once when
+        /// called on that thread, otherwise queued at the priority given.
+        /// </summary>
+        public static void Invoke(Dispatcher dispatcher, DispatcherPriority priority, Action action)
+        {
+            if (dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                Wait(dispatcher.BeginInvoke(priority, action));
+            }
+        }
+
+        /// <summary>
+        /// Waits until the operation has run or was aborted, and returns its status.
+        /// </summary>
+        public static DispatcherOperationStatus Wait(DispatcherOperation operation)
+        {
+            return Wait(operation, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>
+        /// Waits at most the time given until the operation has run or was aborted, and returns
+        /// its status.
+        /// </summary>
+        public static DispatcherOperationStatus Wait(DispatcherOperation operation, TimeSpan timeout)
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                EventHandler set = (sender, e) => done.Set();
+                operation.Completed += set;
+                operation.Aborted += set;
+                try
+                {
+                    if (operation.Status != DispatcherOperationStatus.Completed && operation.Status != DispatcherOperationStatus.Aborted)
+                    {
+                        done.Wait(timeout);
+                    }
+                }
+                finally
+                {
+                    operation.Completed -= set;
+                    operation.Aborted -= set;
+                }
+            }
+            return operation.Status;
+        }
+    }
+}
