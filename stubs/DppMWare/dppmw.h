@@ -263,9 +263,12 @@ void dpp_thumbnail_post_list(dpp_thumbnail *t, uint32_t event, const uint64_t *i
 void dpp_thumbnail_post_image(dpp_thumbnail *t, uint32_t event, uint64_t id, void *ref,
                               void *task_context);
 
-/* The paths a thumbnail process lists for a path attribute other than a folder: set by the source
- * files that keep collections and scripts. Fills paths (a path array); returns a status. */
-extern dpp_err (*dpp_list_source)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
+/* The paths a thumbnail process lists for a path attribute other than a folder. The source file
+ * that keeps collections, or a kind of script, registers a lister for its attributes (from a
+ * function marked __attribute__((constructor))). A lister fills paths (a path array) and returns
+ * a status. */
+typedef dpp_err (*dpp_lister)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
+void dpp_register_lister(uint32_t attribute, dpp_lister lister);
 
 /* ---- scripts (script.c): a list of files with their destinations and recipes ---- */
 extern const dpp_kind dpp_kind_script;

@@ -14,7 +14,19 @@
 #include <strings.h>
 #include <sys/stat.h>
 
-dpp_err (*dpp_list_source)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
+#define MAX_ATTRIBUTE 16
+static dpp_lister g_listers[MAX_ATTRIBUTE];
+
+void dpp_register_lister(uint32_t attribute, dpp_lister lister)
+{
+    if (attribute < MAX_ATTRIBUTE)
+        g_listers[attribute] = lister;
+}
+
+static dpp_lister lister_of(uint32_t attribute)
+{
+    return attribute < MAX_ATTRIBUTE ? g_listers[attribute] : NULL;
+}
 
 static void thumbnail_destroy(dpp_obj *o)
 {
@@ -211,7 +223,7 @@ EXPORT dpp_err DppMWCreateThumbnailProcess(const wchar16 *path, uint32_t attribu
         free(p);
         if (!ok)
             return DPP_ERR_DIR_NOT_FOUND;
-    } else if (!dpp_list_source) {
+    } else if (!lister_of(attribute)) {
         return DPP_ERR_NOT_SUPPORTED;
     }
     dpp_thumbnail *t = dpp_new(&dpp_kind_thumbnail, sizeof *t);
@@ -235,7 +247,7 @@ EXPORT dpp_err DppMWEnumThumbnail(void *handle)
         return DPP_ERR_INVALID_HANDLE;
     paths = dpp_array_new(&dpp_kind_path_array);
     err = t->attribute == PATH_FOLDER ? list_folder(t->path, paths)
-                                      : dpp_list_source(t->path, t->attribute, paths);
+                                      : lister_of(t->attribute)(t->path, t->attribute, paths);
     if (err == DPP_ERR_OK) {
         uint64_t *ids = malloc((paths->count + 1) * sizeof *ids);
         size_t n = 0;
