@@ -269,6 +269,9 @@ void dpp_thumbnail_post_image(dpp_thumbnail *t, uint32_t event, uint64_t id, voi
  * a status. */
 typedef dpp_err (*dpp_lister)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
 void dpp_register_lister(uint32_t attribute, dpp_lister lister);
+/* the paths a thumbnail process of that path and attribute would list (a folder's image files,
+ * or what the lister of the attribute gives); DPP_ERR_NOT_SUPPORTED when no lister is registered */
+dpp_err dpp_thumbnail_list(const wchar16 *path, uint32_t attribute, dpp_array *paths);
 
 /* ---- scripts (script.c): a list of files with their destinations and recipes ---- */
 extern const dpp_kind dpp_kind_script;

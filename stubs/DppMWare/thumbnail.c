@@ -210,6 +210,13 @@ static dpp_err list_folder(const wchar16 *folder, dpp_array *paths)
     return DPP_ERR_OK;
 }
 
+dpp_err dpp_thumbnail_list(const wchar16 *path, uint32_t attribute, dpp_array *paths)
+{
+    if (attribute == PATH_FOLDER)
+        return list_folder(path, paths);
+    return lister_of(attribute) ? lister_of(attribute)(path, attribute, paths) : DPP_ERR_NOT_SUPPORTED;
+}
+
 EXPORT dpp_err DppMWCreateThumbnailProcess(const wchar16 *path, uint32_t attribute,
                                            dpp_event_handler handler, void *context, void **out)
 {
