@@ -301,5 +301,7 @@ uint32_t dpp_file_type(const char *utf8_path);
 int dpp_file_exists(const char *utf8_path);
 /* creates a folder and its parents */
 int dpp_mkdirs(const char *utf8_path);
+/* moves a file that a rename names (batch.c); done already when only the new path is there */
+dpp_err dpp_move_file(const wchar16 *from, const wchar16 *to);
 
 #endif
