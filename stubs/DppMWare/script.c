@@ -35,12 +35,17 @@ static int script_load(dpp_obj *o, dpp_reader *r)
 {
     dpp_script *s = (dpp_script *)o;
     uint32_t n, count;
+    char type[sizeof s->type];
     script_destroy(o);
     s->entries = NULL;
     s->count = s->cap = 0;
-    if (!dpp_read_u32(r, &n) || n >= sizeof s->type || !dpp_read(r, s->type, n))
+    if (!dpp_read_u32(r, &n) || n >= sizeof type || !dpp_read(r, type, n))
         return 0;
-    s->type[n] = 0;
+    type[n] = 0;
+    /* a script of a type reads back only a script of that type ("": any) */
+    if (s->type[0] && strcmp(s->type, type) != 0)
+        return 0;
+    memcpy(s->type, type, sizeof type);
     if (!dpp_read_u32(r, &count))
         return 0;
     for (uint32_t i = 0; i < count; i++) {
