@@ -238,7 +238,16 @@ void dpp_retain(dpp_obj *o)
     dpp_unlock();
 }
 
-static void stop_thread(dpp_obj *o);
+static int stop_thread(dpp_obj *o);
+
+static void destroy(dpp_obj *o)
+{
+    if (o->kind && o->kind->destroy)
+        o->kind->destroy(o);
+    dpp_props_free(o);
+    pthread_cond_destroy(&o->cond);
+    free(o);
+}
 
 void dpp_release(dpp_obj *o)
 {
@@ -257,11 +266,8 @@ void dpp_release(dpp_obj *o)
     }
     o->magic = 0;
     dpp_unlock();
-    stop_thread(o);
-    if (o->kind && o->kind->destroy)
-        o->kind->destroy(o);
-    dpp_props_free(o);
-    free(o);
+    if (!stop_thread(o))
+        destroy(o);
 }
 
 /* ---------------------------------------------------------------- properties */
@@ -369,6 +375,14 @@ struct dpp_event {
 
 static void free_event(dpp_event *e)
 {
+    if (e->type == 0) {
+        /* the event owned one reference to each; the library retains what it keeps */
+        dpp_obj *ref = dpp_get(e->ref, NULL), *snap = dpp_get(e->snapshot, NULL);
+        if (ref)
+            dpp_release(ref);
+        if (snap)
+            dpp_release(snap);
+    }
     free(e->src);
     free(e->dst);
     free(e);
@@ -395,12 +409,6 @@ static void *event_thread(void *arg)
         if (e->type == 0) {
             if (handler)
                 handler(e->event, o, e->ref, e->snapshot, e->p1, e->p2, hctx, e->task_context);
-            /* the event owned one reference to each; the library retains what it keeps */
-            dpp_obj *ref = dpp_get(e->ref, NULL), *snap = dpp_get(e->snapshot, NULL);
-            if (ref)
-                dpp_release(ref);
-            if (snap)
-                dpp_release(snap);
         } else if (e->type == 1 && progress) {
             int32_t cancel = 0;
             progress(e->event, e->src, e->dst, e->error, e->current, e->count, e->percent, pctx,
@@ -412,6 +420,12 @@ static void *event_thread(void *arg)
         }
         free_event(e);
         dpp_lock();
+        if (o->destroy_on_exit) {
+            /* released from within that callback: the object ends with its thread */
+            dpp_unlock();
+            destroy(o);
+            return NULL;
+        }
     }
     o->thread_running = 0;
     dpp_unlock();
@@ -474,8 +488,9 @@ void dpp_post_call(dpp_obj *o, void (*fn)(dpp_obj *, void *), void *arg)
 }
 
 /* A released object's thread is stopped: pending events are dropped, and when the release comes
- * from another thread, the one running now is waited for. */
-static void stop_thread(dpp_obj *o)
+ * from another thread, the one running now is waited for. Returns 1 when the release comes from
+ * the object's own thread (from a callback); that thread then destroys the object. */
+static int stop_thread(dpp_obj *o)
 {
     dpp_lock();
     int running = o->thread_running;
@@ -491,11 +506,12 @@ static void stop_thread(dpp_obj *o)
     if (running) {
         if (pthread_equal(pthread_self(), o->thread)) {
             pthread_detach(o->thread);
-            /* the thread ends after the callback it is in returns; it must not touch o then */
-            return;
+            o->destroy_on_exit = 1;
+            return 1;
         }
         pthread_join(o->thread, NULL);
     }
+    return 0;
 }
 
 /* ---------------------------------------------------------------- files */

@@ -132,7 +132,7 @@ struct dpp_obj {
     int cancel;                   /* set by DppMWCancelProcess */
     /* the event thread: delivers queued events to handler, in order */
     pthread_t thread;
-    int thread_running, thread_stop;
+    int thread_running, thread_stop, destroy_on_exit;
     pthread_cond_t cond;
     dpp_event *queue_head, *queue_tail;
 };
