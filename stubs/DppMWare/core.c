@@ -595,6 +595,17 @@ EXPORT dpp_err DppMWClearProcessEventHandler(void *handle)
     return DPP_ERR_OK;
 }
 
+EXPORT dpp_err DppMWCancelProcess(void *handle)
+{
+    dpp_obj *o = dpp_get(handle, NULL);
+    if (!o)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    o->cancel = 1;
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
+
 EXPORT dpp_err DppMWClearProcessProgressCallback(void *handle)
 {
     dpp_obj *o = dpp_get(handle, NULL);
@@ -781,7 +792,16 @@ static void snapshot_destroy(dpp_obj *o)
         dpp_release(a);
 }
 
-static const dpp_kind kind_snapshot_real = {"snapshot", snapshot_destroy};
+/* a snapshot answers the properties of what it was taken of, as that answers them */
+static dpp_err snapshot_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, dpp_buf *out)
+{
+    snapshot *s = (snapshot *)o;
+    dpp_obj *p = dpp_get(s->process, NULL);
+    (void)id;
+    return p ? get_prop(p, s->id, prop, param, out) : DPP_ERR_PROPERTIES_UNAVAILABLE;
+}
+
+static const dpp_kind kind_snapshot_real = {"snapshot", snapshot_destroy, NULL, NULL, snapshot_get_prop};
 
 EXPORT dpp_err DppMWCreateProcessSnapshot(void *process, uint64_t id, void **out)
 {

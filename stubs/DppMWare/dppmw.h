@@ -172,6 +172,12 @@ extern uint32_t (*dpp_image_generation)(dpp_obj *process, uint64_t id);
 
 /* exports that other source files of the stand-in call too */
 dpp_err DppMWCreateProcessSnapshot(void *process, uint64_t id, void **out);
+dpp_err DppMWGetPropertySizeWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
+                                   uint32_t *out_type, int32_t *out_size);
+dpp_err DppMWGetPropertyDataWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
+                                   int32_t size, void *out);
+dpp_err DppMWSetPropertyDataWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
+                                   int32_t size, const void *data);
 
 /* ---- arrays (number, number64, string, path, point, AF frame) ---- */
 extern const dpp_kind dpp_kind_number_array, dpp_kind_number64_array, dpp_kind_string_array,
@@ -207,6 +213,25 @@ dpp_err dpp_load_file(dpp_obj *o, const wchar16 *path);
 
 /* ---- recipes: a property set, handed between images ---- */
 extern const dpp_kind dpp_kind_recipe;
+
+/* ---- editing (recipe.c): an image's recipe, its undo and redo, revert and commit ---- */
+/* whether a property ID is one of an image's recipe */
+int dpp_is_recipe_prop(uint32_t prop);
+/* a kind's prop_set hook calls this after a property of (o, id) was set (lock held): the edit
+ * history of (o, id) records the change */
+void dpp_edit_prop_set(dpp_obj *o, uint64_t id, uint32_t prop, const void *old, uint32_t old_size);
+/* drops the edit histories of an object that is destroyed */
+void dpp_edit_forget(dpp_obj *o);
+/* gives dst (ID 0) the recipe of (src, src_id), and its recipes when opened and last saved */
+void dpp_edit_copy(dpp_obj *dst, dpp_obj *src, uint64_t src_id);
+
+/* ---- previews (preview.c): one image of a thumbnail process, developed to screen ---- */
+extern const dpp_kind dpp_kind_preview;
+/* when o is a preview: the object and ID whose recipe it shows (its thumbnail process and image,
+ * or itself and 0 for a copy that keeps its own) and 1; otherwise 0 */
+int dpp_preview_target(dpp_obj *o, dpp_obj **target, uint64_t *id);
+/* the previews of an image hear that its properties changed (call with the lock held or not) */
+void dpp_preview_prop_changed(dpp_obj *thumb, uint64_t id);
 
 
 /* ---- thumbnail processes (thumbnail.c): the images of a folder, a collection or a script ---- */

@@ -35,6 +35,7 @@ static void thumbnail_destroy(dpp_obj *o)
         free(t->images[i].path);
     free(t->images);
     free(t->path);
+    dpp_edit_forget(o);
 }
 
 static int is_raw(uint32_t type)
@@ -68,15 +69,15 @@ static dpp_err thumbnail_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_
     return DPP_ERR_OK;
 }
 
-/* a value set on an image makes a new image: its snapshots no longer match */
+/* a value set on an image makes a new image: its snapshots no longer match; the edit is recorded
+ * for undo (recipe.c) */
 static void thumbnail_prop_set(dpp_obj *o, uint64_t id, uint32_t prop, const void *old, uint32_t old_size)
 {
     dpp_image *image = dpp_thumbnail_image((dpp_thumbnail *)o, id);
-    (void)prop;
-    (void)old;
-    (void)old_size;
-    if (image)
+    if (image) {
         image->generation++;
+        dpp_edit_prop_set(o, id, prop, old, old_size);
+    }
 }
 
 const dpp_kind dpp_kind_thumbnail = {"thumbnail process", thumbnail_destroy, NULL, NULL,

@@ -1,0 +1,778 @@
+/*
+ * Stand-in for the native image engine DppMWare.dll (see dppmw.h): preview processes. A preview
+ * shows one image of a thumbnail process: it answers that image's properties, hands its edits on
+ * to it (a preview copy keeps a recipe of its own), reports setup and image-ready events through
+ * the handler it was handed, and develops every request into a blank image of the size asked
+ * for. The crop and rotate and the copy stamp calls keep and return the rectangles and points
+ * they are given; a committed copy stamp is kept on the image. It develops, paints and measures
+ * nothing: its images stay blank, and an image's area is the crop area set on it, as the
+ * stand-in reads no image dimensions from files.
+ */
+#include "dppmw.h"
+
+#include <stdlib.h>
+#include <string.h>
+
+typedef struct {
+    int32_t x, y;
+} point;
+
+typedef struct {
+    int32_t width, height;
+} size2;
+
+typedef struct {
+    point at;
+    size2 size;
+} rect;
+
+typedef struct {
+    int32_t x, y;
+    uint32_t radius;
+} circle;
+
+typedef struct {
+    double x, y;
+} fpoint;
+
+typedef struct {
+    uint32_t width, height, components, depth;
+} image_info;
+
+/* the image objects (images.c) */
+dpp_err DppMWCreateImage(uint32_t type, void *stream, size2 size, uint32_t bytes_per_line, void **out);
+dpp_err DppMWGetImageInfo(void *image, image_info *out);
+dpp_err DppMWWriteImageToStream(void *image, uint32_t type, uint32_t bytes_per_line, void *stream);
+dpp_err DppMWCreateMemoryStream(uint32_t size, void **out);
+dpp_err DppMWSeek(void *stream, int32_t offset, uint32_t origin);
+
+#define IMG_BGR8  13 /* DPPMWare.DppTargetImageType */
+#define IMG_BGR16 11
+
+/* DPPMWare.cs property IDs */
+#define PROP_FULLVIEW_SIZE    0x00030002U
+#define PROP_IMAGE_CROP_AREA  0x00030100U
+#define PROP_IS_IMAGE_CROPPED 0x000F0101U
+#define PROP_COPY_STAMP_DATA  0x00020800U
+#define PROP_DUST_DELETE_DATA 0x00020801U
+
+/* the part-adjustment groups of an image: the slots of DPPMWare.DppPartAdjustmentDataInfo */
+#define LAYERS 6
+
+enum { STAMP, STAMP_LINE, DUST_LIGHT, DUST_DARK }; /* DppDustReductionType: Light 0, Dark 1 */
+
+typedef struct {
+    uint32_t kind;
+    point src, dst;
+} stamp;
+
+typedef struct preview {
+    dpp_obj base;
+    void *thumb;          /* the thumbnail process, retained */
+    uint64_t id;
+    int own;              /* a copy: keeps its own recipe (property data under ID 0) */
+    uint32_t type, cache, layer;
+    size2 view;           /* CropRotateNotifyImageViewSize */
+    uint32_t pen, radius, feather;
+    stamp *stamps;        /* copy stamps and dust reductions; those before pos are applied */
+    size_t count, cap, pos;
+    struct preview *next;
+} preview;
+
+static preview *g_previews;
+
+/* ---------------------------------------------------------------- the kind */
+
+static void preview_destroy(dpp_obj *o)
+{
+    preview *p = (preview *)o;
+    dpp_lock();
+    for (preview **q = &g_previews; *q; q = &(*q)->next) {
+        if (*q == p) {
+            *q = p->next;
+            break;
+        }
+    }
+    dpp_unlock();
+    dpp_edit_forget(o);
+    dpp_obj *t = dpp_get(p->thumb, NULL);
+    if (t)
+        dpp_release(t);
+    free(p->stamps);
+}
+
+/* a property of the image the preview shows, as its thumbnail process answers it */
+static dpp_err image_prop(preview *p, uint32_t prop, int32_t param, dpp_buf *out)
+{
+    uint32_t type;
+    int32_t size;
+    dpp_err err = DppMWGetPropertySizeWithID(p->thumb, p->id, prop, param, &type, &size);
+    if (err != DPP_ERR_OK)
+        return err;
+    uint8_t *data = malloc(size > 0 ? (size_t)size : 1);
+    err = DppMWGetPropertyDataWithID(p->thumb, p->id, prop, param, size, data);
+    if (err == DPP_ERR_OK)
+        dpp_buf_put(out, data, (size_t)size);
+    free(data);
+    return err;
+}
+
+/* the crop area of the image: the preview copy's own, or the image's */
+static int crop_area(preview *p, rect *out)
+{
+    dpp_buf b = {0};
+    dpp_err err;
+    dpp_lock();
+    dpp_prop *own = p->own ? dpp_prop_find(&p->base, 0, PROP_IMAGE_CROP_AREA) : NULL;
+    if (own)
+        dpp_buf_put(&b, own->data, own->size);
+    dpp_unlock();
+    err = own || p->own ? (own ? DPP_ERR_OK : DPP_ERR_PROPERTIES_UNAVAILABLE)
+                        : image_prop(p, PROP_IMAGE_CROP_AREA, 0, &b);
+    int found = err == DPP_ERR_OK && b.len >= sizeof *out;
+    if (found)
+        memcpy(out, b.data, sizeof *out);
+    dpp_buf_free(&b);
+    return found;
+}
+
+/* what is not set on the preview is the image's; the full view of an image is its crop area */
+static dpp_err preview_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, dpp_buf *out)
+{
+    preview *p = (preview *)o;
+    rect crop;
+    (void)id;
+    if (!(p->own && dpp_is_recipe_prop(prop))) {
+        dpp_err err = image_prop(p, prop, param, out);
+        if (err != DPP_ERR_PROPERTIES_UNAVAILABLE)
+            return err;
+    }
+    if (prop == PROP_IS_IMAGE_CROPPED) {
+        int32_t cropped = crop_area(p, &crop);
+        dpp_buf_put(out, &cropped, sizeof cropped);
+        return DPP_ERR_OK;
+    }
+    if (prop == PROP_FULLVIEW_SIZE && crop_area(p, &crop)) {
+        dpp_buf_put(out, &crop.size, sizeof crop.size);
+        return DPP_ERR_OK;
+    }
+    return DPP_ERR_PROPERTIES_UNAVAILABLE;
+}
+
+/* a copy's edits are its own; the others' go to the image they show */
+static void preview_prop_set(dpp_obj *o, uint64_t id, uint32_t prop, const void *old, uint32_t old_size)
+{
+    preview *p = (preview *)o;
+    if (p->own) {
+        dpp_edit_prop_set(o, id, prop, old, old_size);
+        return;
+    }
+    dpp_prop *value = dpp_prop_find(o, id, prop);
+    if (value) {
+        DppMWSetPropertyDataWithID(p->thumb, p->id, prop, 0, (int32_t)value->size, value->data);
+        dpp_prop_remove_id(o, id);
+    }
+}
+
+const dpp_kind dpp_kind_preview = {"preview process", preview_destroy, NULL, NULL, preview_get_prop,
+                                   preview_prop_set};
+
+static preview *get_preview(const void *handle)
+{
+    return (preview *)dpp_get(handle, &dpp_kind_preview);
+}
+
+int dpp_preview_target(dpp_obj *o, dpp_obj **target, uint64_t *id)
+{
+    if (!o || o->kind != &dpp_kind_preview)
+        return 0;
+    preview *p = (preview *)o;
+    *target = p->own ? o : dpp_get(p->thumb, NULL);
+    *id = p->own ? 0 : p->id;
+    return 1;
+}
+
+/* the previews of the image hear that its properties, and so its image, changed */
+void dpp_preview_prop_changed(dpp_obj *thumb, uint64_t id)
+{
+    dpp_lock();
+    for (preview *p = g_previews; p; p = p->next) {
+        if (!p->own && p->thumb == (void *)thumb && p->id == id) {
+            dpp_post_event(&p->base, EV_PROP_CHANGED, NULL, NULL, id, 0, NULL);
+            dpp_post_event(&p->base, EV_IMAGE_CHANGED, NULL, NULL, id, 0, NULL);
+        }
+    }
+    dpp_unlock();
+}
+
+static preview *new_preview(void *thumb, uint64_t id, dpp_event_handler handler, void *context)
+{
+    preview *p = dpp_new(&dpp_kind_preview, sizeof *p);
+    dpp_retain(dpp_get(thumb, NULL));
+    p->thumb = thumb;
+    p->id = id;
+    p->base.handler = handler;
+    p->base.handler_context = context;
+    p->base.generation = 1;
+    dpp_lock();
+    p->next = g_previews;
+    g_previews = p;
+    dpp_unlock();
+    return p;
+}
+
+/* ---------------------------------------------------------------- images */
+
+/* a blank image of the size asked for */
+static dpp_err blank_image(int32_t width, int32_t height, void **out)
+{
+    void *stream;
+    *out = NULL;
+    if (width <= 0 || height <= 0)
+        return DPP_ERR_INVALID_PARAMETER;
+    uint32_t line = ((uint32_t)width * 3 + 3) / 4 * 4;
+    dpp_err err = DppMWCreateMemoryStream(line * (uint32_t)height, &stream);
+    if (err != DPP_ERR_OK)
+        return err;
+    uint8_t *row = calloc(line, 1);
+    for (int32_t y = 0; y < height && err == DPP_ERR_OK; y++)
+        err = dpp_stream_write(stream, row, line);
+    free(row);
+    if (err == DPP_ERR_OK)
+        err = DppMWSeek(stream, 0, 1);
+    if (err == DPP_ERR_OK)
+        err = DppMWCreateImage(IMG_BGR8, stream, (size2){width, height}, line, out);
+    dpp_release(dpp_get(stream, NULL));
+    return err;
+}
+
+/* the image develops at once, and is reported ready through the handler too */
+static dpp_err develop(preview *p, size2 size, void *task_context, void *snapshot, void **out)
+{
+    dpp_obj *snap = snapshot ? dpp_get(snapshot, NULL) : NULL;
+    if (snapshot && !snap)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_err err = blank_image(size.width, size.height, out);
+    if (err != DPP_ERR_OK)
+        return err;
+    dpp_retain(dpp_get(*out, NULL));
+    if (snap)
+        dpp_retain(snap);
+    dpp_post_event(&p->base, EV_READY_IMAGE, *out, snap, p->id, 0, task_context);
+    return DPP_ERR_OK;
+}
+
+/* ---------------------------------------------------------------- preview processes */
+
+EXPORT dpp_err DppMWCreatePreviewProcess(void *thumb, uint64_t id, dpp_event_handler handler,
+                                         void *context, void **out)
+{
+    dpp_thumbnail *t = dpp_thumbnail_get(thumb);
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = NULL;
+    if (!t)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    int found = dpp_thumbnail_image(t, id) != NULL;
+    dpp_unlock();
+    if (!found)
+        return DPP_ERR_INVALID_THUMBNAILID;
+    *out = new_preview(thumb, id, handler, context);
+    return DPP_ERR_OK;
+}
+
+/* a copy of the same image, with the recipe it has now and the one it was opened with */
+EXPORT dpp_err DppMWCopyPreviewProcess(void *parent, dpp_event_handler handler, void *context, void **out)
+{
+    preview *from = get_preview(parent);
+    dpp_obj *image = NULL;
+    uint64_t id = 0;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = NULL;
+    if (!from)
+        return DPP_ERR_INVALID_HANDLE;
+    preview *p = new_preview(from->thumb, from->id, handler, context);
+    p->own = 1;
+    p->type = from->type;
+    dpp_preview_target(&from->base, &image, &id);
+    dpp_edit_copy(&p->base, image, id);
+    *out = p;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWSetPreviewProcessType(void *handle, uint32_t type)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    p->type = type;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWEnablePreviewImageCache(void *handle, int32_t enable)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    p->cache = enable != 0;
+    return DPP_ERR_OK;
+}
+
+/* the thumbnail process (retained for the caller) and the ID of the image */
+EXPORT dpp_err DppMWPreviewProcessCopyThumbnailProcessInfo(void *handle, void **out_thumb, uint64_t *out_id)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out_thumb || !out_id)
+        return DPP_ERR_INVALID_POINTER;
+    dpp_retain(dpp_get(p->thumb, NULL));
+    *out_thumb = p->thumb;
+    *out_id = p->id;
+    return DPP_ERR_OK;
+}
+
+/* the image's properties are ready (param2: 1 when the image is not one the engine reads), then
+ * the setup is complete */
+EXPORT dpp_err DppMWRequestPreviewSetup(void *handle)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    dpp_image *image = dpp_thumbnail_image(dpp_thumbnail_get(p->thumb), p->id);
+    uint64_t invalid = !image || image->type == 0;
+    dpp_post_event(&p->base, EV_READY_PROPERTY, NULL, NULL, p->id, invalid, NULL);
+    dpp_post_event(&p->base, EV_PREVIEW_SETUP, NULL, NULL, 0, 0, NULL);
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWRequestAdditionalPreviewSetup(void *handle, uint32_t param)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_post_event(&p->base, EV_PREVIEW_SETUP, NULL, NULL, param, 0, NULL);
+    return DPP_ERR_OK;
+}
+
+/* develops the view rectangle at its size */
+EXPORT dpp_err DppMWProcessPreviewImageEx(void *handle, rect view, uint32_t action, int32_t param,
+                                          void *task_context, void *snapshot, void **out)
+{
+    preview *p = get_preview(handle);
+    (void)action;
+    (void)param;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = NULL;
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    return develop(p, view.size, task_context, snapshot, out);
+}
+
+/* develops the source rectangle at the destination size */
+EXPORT dpp_err DppMWProcessPreviewImage(void *handle, rect view, rect src, size2 dst, uint32_t action,
+                                        int32_t param, void *task_context, void *snapshot, void **out)
+{
+    preview *p = get_preview(handle);
+    (void)view;
+    (void)src;
+    (void)action;
+    (void)param;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = NULL;
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    return develop(p, dst, task_context, snapshot, out);
+}
+
+/* the largest rectangle of the image's proportions in the view, centred, and its scale */
+EXPORT dpp_err DppMWCalculateImageFitRect(size2 view, size2 image, rect *out, double *ratio)
+{
+    if (!out || !ratio)
+        return DPP_ERR_INVALID_POINTER;
+    if (view.width <= 0 || view.height <= 0 || image.width <= 0 || image.height <= 0)
+        return DPP_ERR_INVALID_PARAMETER;
+    double rx = (double)view.width / image.width, ry = (double)view.height / image.height;
+    double r = rx < ry ? rx : ry;
+    out->size.width = rx < ry ? view.width : (int32_t)(image.width * r + 0.5);
+    out->size.height = rx < ry ? (int32_t)(image.height * r + 0.5) : view.height;
+    out->at.x = (view.width - out->size.width) / 2;
+    out->at.y = (view.height - out->size.height) / 2;
+    *ratio = r;
+    return DPP_ERR_OK;
+}
+
+/* DPPMWare.DppRGB of a point of the full view: the blank image is black everywhere */
+EXPORT dpp_err DppMWGetFullviewRGB(void *handle, uint64_t id, point at, uint32_t *out)
+{
+    (void)id;
+    (void)at;
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    out[0] = 8;
+    out[1] = out[2] = out[3] = 0;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWGetPartAdjustmentGroupCount(void *handle, void **out)
+{
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = (void *)(uintptr_t)LAYERS;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWSelectPartAdjustmentGroup(void *handle, uint32_t index)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (index >= LAYERS)
+        return DPP_ERR_INVALID_INDEX;
+    p->layer = index;
+    return DPP_ERR_OK;
+}
+
+/* the part of an image in the rectangle, as a new image */
+EXPORT dpp_err DppMWPartialImage(void *image, rect part, void **out)
+{
+    image_info info;
+    void *stream;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = NULL;
+    dpp_err err = DppMWGetImageInfo(image, &info);
+    if (err != DPP_ERR_OK)
+        return err;
+    if (part.at.x < 0 || part.at.y < 0 || part.size.width <= 0 || part.size.height <= 0 ||
+        (uint32_t)(part.at.x + part.size.width) > info.width ||
+        (uint32_t)(part.at.y + part.size.height) > info.height)
+        return DPP_ERR_INVALID_PARAMETER;
+    uint32_t pixel = info.depth > 8 ? 6 : 3, line = info.width * pixel;
+    err = DppMWCreateMemoryStream(line * info.height, &stream);
+    if (err == DPP_ERR_OK)
+        err = DppMWWriteImageToStream(image, pixel == 3 ? IMG_BGR8 : IMG_BGR16, line, stream);
+    if (err == DPP_ERR_OK)
+        err = DppMWSeek(stream, (int32_t)(part.at.y * line + part.at.x * pixel), 1);
+    if (err == DPP_ERR_OK)
+        err = DppMWCreateImage(pixel == 3 ? IMG_BGR8 : IMG_BGR16, stream, part.size, line, out);
+    dpp_obj *s = dpp_get(stream, NULL);
+    if (s)
+        dpp_release(s);
+    return err;
+}
+
+/* paints nothing: the warning colours are checked, the blank image is left as it is */
+EXPORT dpp_err DppMWApplyWarningColorToImage(void *image, int32_t shadow, uint32_t shadow_bits,
+                                             uint32_t shadow_threshold, const void *shadow_color,
+                                             int32_t highlight, uint32_t highlight_bits,
+                                             uint32_t highlight_threshold, const void *highlight_color)
+{
+    image_info info;
+    (void)shadow_bits;
+    (void)shadow_threshold;
+    (void)highlight_bits;
+    (void)highlight_threshold;
+    dpp_err err = DppMWGetImageInfo(image, &info);
+    if (err != DPP_ERR_OK)
+        return err;
+    if ((shadow && !shadow_color) || (highlight && !highlight_color))
+        return DPP_ERR_INVALID_POINTER;
+    return DPP_ERR_OK;
+}
+
+/* ---------------------------------------------------------------- crop and rotate */
+
+EXPORT dpp_err DppMWCropRotateNotifyImageViewSize(void *handle, size2 view)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (view.width < 0 || view.height < 0)
+        return DPP_ERR_INVALID_PARAMETER;
+    p->view = view;
+    return DPP_ERR_OK;
+}
+
+/* the full view, the valid rectangle (the crop area) and whether the user cropped: the crop area
+ * set on the image, or nothing */
+static void crop_info(preview *p, size2 *full, rect *valid, int32_t *user_crop)
+{
+    rect crop = {{0, 0}, {0, 0}};
+    *user_crop = crop_area(p, &crop);
+    *valid = crop;
+    *full = crop.size;
+}
+
+EXPORT dpp_err DppMWCropRotateProcessCropRotateImage(void *handle, double angle, void **out_image,
+                                                     size2 *out_full, rect *out_valid, int32_t *out_user_crop)
+{
+    preview *p = get_preview(handle);
+    (void)angle;
+    if (!out_image || !out_full || !out_valid || !out_user_crop)
+        return DPP_ERR_INVALID_POINTER;
+    *out_image = NULL;
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_err err = blank_image(p->view.width, p->view.height, out_image);
+    if (err != DPP_ERR_OK)
+        return err;
+    crop_info(p, out_full, out_valid, out_user_crop);
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWCropRotateGetCropRotateInfo(void *handle, size2 *out_full, rect *out_valid, int32_t *out_user_crop)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out_full || !out_valid || !out_user_crop)
+        return DPP_ERR_INVALID_POINTER;
+    crop_info(p, out_full, out_valid, out_user_crop);
+    return DPP_ERR_OK;
+}
+
+/* the image developed for the tool has the view's size */
+EXPORT dpp_err DppMWCropRotateGetCropRotateInfoEx(void *handle, double angle, size2 *out_full,
+                                                  size2 *out_image, rect *out_valid, int32_t *out_user_crop)
+{
+    preview *p = get_preview(handle);
+    (void)angle;
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out_full || !out_image || !out_valid || !out_user_crop)
+        return DPP_ERR_INVALID_POINTER;
+    crop_info(p, out_full, out_valid, out_user_crop);
+    *out_image = p->view;
+    return DPP_ERR_OK;
+}
+
+/* whether the point is on the image, which fills the view */
+EXPORT dpp_err DppMWCropRotateCheckPosition(void *handle, point at, int32_t *out)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = at.x >= 0 && at.y >= 0 && at.x < p->view.width && at.y < p->view.height;
+    return DPP_ERR_OK;
+}
+
+/* the adjustments keep the point, rectangle or mask they are given */
+EXPORT dpp_err DppMWCropRotateAdjustPosition(void *handle, point fixed, point *io)
+{
+    (void)fixed;
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    return io ? DPP_ERR_OK : DPP_ERR_INVALID_POINTER;
+}
+
+EXPORT dpp_err DppMWCropRotateAdjustXY(void *handle, rect current, rect *io)
+{
+    (void)current;
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    return io ? DPP_ERR_OK : DPP_ERR_INVALID_POINTER;
+}
+
+EXPORT dpp_err DppMWCropRotateAdjustWH(void *handle, rect current, rect *io)
+{
+    (void)current;
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    return io ? DPP_ERR_OK : DPP_ERR_INVALID_POINTER;
+}
+
+EXPORT dpp_err DppMWCropRotateAdjustCircularMask(void *handle, circle current, circle *out)
+{
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    *out = current;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWCropRotateAdjustRatio(void *handle, uint32_t ratio_list, fpoint ratio, rect *io)
+{
+    (void)ratio_list;
+    (void)ratio;
+    if (!get_preview(handle))
+        return DPP_ERR_INVALID_HANDLE;
+    return io ? DPP_ERR_OK : DPP_ERR_INVALID_POINTER;
+}
+
+/* ---------------------------------------------------------------- copy stamp */
+
+EXPORT dpp_err DppMWSetCopyStampMaskEx(void *handle, uint32_t pen, uint32_t radius, uint32_t feather)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    p->pen = pen;
+    p->radius = radius;
+    p->feather = feather;
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWSetCopyStampMask(void *handle, uint32_t pen, uint32_t radius)
+{
+    return DppMWSetCopyStampMaskEx(handle, pen, radius, 0);
+}
+
+/* the image of the stamp area: blank, of the destination size */
+static dpp_err stamp_image(size2 dst, void **out)
+{
+    if (!out)
+        return DPP_ERR_INVALID_POINTER;
+    return blank_image(dst.width, dst.height, out);
+}
+
+/* a new stamp drops the ones undone */
+static dpp_err add_stamp(void *handle, uint32_t kind, point src, point dst, size2 size, void **out)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_err err = stamp_image(size, out);
+    if (err != DPP_ERR_OK)
+        return err;
+    dpp_lock();
+    if (p->pos == p->cap)
+        p->stamps = realloc(p->stamps, (p->cap = p->cap ? p->cap * 2 : 16) * sizeof *p->stamps);
+    p->stamps[p->pos++] = (stamp){kind, src, dst};
+    p->count = p->pos;
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWApplyCopyStamp(void *handle, point src, point dst, rect area, size2 size, void **out)
+{
+    (void)area;
+    return add_stamp(handle, STAMP, src, dst, size, out);
+}
+
+EXPORT dpp_err DppMWApplyLineCopyStamp(void *handle, point src, point dst, rect area, size2 size, void **out)
+{
+    (void)area;
+    return add_stamp(handle, STAMP_LINE, src, dst, size, out);
+}
+
+EXPORT dpp_err DppMWApplyDustReduction(void *handle, uint32_t mode, point at, rect area, size2 size, void **out)
+{
+    (void)area;
+    if (mode > 1)
+        return DPP_ERR_INVALID_PARAMETER;
+    return add_stamp(handle, mode ? DUST_DARK : DUST_LIGHT, at, at, size, out);
+}
+
+/* moves the applied stamps: undo (-1), redo (+1), revert (back to none), apply all */
+static dpp_err move_stamps(void *handle, int how, size2 size, void **out)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    int can = how < 0 ? p->pos > 0 : how == 1 ? p->pos < p->count : 1;
+    dpp_unlock();
+    if (!can)
+        return DPP_ERR_INVALID_SEQUENCE;
+    dpp_err err = stamp_image(size, out);
+    if (err != DPP_ERR_OK)
+        return err;
+    dpp_lock();
+    if (how == -1)
+        p->pos--;
+    else if (how == 1)
+        p->pos++;
+    else if (how == 0)
+        p->pos = p->count = 0;
+    else
+        p->pos = p->count;
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
+
+EXPORT dpp_err DppMWUndoCopyStamp(void *handle, rect area, size2 size, void **out)
+{
+    (void)area;
+    return move_stamps(handle, -1, size, out);
+}
+
+EXPORT dpp_err DppMWRedoCopyStamp(void *handle, rect area, size2 size, void **out)
+{
+    (void)area;
+    return move_stamps(handle, 1, size, out);
+}
+
+EXPORT dpp_err DppMWRevertCopyStamp(void *handle, rect area, size2 size, void **out)
+{
+    (void)area;
+    return move_stamps(handle, 0, size, out);
+}
+
+EXPORT dpp_err DppMWApplyAllCopyStamp(void *handle, rect area, size2 size, void **out)
+{
+    (void)area;
+    return move_stamps(handle, 2, size, out);
+}
+
+/* C bool out-params: can apply dust delete data (the stand-in has none), revert, undo, redo,
+ * apply all */
+EXPORT dpp_err DppMWGetCopyStampCapability(void *handle, int32_t *ddd, int32_t *revert, int32_t *undo,
+                                           int32_t *redo, int32_t *all)
+{
+    preview *p = get_preview(handle);
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    if (!ddd || !revert || !undo || !redo || !all)
+        return DPP_ERR_INVALID_POINTER;
+    dpp_lock();
+    *ddd = 0;
+    *revert = p->count > 0;
+    *undo = p->pos > 0;
+    *redo = *all = p->pos < p->count;
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
+
+/* the applied stamps go to the image: its copy stamp data (copy stamps and lines) and dust delete
+ * data (dust reductions), each a count followed by the stamps */
+EXPORT dpp_err DppMWCommitCopyStamp(void *handle)
+{
+    preview *p = get_preview(handle);
+    dpp_obj *image = NULL;
+    uint64_t id = 0;
+    if (!p)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    dpp_preview_target(&p->base, &image, &id);
+    for (int dust = 0; dust < 2; dust++) {
+        dpp_buf b = {0};
+        uint32_t n = 0;
+        for (size_t i = 0; i < p->pos; i++)
+            n += (p->stamps[i].kind >= DUST_LIGHT) == dust;
+        dpp_buf_u32(&b, n);
+        for (size_t i = 0; i < p->pos; i++)
+            if ((p->stamps[i].kind >= DUST_LIGHT) == dust)
+                dpp_buf_put(&b, &p->stamps[i], sizeof p->stamps[i]);
+        if (n)
+            DppMWSetPropertyDataWithID(image, id, dust ? PROP_DUST_DELETE_DATA : PROP_COPY_STAMP_DATA,
+                                       0, (int32_t)b.len, b.data);
+        dpp_buf_free(&b);
+    }
+    p->pos = p->count = 0;
+    dpp_unlock();
+    return DPP_ERR_OK;
+}
