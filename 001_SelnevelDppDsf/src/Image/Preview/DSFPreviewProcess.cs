@@ -2717,10 +2717,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		private ManualResetEvent disposingEvent = new ManualResetEvent(false);
 
 		/// <summary>
-		/// Single worker thread for native events. The listed event IDs are passed to the pool; how
-		/// it uses them is decided inside DPPSingleThreadPool.
+		/// Single worker thread for native events. The pool accepts only the event IDs listed, so
+		/// they are every event PreviewProcessEvent handles.
 		/// </summary>
-		private DPPSingleThreadPool previewProcessEventExecuteThread = new DPPSingleThreadPool(new uint[] { 12u, 5u, 4u, 13u });
+		private DPPSingleThreadPool previewProcessEventExecuteThread = new DPPSingleThreadPool(new uint[] { 1u, 12u, 5u, 4u, 13u, 34u });
 
 		private DSFPreviewProcessType processType;
 
