@@ -4,9 +4,9 @@
  * to it (a preview copy keeps a recipe of its own), reports setup and image-ready events through
  * the handler it was handed, and develops every request into a blank image of the size asked
  * for. The crop and rotate and the copy stamp calls keep and return the rectangles and points
- * they are given; a committed copy stamp is kept on the image. It develops, paints and measures
- * nothing: its images stay blank, and an image's area is the crop area set on it, as the
- * stand-in reads no image dimensions from files.
+ * they are given; a committed copy stamp is kept on the image. It develops, paints,
+ * colour-manages and measures nothing: its images stay blank, and an image's area is the crop
+ * area set on it, as the stand-in reads no image dimensions from files.
  */
 #include "dppmw.h"
 
@@ -246,14 +246,15 @@ static dpp_err blank_image(int32_t width, int32_t height, void **out)
     return err;
 }
 
-/* the image develops at once, and is reported ready through the handler too */
+/* the image develops at once; a request that hands a task context is reported ready through
+ * the handler too, with that context (the scroll strips and the stamp views hand none) */
 static dpp_err develop(preview *p, size2 size, void *task_context, void *snapshot, void **out)
 {
     dpp_obj *snap = snapshot ? dpp_get(snapshot, NULL) : NULL;
     if (snapshot && !snap)
         return DPP_ERR_INVALID_HANDLE;
     dpp_err err = blank_image(size.width, size.height, out);
-    if (err != DPP_ERR_OK)
+    if (err != DPP_ERR_OK || !task_context)
         return err;
     dpp_retain(dpp_get(*out, NULL));
     if (snap)
@@ -489,6 +490,22 @@ EXPORT dpp_err DppMWApplyWarningColorToImage(void *image, int32_t shadow, uint32
     if ((shadow && !shadow_color) || (highlight && !highlight_color))
         return DPP_ERR_INVALID_POINTER;
     return DPP_ERR_OK;
+}
+
+/* applies nothing: the image and the profile file are checked, the blank image is left as it is */
+EXPORT dpp_err DppMWApplyMonitorProfile(void *image, uint32_t intent, const wchar16 *profile)
+{
+    image_info info;
+    (void)intent;
+    dpp_err err = DppMWGetImageInfo(image, &info);
+    if (err != DPP_ERR_OK)
+        return err;
+    if (!profile)
+        return DPP_ERR_INVALID_POINTER;
+    char *path = u16_to_utf8(profile);
+    int exists = dpp_file_exists(path);
+    free(path);
+    return exists ? DPP_ERR_OK : DPP_ERR_FILE_NOT_FOUND;
 }
 
 /* ---------------------------------------------------------------- crop and rotate */
