@@ -142,11 +142,12 @@ static history *find_history(dpp_obj *o, uint64_t id)
     return NULL;
 }
 
-/* the history of an image, begun with the recipe it has now */
+/* the history of an image, begun with the recipe it has now; only the images of thumbnail
+ * processes and previews, which forget theirs when destroyed, keep one */
 static history *get_history(dpp_obj *o, uint64_t id)
 {
     history *h = find_history(o, id);
-    if (!h) {
+    if (!h && (o->kind == &dpp_kind_thumbnail || o->kind == &dpp_kind_preview)) {
         h = calloc(1, sizeof *h);
         h->o = o;
         h->id = id;
@@ -186,11 +187,13 @@ static void add_change(step *s, uint64_t key, uint32_t prop, const dpp_prop *old
     s->changes[s->count++] = c;
 }
 
-/* a new step drops the steps that were undone */
+/* a new step drops the steps that were undone; without a history it is not kept */
 static void record(history *h, step *s)
 {
-    if (!s->count)
+    if (!h || !s->count) {
+        free_step(s);
         return;
+    }
     while (h->count > h->pos)
         free_step(&h->steps[--h->count]);
     if (h->count == h->cap)
@@ -260,6 +263,8 @@ void dpp_edit_prop_set(dpp_obj *o, uint64_t id, uint32_t prop, const void *old, 
     int begun = find_history(o, id) == NULL;
     history *h = get_history(o, id);
     dpp_prop before = {id, prop, old_size, (uint8_t *)old, NULL};
+    if (!h)
+        return;
     if (begun) {
         /* it was opened with the value it had before this set */
         remove_prop(&h->captured, 0, prop);
@@ -280,6 +285,10 @@ void dpp_edit_copy(dpp_obj *dst, dpp_obj *src, uint64_t src_id)
     dpp_lock();
     history *from = find_history(src, src_id), *h = get_history(dst, 0);
     copy_recipe(dst, 0, src, src_id, NULL, 0);
+    if (!h) {
+        dpp_unlock();
+        return;
+    }
     dpp_props_free(&h->captured);
     dpp_props_free(&h->saved);
     copy_recipe(&h->captured, 0, from ? &from->captured : src, from ? 0 : src_id, NULL, 0);
@@ -494,7 +503,8 @@ static dpp_err revert(void *handle, uint64_t id, int saved, const uint32_t *prop
     dpp_lock();
     history *h = get_history(o, tid);
     step s = {0};
-    apply_set(o, tid, saved ? &h->saved : &h->captured, props, n, 1, &s);
+    if (h)
+        apply_set(o, tid, saved ? &h->saved : &h->captured, props, n, 1, &s);
     record(h, &s);
     changed(o, tid);
     dpp_unlock();
@@ -542,8 +552,10 @@ EXPORT dpp_err DppMWCommitRecipe(void *handle, uint64_t id)
         return err;
     dpp_lock();
     history *h = get_history(o, tid);
-    dpp_props_free(&h->saved);
-    copy_recipe(&h->saved, 0, o, tid, NULL, 0);
+    if (h) {
+        dpp_props_free(&h->saved);
+        copy_recipe(&h->saved, 0, o, tid, NULL, 0);
+    }
     dpp_unlock();
     return DPP_ERR_OK;
 }
