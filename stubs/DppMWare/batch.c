@@ -10,9 +10,6 @@
  * a cancelled one when DppMWCancelProcess or the callback asked for it. It develops nothing: a
  * converted or cut destination is written as an empty file; saving an image as another file
  * copies the file.
- *
- * Also here: the per-handle natives the batch task is set up with (DppMWSetRecipeWithIDEx,
- * DppMWSetPropertyStateWithIDEx) and DppMWCancelProcess, which work on any handle.
  */
 #include "dppmw.h"
 
@@ -24,8 +21,9 @@
 dpp_err DppMWSetPropertyDataWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
                                    int32_t size, const void *data);
 
-/* the on/off state of a property is kept as 4-byte property data under an ID of its own */
-#define STATE_ID(id) ((id) | 0x4000000000000000ULL)
+/* the on/off state of a property is kept as 4-byte property data under its ID with the state
+ * bit set, as recipe.c keeps it */
+#define STATE_ID(id) ((id) | 0x8000000000000000ULL)
 
 /* DPPMWare.DppImageType */
 #define IMAGE_JPEG 0x01
@@ -42,44 +40,6 @@ dpp_err DppMWSetPropertyDataWithID(void *ref, uint64_t id, uint32_t prop, int32_
 #define TASK_COMBINE_RAW_JPEG 0x0002
 
 /* ---------------------------------------------------------------- per-handle natives */
-
-EXPORT dpp_err DppMWCancelProcess(void *handle)
-{
-    dpp_obj *o = dpp_get(handle, NULL);
-    if (!o)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_lock();
-    o->cancel = 1;
-    dpp_unlock();
-    return DPP_ERR_OK;
-}
-
-/* the recipe's values are set on the item, as DppMWSetPropertyDataWithID sets each */
-EXPORT dpp_err DppMWSetRecipeWithIDEx(void *ref, uint64_t id, int32_t param, void *recipe)
-{
-    dpp_obj *o = dpp_get(ref, NULL);
-    dpp_obj *r = dpp_get(recipe, &dpp_kind_recipe);
-    dpp_err err = DPP_ERR_OK;
-    if (!o || !r)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_lock();
-    for (dpp_prop *p = r->props; p && err == DPP_ERR_OK; p = p->next)
-        if (p->id == 0)
-            err = DppMWSetPropertyDataWithID(o, id, p->prop, param, (int32_t)p->size, p->data);
-    dpp_unlock();
-    return err;
-}
-
-/* DPPMWare.DppState: Off, On */
-EXPORT dpp_err DppMWSetPropertyStateWithIDEx(void *ref, uint64_t id, uint32_t prop, int32_t param,
-                                             uint32_t state)
-{
-    if (!dpp_get(ref, NULL))
-        return DPP_ERR_INVALID_HANDLE;
-    if (state > 1)
-        return DPP_ERR_INVALID_PARAMETER;
-    return DppMWSetPropertyDataWithID(ref, STATE_ID(id), prop, param, sizeof state, &state);
-}
 
 /* ---------------------------------------------------------------- files */
 
