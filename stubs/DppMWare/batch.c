@@ -256,6 +256,11 @@ static const dpp_kind kind_batch = {"batch process", process_destroy};
 static const dpp_kind kind_task = {"batch task process", process_destroy};
 static const dpp_kind kind_wrapper = {"batch wrapper process", process_destroy};
 
+dpp_script *dpp_batch_script(dpp_obj *o)
+{
+    return o->kind == &kind_batch ? ((batch_process *)o)->script : NULL;
+}
+
 static batch_process *process_new(const dpp_kind *kind, int what, dpp_progress_cb cb, void *context)
 {
     batch_process *b = dpp_new(kind, sizeof *b);

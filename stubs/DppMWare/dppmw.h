@@ -320,6 +320,8 @@ dpp_script *dpp_script_get(const void *handle, const char *type);
 /* adds an entry, copying the recipe's properties when one is given (call with the lock held) */
 size_t dpp_script_add(dpp_script *s, const wchar16 *src, const wchar16 *dst, uint32_t type,
                       dpp_obj *recipe);
+/* the script a batch process runs (batch.c), NULL for any other object */
+dpp_script *dpp_batch_script(dpp_obj *o);
 /* reads a script saved to a file (any type); NULL on failure with *err set */
 dpp_script *dpp_script_load(const wchar16 *path, dpp_err *err);
 

@@ -1015,7 +1015,7 @@ EXPORT dpp_err DppMWAdaptFileRecipeScript(void *batch, const wchar16 *path)
         dpp_release(&recipes->base);
         return DPP_ERR_FILE_FORMAT_UNRECOGNIZED;
     }
-    dpp_script *s = o->kind == &dpp_kind_script ? (dpp_script *)o : NULL;
+    dpp_script *s = o->kind == &dpp_kind_script ? (dpp_script *)o : dpp_batch_script(o);
     dpp_lock();
     for (size_t i = 0; s && i < s->count; i++) {
         for (size_t j = 0; j < recipes->count; j++) {

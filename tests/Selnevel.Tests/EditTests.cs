@@ -164,6 +164,18 @@ namespace Selnevel.Tests
                 Assert.True(File.Exists(scriptFile));
                 // A file recipe script is no recipe.
                 Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, loaded.ReadFileData(scriptFile));
+
+                // A batch takes the recipes of the file recipe script; a recipe is no such script.
+                string batchFile = Path.Combine(dir, "batch.dbs");
+                Assert.Equal(0u, Selnevel.Dpp.Dsf.Batch.DSFBatchScript.Create(out var batchScript));
+                Assert.Equal(0u, batchScript.AddFile(images[0].FullName, Path.Combine(dir, "out.jpg"), DPPMWare.DppImageType.Jpeg, null));
+                Assert.Equal(0u, batchScript.SaveScriptFile(batchFile));
+                Assert.Equal(0u, Selnevel.Dpp.Dsf.Batch.DSFBatchProcess.Create(batchFile, out var batch));
+                using (batch)
+                {
+                    Assert.Equal(0u, batch.AdaptFileToRecipeScript(scriptFile));
+                    Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, batch.AdaptFileToRecipeScript(recipeFile));
+                }
             }
         }
     }
