@@ -91,7 +91,6 @@ namespace Selnevel.Dpp.Dsf.Batch
                 // Server
                 serverChannel = new IpcServerChannel(ServerPortName);
                 ChannelServices.RegisterChannel(serverChannel, false);
-                RemotingConfiguration.RegisterWellKnownServiceType(typeof(DSFRCBaseEventArg<RecievedDataT>), ServerUrl, WellKnownObjectMode.Singleton);
                 serverObject = new DSFRCBaseEventArg<RecievedDataT>();
                 RemotingServices.Marshal(serverObject, ServerUrl, typeof(DSFRCBaseEventArg<RecievedDataT>));
                 serverObject.MessageRecieved += ServerObject_MessageRecieved;
