@@ -93,9 +93,9 @@ namespace Selnevel.Tests
             string program = Program("MovieUtility");
             Register(DPPConst.EOSMovieUtilityInstallConfirmKey, DPPConst.EOSMovieUtilityAssistantPathKey, program);
 
-            Assert.True(DSFUtility.StartEOSMovieUtility("/images/a \"b\" MVI_0001.MP4"));
+            Assert.True(DSFUtility.StartEOSMovieUtility("/images/a\" MVI_0001.MP4"));
 
-            Assert.Equal(new[] { "/images/a b MVI_0001.MP4" }, Arguments(program));
+            Assert.Equal(new[] { "/images/a MVI_0001.MP4" }, Arguments(program));
             File.Delete(program);
             Assert.False(DSFUtility.ConfirmEOSMovieUtilityInstalled());
         }
