@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using Selnevel.Dpp.Common.Utility;
 using Selnevel.Dpp.Common.Win32;
@@ -19,7 +20,9 @@ namespace Selnevel.Tests
     [Collection("Engine")]
     public class TetherTests : IDisposable
     {
-        readonly IntPtr window = new IntPtr(0x4001), utility = new IntPtr(0x4002);
+        // A window of its own for each test: a tethering interface stays assigned to its window.
+        static int windows = 0x4000;
+        readonly IntPtr window = new IntPtr(Interlocked.Increment(ref windows)), utility = new IntPtr(0x5001);
         readonly DSFTetherManager tether = new DSFTetherManager();
         readonly List<string> received = new List<string>();
         int wakeUps;
