@@ -257,6 +257,8 @@ dpp_image *dpp_thumbnail_image(dpp_thumbnail *t, uint64_t id);
 uint64_t dpp_thumbnail_add(dpp_thumbnail *t, const wchar16 *path);
 /* a snapshot of the process (id 0) or of one image, owned by the caller */
 void *dpp_thumbnail_snapshot(dpp_thumbnail *t, uint64_t id);
+/* the paths of the source of the list (the folder, or what its lister gives), in its order */
+dpp_err dpp_thumbnail_list(dpp_thumbnail *t, dpp_array *paths);
 /* posts a list event (changed, completed, added, deleted, renamed) carrying these IDs */
 void dpp_thumbnail_post_list(dpp_thumbnail *t, uint32_t event, const uint64_t *ids, size_t n);
 /* posts an event about one image (ready image, image changed, ready property ...) */
@@ -269,6 +271,11 @@ void dpp_thumbnail_post_image(dpp_thumbnail *t, uint32_t event, uint64_t id, voi
  * a status. */
 typedef dpp_err (*dpp_lister)(const wchar16 *path, uint32_t attribute, dpp_array *paths);
 void dpp_register_lister(uint32_t attribute, dpp_lister lister);
+
+/* ---- engine images (images.c): a size and RGB samples, blank unless made from data ---- */
+extern const dpp_kind dpp_kind_image_object;
+/* a new blank image of that size, with one reference */
+void *dpp_image_object_new(uint32_t width, uint32_t height);
 
 /* ---- scripts (script.c): a list of files with their destinations and recipes ---- */
 extern const dpp_kind dpp_kind_script;

@@ -42,6 +42,35 @@ static int is_raw(uint32_t type)
     return type == 1 || type == 2 || type == 7; /* Cr2, Crw, Cr3 */
 }
 
+/* what the file system tells about the file of an image: its path, its date (when it was last
+ * written, in milliseconds since 1970) and its size (the number of bytes, in digits) */
+static dpp_err file_prop(dpp_thumbnail *t, uint64_t id, uint32_t prop, dpp_buf *out)
+{
+    struct stat st;
+    char digits[32];
+    dpp_lock();
+    dpp_image *image = dpp_thumbnail_image(t, id);
+    wchar16 *path = image ? u16dup(image->path) : NULL;
+    dpp_unlock();
+    if (!path)
+        return DPP_ERR_INVALID_THUMBNAILID;
+    char *file = u16_to_utf8(path);
+    dpp_err err = prop == 0x00010300 || stat(file, &st) == 0 ? DPP_ERR_OK : DPP_ERR_FILE_NOT_FOUND;
+    if (err == DPP_ERR_OK && prop == 0x00010300) {
+        dpp_buf_put(out, path, (u16len(path) + 1) * sizeof(wchar16));
+    } else if (err == DPP_ERR_OK && prop == 0x00010007) {
+        dpp_buf_u64(out, (uint64_t)st.st_mtim.tv_sec * 1000 + (uint64_t)st.st_mtim.tv_nsec / 1000000);
+    } else if (err == DPP_ERR_OK) {
+        snprintf(digits, sizeof digits, "%lld", (long long)st.st_size);
+        wchar16 *text = u16_from_utf8(digits);
+        dpp_buf_put(out, text, (u16len(text) + 1) * sizeof(wchar16));
+        free(text);
+    }
+    free(file);
+    free(path);
+    return err;
+}
+
 /* what the file system tells about an image: whether the engine supports it and is a RAW */
 static dpp_err thumbnail_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, dpp_buf *out)
 {
@@ -61,6 +90,10 @@ static dpp_err thumbnail_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_
     case 0x00010F01: /* PropID_IsRawFile */
         value = is_raw(type);
         break;
+    case 0x00010300: /* PropID_FilePath */
+    case 0x00010007: /* PropID_DateTimeInMillis */
+    case 0x000F0705: /* PropID_FileSizeString */
+        return file_prop(t, id, prop, out);
     default:
         return DPP_ERR_PROPERTIES_UNAVAILABLE;
     }
@@ -210,6 +243,12 @@ static dpp_err list_folder(const wchar16 *folder, dpp_array *paths)
     return DPP_ERR_OK;
 }
 
+dpp_err dpp_thumbnail_list(dpp_thumbnail *t, dpp_array *paths)
+{
+    return t->attribute == PATH_FOLDER ? list_folder(t->path, paths)
+                                       : lister_of(t->attribute)(t->path, t->attribute, paths);
+}
+
 EXPORT dpp_err DppMWCreateThumbnailProcess(const wchar16 *path, uint32_t attribute,
                                            dpp_event_handler handler, void *context, void **out)
 {
@@ -246,8 +285,7 @@ EXPORT dpp_err DppMWEnumThumbnail(void *handle)
     if (!t)
         return DPP_ERR_INVALID_HANDLE;
     paths = dpp_array_new(&dpp_kind_path_array);
-    err = t->attribute == PATH_FOLDER ? list_folder(t->path, paths)
-                                      : lister_of(t->attribute)(t->path, t->attribute, paths);
+    err = dpp_thumbnail_list(t, paths);
     if (err == DPP_ERR_OK) {
         uint64_t *ids = malloc((paths->count + 1) * sizeof *ids);
         size_t n = 0;
