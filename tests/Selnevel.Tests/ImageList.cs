@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using Selnevel.Dpp.Dsf.Image;
 using Xunit;
@@ -71,14 +72,11 @@ namespace Selnevel.Tests
         /// </summary>
         public T Await<T>(Action<Action<T>> subscribe, Action call)
         {
-            T value = default(T);
-            using (var raised = new ManualResetEventSlim())
-            {
-                Run(() => subscribe(v => { value = v; raised.Set(); }));
-                Run(call);
-                Assert.True(raised.Wait(Timeout), "the event was not raised");
-            }
-            return value;
+            var raised = new TaskCompletionSource<T>();
+            Run(() => subscribe(v => raised.TrySetResult(v)));
+            Run(call);
+            Assert.True(raised.Task.Wait(Timeout), "the event was not raised");
+            return raised.Task.Result;
         }
 
         /// <summary>Lists a folder through the manager and returns its images, as listed.</summary>
