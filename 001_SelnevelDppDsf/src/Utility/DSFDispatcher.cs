@@ -42,6 +42,11 @@ namespace Selnevel.Dpp.Dsf.Utility
         /// </summary>
         public static DispatcherOperationStatus Wait(DispatcherOperation operation, TimeSpan timeout)
         {
+            if (operation.Dispatcher.CheckAccess())
+            {
+                return WaitOnDispatcher(operation, timeout);
+            }
+
             using (var done = new ManualResetEventSlim())
             {
                 EventHandler set = (sender, e) => done.Set();
@@ -59,6 +64,35 @@ namespace Selnevel.Dpp.Dsf.Utility
                     operation.Completed -= set;
                     operation.Aborted -= set;
                 }
+            }
+            return operation.Status;
+        }
+
+        /// <summary>
+        /// On the dispatcher's own thread the operation runs only if the dispatcher goes on: as on
+        /// .NET, it runs a nested frame until the operation has run, was aborted or the time is up.
+        /// </summary>
+        private static DispatcherOperationStatus WaitOnDispatcher(DispatcherOperation operation, TimeSpan timeout)
+        {
+            var frame = new DispatcherFrame();
+            Action exit = () => frame.Continue = false;
+            EventHandler end = (sender, e) => exit();
+            operation.Completed += end;
+            operation.Aborted += end;
+            Timer timer = timeout == Timeout.InfiniteTimeSpan ? null : new Timer(
+                state => operation.Dispatcher.BeginInvoke(DispatcherPriority.Send, exit), null, timeout, Timeout.InfiniteTimeSpan);
+            try
+            {
+                if (operation.Status != DispatcherOperationStatus.Completed && operation.Status != DispatcherOperationStatus.Aborted)
+                {
+                    Dispatcher.PushFrame(frame);
+                }
+            }
+            finally
+            {
+                timer?.Dispose();
+                operation.Completed -= end;
+                operation.Aborted -= end;
             }
             return operation.Status;
         }
