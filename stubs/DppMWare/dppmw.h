@@ -298,6 +298,11 @@ void dpp_register_lister(uint32_t attribute, dpp_lister lister);
  * or what the lister of the attribute gives); DPP_ERR_NOT_SUPPORTED when no lister is registered */
 dpp_err dpp_thumbnail_list(const wchar16 *path, uint32_t attribute, dpp_array *paths);
 
+/* ---- engine images (images.c): a size and RGB samples, blank unless made from data ---- */
+extern const dpp_kind dpp_kind_image_object;
+/* a new blank image of that size, with one reference */
+void *dpp_image_object_new(uint32_t width, uint32_t height);
+
 /* ---- scripts (script.c): a list of files with their destinations and recipes ---- */
 extern const dpp_kind dpp_kind_script;
 

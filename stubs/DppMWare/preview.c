@@ -392,23 +392,6 @@ EXPORT dpp_err DppMWProcessPreviewImage(void *handle, rect view, rect src, size2
     return develop(p, dst, task_context, snapshot, out);
 }
 
-/* the largest rectangle of the image's proportions in the view, centred, and its scale */
-EXPORT dpp_err DppMWCalculateImageFitRect(size2 view, size2 image, rect *out, double *ratio)
-{
-    if (!out || !ratio)
-        return DPP_ERR_INVALID_POINTER;
-    if (view.width <= 0 || view.height <= 0 || image.width <= 0 || image.height <= 0)
-        return DPP_ERR_INVALID_PARAMETER;
-    double rx = (double)view.width / image.width, ry = (double)view.height / image.height;
-    double r = rx < ry ? rx : ry;
-    out->size.width = rx < ry ? view.width : (int32_t)(image.width * r + 0.5);
-    out->size.height = rx < ry ? (int32_t)(image.height * r + 0.5) : view.height;
-    out->at.x = (view.width - out->size.width) / 2;
-    out->at.y = (view.height - out->size.height) / 2;
-    *ratio = r;
-    return DPP_ERR_OK;
-}
-
 /* DPPMWare.DppRGB of a point of the full view: the blank image is black everywhere */
 EXPORT dpp_err DppMWGetFullviewRGB(void *handle, uint64_t id, point at, uint32_t *out)
 {

@@ -919,16 +919,6 @@ EXPORT dpp_err DppMWApplySameImageRecipe(void *handle, uint64_t id, uint32_t dir
     return check(handle, id);
 }
 
-EXPORT dpp_err DppMWEnterGetPropertySyncMode(void *handle, uint64_t id)
-{
-    return check(handle, id);
-}
-
-EXPORT dpp_err DppMWLeaveGetPropertySyncMode(void *handle, uint64_t id)
-{
-    return check(handle, id);
-}
-
 EXPORT dpp_err DppMWSetupToolPaletteTabSettings(void *handle, uint64_t id, uint32_t tab)
 {
     (void)tab;
