@@ -233,6 +233,11 @@ int dpp_preview_target(dpp_obj *o, dpp_obj **target, uint64_t *id);
 /* the previews of an image hear that its properties changed (call with the lock held or not) */
 void dpp_preview_prop_changed(dpp_obj *thumb, uint64_t id);
 
+/* ---- tool processes (tools.c): the RAW burst mode and focus stacking tools' previews ---- */
+/* when o is a tool process: the thumbnail process and ID of the image it was made for, and 1;
+ * otherwise 0. A tool process keeps a recipe of its own, with an edit history, as a preview copy */
+int dpp_tool_process_source(dpp_obj *o, dpp_obj **thumb, uint64_t *id);
+
 
 /* ---- thumbnail processes (thumbnail.c): the images of a folder, a collection or a script ---- */
 extern const dpp_kind dpp_kind_thumbnail;

@@ -325,13 +325,19 @@ EXPORT dpp_err DppMWEnablePreviewImageCache(void *handle, int32_t enable)
 EXPORT dpp_err DppMWPreviewProcessCopyThumbnailProcessInfo(void *handle, void **out_thumb, uint64_t *out_id)
 {
     preview *p = get_preview(handle);
-    if (!p)
+    dpp_obj *tool = p ? NULL : dpp_get(handle, NULL), *thumb = NULL;
+    uint64_t id = 0;
+    if (!p && !(tool && dpp_tool_process_source(tool, &thumb, &id)))
         return DPP_ERR_INVALID_HANDLE;
     if (!out_thumb || !out_id)
         return DPP_ERR_INVALID_POINTER;
-    dpp_retain(dpp_get(p->thumb, NULL));
-    *out_thumb = p->thumb;
-    *out_id = p->id;
+    if (p) {
+        thumb = dpp_get(p->thumb, NULL);
+        id = p->id;
+    }
+    dpp_retain(thumb);
+    *out_thumb = thumb;
+    *out_id = id;
     return DPP_ERR_OK;
 }
 

@@ -143,11 +143,14 @@ static history *find_history(dpp_obj *o, uint64_t id)
 }
 
 /* the history of an image, begun with the recipe it has now; only the images of thumbnail
- * processes and previews, which forget theirs when destroyed, keep one */
+ * processes, previews and tool processes, which forget theirs when destroyed, keep one */
 static history *get_history(dpp_obj *o, uint64_t id)
 {
     history *h = find_history(o, id);
-    if (!h && (o->kind == &dpp_kind_thumbnail || o->kind == &dpp_kind_preview)) {
+    dpp_obj *thumb;
+    uint64_t tool_id;
+    if (!h && (o->kind == &dpp_kind_thumbnail || o->kind == &dpp_kind_preview ||
+               dpp_tool_process_source(o, &thumb, &tool_id))) {
         h = calloc(1, sizeof *h);
         h->o = o;
         h->id = id;
