@@ -158,11 +158,7 @@ EXPORT dpp_err DppMWAddNumber64ArrayItem(void *array, uint64_t value)
     return add(array, &dpp_kind_number64_array, &value);
 }
 
-typedef struct {
-    int32_t x, y;
-} point;
-
-EXPORT dpp_err DppMWAddPointArrayItem(void *array, point value)
+EXPORT dpp_err DppMWAddPointArrayItem(void *array, dpp_point value)
 {
     return add(array, &dpp_kind_point_array, &value);
 }

@@ -194,10 +194,6 @@ EXPORT dpp_err DppMWCheckSaveFilepathWithBatchScripts(const wchar16 *src, void *
 }
 
 /* DPPMWare.DppSize, passed by value */
-typedef struct {
-    int32_t width, height;
-} dpp_size;
-
 /* the size of the image's pixel data at that output type, uncompressed: an upper bound */
 EXPORT dpp_err DppMWEstimateFileSize(uint32_t type, dpp_size size, uint64_t *out)
 {

@@ -9,14 +9,6 @@
 #include <stdlib.h>
 
 typedef struct {
-    int32_t width, height;
-} dpp_size;
-
-typedef struct {
-    int32_t x, y, width, height;
-} dpp_rect;
-
-typedef struct {
     dpp_obj base;
     wchar16 *path;
 } develop_process;

@@ -56,6 +56,19 @@ typedef uint16_t wchar16;
 /* DPPMWare.DPP_TRANSFER_BLOCK_SIZE: the declared size of a string property */
 #define DPP_TRANSFER_BLOCK_SIZE 512
 
+/* DPPMWare.DppPoint, DppSize and DppRect (a point, then a size), passed by value */
+typedef struct {
+    int32_t x, y;
+} dpp_point;
+
+typedef struct {
+    int32_t width, height;
+} dpp_size;
+
+typedef struct {
+    int32_t x, y, width, height;
+} dpp_rect;
+
 /* the library's callbacks (DPPMWare.DppObjectEventHandler, DppBatchProgressCallback) */
 typedef uint32_t (*dpp_event_handler)(uint32_t event, void *process, void *ref, void *snapshot,
                                       uint64_t param1, uint64_t param2, void *process_context,

@@ -11,10 +11,6 @@
 #include <string.h>
 
 /* DPPMWare.DppSize, passed by value */
-typedef struct {
-    int32_t width, height;
-} dpp_size;
-
 /* DPPMWare.DppImageInfo */
 typedef struct {
     uint32_t width, height, components, depth;

@@ -14,16 +14,8 @@
 #include <string.h>
 
 typedef struct {
-    int32_t x, y;
-} point;
-
-typedef struct {
-    int32_t width, height;
-} size2;
-
-typedef struct {
-    point at;
-    size2 size;
+    dpp_point at;
+    dpp_size size;
 } rect;
 
 typedef struct {
@@ -40,7 +32,7 @@ typedef struct {
 } image_info;
 
 /* the image objects (images.c) */
-dpp_err DppMWCreateImage(uint32_t type, void *stream, size2 size, uint32_t bytes_per_line, void **out);
+dpp_err DppMWCreateImage(uint32_t type, void *stream, dpp_size size, uint32_t bytes_per_line, void **out);
 dpp_err DppMWGetImageInfo(void *image, image_info *out);
 dpp_err DppMWWriteImageToStream(void *image, uint32_t type, uint32_t bytes_per_line, void *stream);
 dpp_err DppMWCreateMemoryStream(uint32_t size, void **out);
@@ -63,7 +55,7 @@ enum { STAMP, STAMP_LINE, DUST_LIGHT, DUST_DARK }; /* DppDustReductionType: Ligh
 
 typedef struct {
     uint32_t kind;
-    point src, dst;
+    dpp_point src, dst;
 } stamp;
 
 typedef struct preview {
@@ -72,7 +64,7 @@ typedef struct preview {
     uint64_t id;
     int own;              /* a copy: keeps its own recipe (property data under ID 0) */
     uint32_t type, cache, layer;
-    size2 view;           /* CropRotateNotifyImageViewSize */
+    dpp_size view;           /* CropRotateNotifyImageViewSize */
     uint32_t pen, radius, feather;
     stamp *stamps;        /* copy stamps and dust reductions; those before pos are applied */
     size_t count, cap, pos;
@@ -241,14 +233,14 @@ static dpp_err blank_image(int32_t width, int32_t height, void **out)
     if (err == DPP_ERR_OK)
         err = DppMWSeek(stream, 0, 1);
     if (err == DPP_ERR_OK)
-        err = DppMWCreateImage(IMG_BGR8, stream, (size2){width, height}, line, out);
+        err = DppMWCreateImage(IMG_BGR8, stream, (dpp_size){width, height}, line, out);
     dpp_release(dpp_get(stream, NULL));
     return err;
 }
 
 /* the image develops at once; a request that hands a task context is reported ready through
  * the handler too, with that context (the scroll strips and the stamp views hand none) */
-static dpp_err develop(preview *p, size2 size, void *task_context, void *snapshot, void **out)
+static dpp_err develop(preview *p, dpp_size size, void *task_context, void *snapshot, void **out)
 {
     dpp_obj *snap = snapshot ? dpp_get(snapshot, NULL) : NULL;
     if (snapshot && !snap)
@@ -382,7 +374,7 @@ EXPORT dpp_err DppMWProcessPreviewImageEx(void *handle, rect view, uint32_t acti
 }
 
 /* develops the source rectangle at the destination size */
-EXPORT dpp_err DppMWProcessPreviewImage(void *handle, rect view, rect src, size2 dst, uint32_t action,
+EXPORT dpp_err DppMWProcessPreviewImage(void *handle, rect view, rect src, dpp_size dst, uint32_t action,
                                         int32_t param, void *task_context, void *snapshot, void **out)
 {
     preview *p = get_preview(handle);
@@ -399,7 +391,7 @@ EXPORT dpp_err DppMWProcessPreviewImage(void *handle, rect view, rect src, size2
 }
 
 /* DPPMWare.DppRGB of a point of the full view: the blank image is black everywhere */
-EXPORT dpp_err DppMWGetFullviewRGB(void *handle, uint64_t id, point at, uint32_t *out)
+EXPORT dpp_err DppMWGetFullviewRGB(void *handle, uint64_t id, dpp_point at, uint32_t *out)
 {
     (void)id;
     (void)at;
@@ -499,7 +491,7 @@ EXPORT dpp_err DppMWApplyMonitorProfile(void *image, uint32_t intent, const wcha
 
 /* ---------------------------------------------------------------- crop and rotate */
 
-EXPORT dpp_err DppMWCropRotateNotifyImageViewSize(void *handle, size2 view)
+EXPORT dpp_err DppMWCropRotateNotifyImageViewSize(void *handle, dpp_size view)
 {
     preview *p = get_preview(handle);
     if (!p)
@@ -512,7 +504,7 @@ EXPORT dpp_err DppMWCropRotateNotifyImageViewSize(void *handle, size2 view)
 
 /* the full view, the valid rectangle (the crop area) and whether the user cropped: the crop area
  * set on the image, or nothing */
-static void crop_info(preview *p, size2 *full, rect *valid, int32_t *user_crop)
+static void crop_info(preview *p, dpp_size *full, rect *valid, int32_t *user_crop)
 {
     rect crop = {{0, 0}, {0, 0}};
     *user_crop = crop_area(p, &crop);
@@ -521,7 +513,7 @@ static void crop_info(preview *p, size2 *full, rect *valid, int32_t *user_crop)
 }
 
 EXPORT dpp_err DppMWCropRotateProcessCropRotateImage(void *handle, double angle, void **out_image,
-                                                     size2 *out_full, rect *out_valid, int32_t *out_user_crop)
+                                                     dpp_size *out_full, rect *out_valid, int32_t *out_user_crop)
 {
     preview *p = get_preview(handle);
     (void)angle;
@@ -537,7 +529,7 @@ EXPORT dpp_err DppMWCropRotateProcessCropRotateImage(void *handle, double angle,
     return DPP_ERR_OK;
 }
 
-EXPORT dpp_err DppMWCropRotateGetCropRotateInfo(void *handle, size2 *out_full, rect *out_valid, int32_t *out_user_crop)
+EXPORT dpp_err DppMWCropRotateGetCropRotateInfo(void *handle, dpp_size *out_full, rect *out_valid, int32_t *out_user_crop)
 {
     preview *p = get_preview(handle);
     if (!p)
@@ -549,8 +541,8 @@ EXPORT dpp_err DppMWCropRotateGetCropRotateInfo(void *handle, size2 *out_full, r
 }
 
 /* the image developed for the tool has the view's size */
-EXPORT dpp_err DppMWCropRotateGetCropRotateInfoEx(void *handle, double angle, size2 *out_full,
-                                                  size2 *out_image, rect *out_valid, int32_t *out_user_crop)
+EXPORT dpp_err DppMWCropRotateGetCropRotateInfoEx(void *handle, double angle, dpp_size *out_full,
+                                                  dpp_size *out_image, rect *out_valid, int32_t *out_user_crop)
 {
     preview *p = get_preview(handle);
     (void)angle;
@@ -564,7 +556,7 @@ EXPORT dpp_err DppMWCropRotateGetCropRotateInfoEx(void *handle, double angle, si
 }
 
 /* whether the point is on the image, which fills the view */
-EXPORT dpp_err DppMWCropRotateCheckPosition(void *handle, point at, int32_t *out)
+EXPORT dpp_err DppMWCropRotateCheckPosition(void *handle, dpp_point at, int32_t *out)
 {
     preview *p = get_preview(handle);
     if (!p)
@@ -576,7 +568,7 @@ EXPORT dpp_err DppMWCropRotateCheckPosition(void *handle, point at, int32_t *out
 }
 
 /* the adjustments keep the point, rectangle or mask they are given */
-EXPORT dpp_err DppMWCropRotateAdjustPosition(void *handle, point fixed, point *io)
+EXPORT dpp_err DppMWCropRotateAdjustPosition(void *handle, dpp_point fixed, dpp_point *io)
 {
     (void)fixed;
     if (!get_preview(handle))
@@ -638,7 +630,7 @@ EXPORT dpp_err DppMWSetCopyStampMask(void *handle, uint32_t pen, uint32_t radius
 }
 
 /* the image of the stamp area: blank, of the destination size */
-static dpp_err stamp_image(size2 dst, void **out)
+static dpp_err stamp_image(dpp_size dst, void **out)
 {
     if (!out)
         return DPP_ERR_INVALID_POINTER;
@@ -646,7 +638,7 @@ static dpp_err stamp_image(size2 dst, void **out)
 }
 
 /* a new stamp drops the ones undone */
-static dpp_err add_stamp(void *handle, uint32_t kind, point src, point dst, size2 size, void **out)
+static dpp_err add_stamp(void *handle, uint32_t kind, dpp_point src, dpp_point dst, dpp_size size, void **out)
 {
     preview *p = get_preview(handle);
     if (!p)
@@ -663,19 +655,19 @@ static dpp_err add_stamp(void *handle, uint32_t kind, point src, point dst, size
     return DPP_ERR_OK;
 }
 
-EXPORT dpp_err DppMWApplyCopyStamp(void *handle, point src, point dst, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWApplyCopyStamp(void *handle, dpp_point src, dpp_point dst, rect area, dpp_size size, void **out)
 {
     (void)area;
     return add_stamp(handle, STAMP, src, dst, size, out);
 }
 
-EXPORT dpp_err DppMWApplyLineCopyStamp(void *handle, point src, point dst, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWApplyLineCopyStamp(void *handle, dpp_point src, dpp_point dst, rect area, dpp_size size, void **out)
 {
     (void)area;
     return add_stamp(handle, STAMP_LINE, src, dst, size, out);
 }
 
-EXPORT dpp_err DppMWApplyDustReduction(void *handle, uint32_t mode, point at, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWApplyDustReduction(void *handle, uint32_t mode, dpp_point at, rect area, dpp_size size, void **out)
 {
     (void)area;
     if (mode > 1)
@@ -684,7 +676,7 @@ EXPORT dpp_err DppMWApplyDustReduction(void *handle, uint32_t mode, point at, re
 }
 
 /* moves the applied stamps: undo (-1), redo (+1), revert (back to none), apply all */
-static dpp_err move_stamps(void *handle, int how, size2 size, void **out)
+static dpp_err move_stamps(void *handle, int how, dpp_size size, void **out)
 {
     preview *p = get_preview(handle);
     if (!p)
@@ -710,25 +702,25 @@ static dpp_err move_stamps(void *handle, int how, size2 size, void **out)
     return DPP_ERR_OK;
 }
 
-EXPORT dpp_err DppMWUndoCopyStamp(void *handle, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWUndoCopyStamp(void *handle, rect area, dpp_size size, void **out)
 {
     (void)area;
     return move_stamps(handle, -1, size, out);
 }
 
-EXPORT dpp_err DppMWRedoCopyStamp(void *handle, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWRedoCopyStamp(void *handle, rect area, dpp_size size, void **out)
 {
     (void)area;
     return move_stamps(handle, 1, size, out);
 }
 
-EXPORT dpp_err DppMWRevertCopyStamp(void *handle, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWRevertCopyStamp(void *handle, rect area, dpp_size size, void **out)
 {
     (void)area;
     return move_stamps(handle, 0, size, out);
 }
 
-EXPORT dpp_err DppMWApplyAllCopyStamp(void *handle, rect area, size2 size, void **out)
+EXPORT dpp_err DppMWApplyAllCopyStamp(void *handle, rect area, dpp_size size, void **out)
 {
     (void)area;
     return move_stamps(handle, 2, size, out);

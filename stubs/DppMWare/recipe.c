@@ -724,12 +724,8 @@ EXPORT dpp_err DppMWCanClickRGBGamma(void *handle, uint64_t id, uint32_t *out)
     return can_click(handle, id, out);
 }
 
-typedef struct {
-    int32_t x, y;
-} point;
-
 /* a click recipe holds what the click was: the white balance "click" and the point clicked */
-EXPORT dpp_err DppMWGetClickWhiteBalanceRecipe(void *handle, uint64_t id, point at, uint32_t source, void *recipe)
+EXPORT dpp_err DppMWGetClickWhiteBalanceRecipe(void *handle, uint64_t id, dpp_point at, uint32_t source, void *recipe)
 {
     dpp_obj *r;
     uint32_t wb = WB_CLICK;
@@ -748,7 +744,7 @@ EXPORT dpp_err DppMWGetClickWhiteBalanceRecipe(void *handle, uint64_t id, point 
 }
 
 /* the shadow, gray and highlight click points (DppLuminanceType 0..2) have consecutive IDs */
-EXPORT dpp_err DppMWGetClickRGBGammaRecipe(void *handle, uint64_t id, point at, uint32_t luminance,
+EXPORT dpp_err DppMWGetClickRGBGammaRecipe(void *handle, uint64_t id, dpp_point at, uint32_t luminance,
                                            uint32_t source, void *recipe)
 {
     dpp_obj *r;

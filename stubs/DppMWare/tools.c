@@ -35,14 +35,6 @@
 #define IMG_BGR8 13 /* DPPMWare.DppTargetImageType */
 
 typedef struct {
-    int32_t width, height;
-} dpp_size;
-
-typedef struct {
-    int32_t x, y, width, height;
-} dpp_rect;
-
-typedef struct {
     uint32_t frame_count, start_index, end_index, current_index;
 } burst_info;
 
