@@ -294,6 +294,8 @@ typedef struct {
 } dpp_thumbnail;
 
 dpp_thumbnail *dpp_thumbnail_get(const void *handle);
+/* DPP_ERR_OK when the handle is a thumbnail process that has an image of that ID */
+dpp_err dpp_thumbnail_check(const void *handle, uint64_t id);
 /* the image with that ID, NULL when the process has none (call with the lock held) */
 dpp_image *dpp_thumbnail_image(dpp_thumbnail *t, uint64_t id);
 /* adds a file to the list; returns its new ID (call with the lock held) */

@@ -14,23 +14,11 @@ typedef struct {
     int32_t reserved[16];
 } icon_info;
 
-/* DPP_ERR_OK when the handle is a thumbnail process that has this ID */
-static dpp_err check_image(void *handle, uint64_t id)
-{
-    dpp_thumbnail *t = dpp_thumbnail_get(handle);
-    if (!t)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_lock();
-    int known = dpp_thumbnail_image(t, id) != NULL;
-    dpp_unlock();
-    return known ? DPP_ERR_OK : DPP_ERR_INVALID_THUMBNAILID;
-}
-
 EXPORT dpp_err DppMWCalculateYRGBHistogram(void *handle, uint64_t id, uint32_t width, uint32_t height,
                                            uint32_t modified, uint8_t *y, uint8_t *r, uint8_t *g,
                                            uint8_t *b)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     (void)height;
     (void)modified;
     if (err != DPP_ERR_OK)
@@ -46,7 +34,7 @@ EXPORT dpp_err DppMWCalculateYRGBHistogram(void *handle, uint64_t id, uint32_t w
 
 EXPORT dpp_err DppMWCalculateRawHistogram(void *handle, uint64_t id, uint32_t width, double *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     if (err != DPP_ERR_OK)
         return err;
     if (!out)
@@ -57,7 +45,7 @@ EXPORT dpp_err DppMWCalculateRawHistogram(void *handle, uint64_t id, uint32_t wi
 
 EXPORT dpp_err DppMWGetIconInfoWithID(void *handle, uint64_t id, icon_info *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     if (err != DPP_ERR_OK)
         return err;
     if (!out)
@@ -77,7 +65,7 @@ EXPORT dpp_err DppMWGetAllExifIDStringArray(void *ids, void *names)
 /* the Exif items of the file: none */
 EXPORT dpp_err DppMWGetExifIDArrayWithID(void *handle, uint64_t id, void *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     if (err != DPP_ERR_OK)
         return err;
     return dpp_array_get(out, &dpp_kind_number_array) ? DPP_ERR_OK : DPP_ERR_INVALID_HANDLE;
@@ -86,7 +74,7 @@ EXPORT dpp_err DppMWGetExifIDArrayWithID(void *handle, uint64_t id, void *out)
 /* the name and value of one Exif item: the file has none */
 EXPORT dpp_err DppMWGetExifStringWithID(void *handle, uint64_t id, uint32_t exif_id, void *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     (void)exif_id;
     if (err != DPP_ERR_OK)
         return err;
@@ -98,7 +86,7 @@ EXPORT dpp_err DppMWGetExifStringWithID(void *handle, uint64_t id, uint32_t exif
 /* the short shooting information: none */
 EXPORT dpp_err DppMWGetSimpleExifStringArrayWithID(void *handle, uint64_t id, void *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     if (err != DPP_ERR_OK)
         return err;
     return dpp_array_get(out, &dpp_kind_string_array) ? DPP_ERR_OK : DPP_ERR_INVALID_HANDLE;
@@ -108,7 +96,7 @@ EXPORT dpp_err DppMWGetSimpleExifStringArrayWithID(void *handle, uint64_t id, vo
 EXPORT dpp_err DppMWGetXMPIPTCStringWithID(void *handle, uint64_t id, uint32_t category,
                                            uint32_t property, void *out)
 {
-    dpp_err err = check_image(handle, id);
+    dpp_err err = dpp_thumbnail_check(handle, id);
     (void)category;
     (void)property;
     if (err != DPP_ERR_OK)

@@ -215,11 +215,9 @@ EXPORT dpp_err DppMWProcessThumbnailImage(void *handle, uint64_t id, dpp_size si
     if (!out)
         return DPP_ERR_INVALID_POINTER;
     *out = NULL;
-    dpp_lock();
-    int known = dpp_thumbnail_image(t, id) != NULL;
-    dpp_unlock();
-    if (!known)
-        return DPP_ERR_INVALID_THUMBNAILID;
+    dpp_err err = dpp_thumbnail_check(t, id);
+    if (err != DPP_ERR_OK)
+        return err;
     if (size.width <= 0 || size.height <= 0)
         return DPP_ERR_INVALID_PARAMETER;
     if (snap)

@@ -260,17 +260,12 @@ static dpp_err develop(preview *p, dpp_size size, void *task_context, void *snap
 EXPORT dpp_err DppMWCreatePreviewProcess(void *thumb, uint64_t id, dpp_event_handler handler,
                                          void *context, void **out)
 {
-    dpp_thumbnail *t = dpp_thumbnail_get(thumb);
     if (!out)
         return DPP_ERR_INVALID_POINTER;
     *out = NULL;
-    if (!t)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_lock();
-    int found = dpp_thumbnail_image(t, id) != NULL;
-    dpp_unlock();
-    if (!found)
-        return DPP_ERR_INVALID_THUMBNAILID;
+    dpp_err err = dpp_thumbnail_check(thumb, id);
+    if (err != DPP_ERR_OK)
+        return err;
     *out = new_preview(thumb, id, handler, context);
     return DPP_ERR_OK;
 }

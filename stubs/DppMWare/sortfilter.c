@@ -129,14 +129,9 @@ EXPORT dpp_err DppMWLeaveGetPropertySyncMode(void *handle, uint64_t id)
 /* the properties of an image are ready at once: the 'property ready' event says so */
 EXPORT dpp_err DppMWRequestProperty(void *handle, uint64_t id)
 {
-    dpp_thumbnail *t = dpp_thumbnail_get(handle);
-    if (!t)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_lock();
-    int known = dpp_thumbnail_image(t, id) != NULL;
-    dpp_unlock();
-    if (!known)
-        return DPP_ERR_INVALID_THUMBNAILID;
-    dpp_thumbnail_post_image(t, EV_READY_PROPERTY, id, NULL, NULL);
+    dpp_err err = dpp_thumbnail_check(handle, id);
+    if (err != DPP_ERR_OK)
+        return err;
+    dpp_thumbnail_post_image(dpp_thumbnail_get(handle), EV_READY_PROPERTY, id, NULL, NULL);
     return DPP_ERR_OK;
 }

@@ -130,6 +130,17 @@ dpp_thumbnail *dpp_thumbnail_get(const void *handle)
     return (dpp_thumbnail *)dpp_get(handle, &dpp_kind_thumbnail);
 }
 
+dpp_err dpp_thumbnail_check(const void *handle, uint64_t id)
+{
+    dpp_thumbnail *t = dpp_thumbnail_get(handle);
+    if (!t)
+        return DPP_ERR_INVALID_HANDLE;
+    dpp_lock();
+    int known = dpp_thumbnail_image(t, id) != NULL;
+    dpp_unlock();
+    return known ? DPP_ERR_OK : DPP_ERR_INVALID_THUMBNAILID;
+}
+
 dpp_image *dpp_thumbnail_image(dpp_thumbnail *t, uint64_t id)
 {
     for (size_t i = 0; i < t->count; i++)
