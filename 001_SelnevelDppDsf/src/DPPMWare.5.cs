@@ -184,6 +184,17 @@ namespace Selnevel.Dpp.Dsf
         }
 
         /// <summary>
+        /// DLツールプロセスを実行し、処理した画像をリストビューコールバックで通知します
+        /// </summary>
+        /// <param name="inExtensionDLToolHandle">DLツールプロセスハンドル</param>
+        /// <param name="inListViewCallback">リストビューコールバック関数</param>
+        /// <returns>成功／失敗</returns>
+        internal static uint DppMWExecuteExtensionDLToolListView(IntPtr inExtensionDLToolHandle, DppListViewCallback inListViewCallback)
+        {
+            return NativeMethods.DppMWExecuteExtensionDLToolListView(inExtensionDLToolHandle, inListViewCallback);
+        }
+
+        /// <summary>
         /// 指定されたファイルがDL処理できるかどうかを取得します
         /// </summary>
         /// <param name="inFileName">ファイル名</param>

@@ -2,14 +2,15 @@
  * Stand-in for the native image engine DppMWare.dll (see dppmw.h): batch output. Batch scripts
  * (files with their destinations, checked against the files on disk and the batches still to
  * run), batch processes that run a saved batch or rename script, batch tasks that apply what was
- * set on them to images of a thumbnail process, batch wrappers (the RAW movie cut), and saving
- * one image as another file.
+ * set on them to images of a thumbnail process, batch wrappers (the RAW movie cut), extension DL
+ * tool processes that run a saved extension DL tool script, and saving one image as another file.
  *
  * A process runs on a thread of its own: for each item it does the file operation its script or
  * calls name, reports progress through the callback it was handed, and ends with a completion,
- * a cancelled one when DppMWCancelProcess or the callback asked for it. It develops nothing: a
- * converted or cut destination is written as an empty file; saving an image as another file
- * copies the file.
+ * a cancelled one when DppMWCancelProcess or the callback asked for it (an extension DL tool
+ * process runs on the caller's thread instead, reporting through its list view callback). It
+ * develops nothing: a converted, cut or DL-processed destination is written as an empty file;
+ * saving an image as another file copies the file.
  */
 #include "dppmw.h"
 
@@ -354,8 +355,11 @@ static dpp_err execute(void *handle, const dpp_kind *kind)
 
 /* ---- batch process: runs a saved batch script (a destination file per file) or rename script */
 
-EXPORT dpp_err DppMWCreateBatchProcess(const wchar16 *path, dpp_progress_cb cb, void *context,
-                                       void **out)
+/* a process of that kind that runs the saved script at path, when the script is of the type named
+ * (or of other_type, when not NULL) */
+static dpp_err create_script_process(const dpp_kind *kind, const char *type, const char *other_type,
+                                     const wchar16 *path, dpp_progress_cb cb, void *context,
+                                     void **out)
 {
     dpp_err err;
     if (!path || !out)
@@ -364,11 +368,11 @@ EXPORT dpp_err DppMWCreateBatchProcess(const wchar16 *path, dpp_progress_cb cb, 
     dpp_script *s = dpp_script_load(path, &err);
     if (!s)
         return err;
-    if (strcmp(s->type, "batch") != 0 && strcmp(s->type, "rename") != 0) {
+    if (strcmp(s->type, type) != 0 && (!other_type || strcmp(s->type, other_type) != 0)) {
         dpp_release(&s->base);
         return DPP_ERR_NOT_SUPPORTED;
     }
-    batch_process *b = process_new(&kind_batch, BATCH, cb, context);
+    batch_process *b = process_new(kind, BATCH, cb, context);
     b->script = s;
     /* the process carries what the script was set up with (options, system recipe) */
     dpp_lock();
@@ -379,9 +383,45 @@ EXPORT dpp_err DppMWCreateBatchProcess(const wchar16 *path, dpp_progress_cb cb, 
     return DPP_ERR_OK;
 }
 
+EXPORT dpp_err DppMWCreateBatchProcess(const wchar16 *path, dpp_progress_cb cb, void *context,
+                                       void **out)
+{
+    return create_script_process(&kind_batch, "batch", "rename", path, cb, context, out);
+}
+
 EXPORT dpp_err DppMWExecuteBatch(void *handle)
 {
     return execute(handle, &kind_batch);
+}
+
+/* ---- extension DL tool process: runs a saved extension DL tool script; with the list view, it
+ * writes each destination, in order, and reports its source and destination through the list
+ * view callback before it returns */
+
+static const dpp_kind kind_dl_tool = {"extension DL tool process", process_destroy};
+
+/* DPPMWare.DppListViewCallback */
+typedef uint32_t (*dpp_list_view_cb)(const wchar16 *src, const wchar16 *dst);
+
+EXPORT dpp_err DppMWCreateExtensionDLToolProcess(const wchar16 *path, dpp_progress_cb cb,
+                                                 void *context, void **out)
+{
+    return create_script_process(&kind_dl_tool, "extension dl tool", NULL, path, cb, context, out);
+}
+
+EXPORT dpp_err DppMWExecuteExtensionDLToolListView(void *handle, dpp_list_view_cb list_view)
+{
+    batch_process *b = (batch_process *)dpp_get(handle, &kind_dl_tool);
+    dpp_err err = DPP_ERR_OK;
+    if (!b)
+        return DPP_ERR_INVALID_HANDLE;
+    for (size_t i = 0; i < b->script->count && err == DPP_ERR_OK; i++) {
+        dpp_entry *e = &b->script->entries[i];
+        err = write_destination(e->src, e->dst);
+        if (err == DPP_ERR_OK && list_view)
+            list_view(e->src, e->dst);
+    }
+    return err;
 }
 
 /* ---- batch task: applies a recipe or property states to images of a thumbnail process */

@@ -88,7 +88,7 @@ namespace Selnevel.Tests
         }
 
         [Fact]
-        public void ExtensionToolScriptReopensWithItsImagesAndProperties()
+        public void ExtensionToolScriptReopensWithItsImagesAndPropertiesAndRuns()
         {
             string dir = EngineFixture.Folder("IMG_0001.CR3", "IMG_0002.CR3");
             string path = Path.Combine(dir, "dl.script");
@@ -112,6 +112,12 @@ namespace Selnevel.Tests
             Assert.Equal(2u, outputType);
             Assert.Equal(dir, dataPath);
             Assert.Equal(DPPMWare.DPP_ERR_INVALID_INDEX, reopened.GetInputFileName(2, out _));
+
+            // Run, the saved script reports each image it processed through the list view.
+            var reported = new List<KeyValuePair<string, string>>();
+            reopened.NotifyListViewProgress += (src, dst) => reported.Add(new KeyValuePair<string, string>(src, dst));
+            Assert.Equal(0u, reopened.Execute(path));
+            Assert.Equal(inputs.Zip(outputs, (i, o) => new KeyValuePair<string, string>(i, o)), reported);
         }
 
         [Fact]

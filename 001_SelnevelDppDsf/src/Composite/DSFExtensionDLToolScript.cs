@@ -412,6 +412,23 @@ namespace Selnevel.Dpp.Dsf.Composite
         }
 
         /// <summary>
+        /// 保存したスクリプトファイルをDLツールプロセスで実行します。処理した画像はNotifyListViewProgressで通知します。
+        /// </summary>
+        /// <param name="scriptPath">スクリプトファイルパス</param>
+        /// <returns>エラーコード</returns>
+        public uint Execute(string scriptPath)
+        {
+            IntPtr processHandle;
+            uint err = DPPMWare.DppMWCreateExtensionDLToolProcess(scriptPath, null, IntPtr.Zero, out processHandle);
+            if (DPPMWare.IsOK(err))
+            {
+                err = DPPMWare.DppMWExecuteExtensionDLToolListView(processHandle, ListViewHandler);
+                DPPMWare.DppMWRelease(processHandle);
+            }
+            return err;
+        }
+
+        /// <summary>
         /// DMSGに通知するコールバック
         /// </summary>
         /// <param name="inSrcFilepath">inSrcFilepath</param>

@@ -1673,6 +1673,16 @@ namespace Selnevel.Dpp.Dsf.Image
 
         public void EnableFilter(bool enable)
         {
+            this.sortFilterLock.AcquireReaderLock(Timeout.Infinite);
+
+            try
+            {
+                this.sortFilterEx.FilterInfo.Enable = enable;
+            }
+            finally
+            {
+                this.sortFilterLock.ReleaseReaderLock();
+            }
         }
 
         /// <summary>

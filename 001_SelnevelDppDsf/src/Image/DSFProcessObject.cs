@@ -3681,8 +3681,7 @@ namespace Selnevel.Dpp.Dsf.Image
         }
 
         /// <summary>
-        /// Drops the first 6 characters when the name starts with the prefix checked below, leaving
-        /// the space that follows them in place.
+        /// Drops the prefix checked below, with its space, when the name starts with it.
         /// </summary>
         public string GetModelNameForTooltip()
         {
@@ -3694,7 +3693,7 @@ namespace Selnevel.Dpp.Dsf.Image
             {
                 if (tempString.IndexOf("Selnevel ") == 0)
                 {
-                    resultString = tempString.Substring(6);
+                    resultString = tempString.Substring("Selnevel ".Length);
                 }
                 else
                 {

@@ -361,6 +361,19 @@ namespace Selnevel.Dpp.Dsf.Image
             {
                 this.NeedParseFilter = true;
             }
+
+            if (info.NeedCheckmarkFilter)
+            {
+                this.filters.Add(this.CreateCheckmarkFilter(info));
+            }
+            if (info.NeedRatingFilter)
+            {
+                this.filters.Add(this.CreateRatingFilter(info));
+            }
+            if (info.NeedFileTypeFilter)
+            {
+                this.filters.Add(this.CreateFileTypeFilter(info));
+            }
         }
 
         /// <summary>
@@ -1892,15 +1905,19 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             bool[] fileTypes = new bool[]{
                 info.FilterFileTypeCr2,
+                true, // Cr3
                 info.FilterFileTypeCrw,
                 info.FilterFileTypeJpg,
                 info.FilterFileTypeTiff,
+                true, // Heif
+                true, // Crm
                 info.FilterFileTypeMov,
-                info.FilterFileTypeMp4
+                info.FilterFileTypeMp4,
+                true  // Invalid
             };
 
             // The table index is the FileType enum value, so the array order must follow that
-            // enum's order.
+            // enum's order. A type with no flag of its own passes.
             return item => { return fileTypes[(int)item.FileType]; };
         }
         /// <summary>
