@@ -30,9 +30,11 @@
 int dpp_is_recipe_prop(uint32_t prop)
 {
     /* what DPPMWare.PropID names for DSFRecipe: the develop group, the crop of the size group,
-     * and the orientation, angle and colour space of the standard group */
+     * and the orientation, angle, picture style file, colour space and face relighting of the
+     * standard group */
     return (prop >> 16) == 0x0002U || (prop & 0xFFFFFF00U) == 0x00030100U || prop == 0x00010002U ||
-           prop == PROP_ARBITRARY_ANGLE || prop == 0x00010200U;
+           prop == PROP_ARBITRARY_ANGLE || prop == PROP_PICTURE_STYLE_CAPTION || prop == 0x00010200U ||
+           prop == 0x00010F09U;
 }
 
 /* ---------------------------------------------------------------- property sets */

@@ -40,6 +40,8 @@ namespace Selnevel.Tests
                 Assert.True(image.IsRecipeModified);
                 Assert.Equal(0u, image.CommitRecipe());
                 Assert.False(image.IsRecipeModified);
+                Assert.Equal(0u, image.RevertRecipeToCaptured());
+                Assert.Null(image.AdditionalFilePictureStyleString);
             }
         }
 
@@ -123,9 +125,11 @@ namespace Selnevel.Tests
         {
             using (var list = new ImageList())
             {
-                var images = list.List(EngineFixture.Folder("IMG_0001.CR2", "IMG_0002.CR2"));
+                string dir = EngineFixture.Folder("IMG_0001.CR2", "IMG_0002.CR2", "style.PF2");
+                var images = list.List(dir);
                 images[0].SetPropertyDataWithID(Contrast, 2.0);
                 images[0].SetPropertyStateWithID(DPPMWare.PropID_SharpnessMode, true);
+                images[0].SetPictureStyleFile(Path.Combine(dir, "style.PF2"));
                 DSFRecipe copied, pasted;
                 byte[] clipboard;
 
@@ -136,6 +140,7 @@ namespace Selnevel.Tests
 
                 Assert.Equal(2.0, images[1].Contrast);
                 Assert.True(images[1].SharpnessState);
+                Assert.Equal("style.PF2", images[1].AdditionalFilePictureStyleString);
             }
         }
 
