@@ -4,7 +4,8 @@
  * to it (a preview copy keeps a recipe of its own), reports setup and image-ready events through
  * the handler it was handed, and develops every request into a blank image of the size asked
  * for. The crop and rotate and the copy stamp calls keep and return the rectangles and points
- * they are given; a committed copy stamp is kept on the image. It develops, paints,
+ * they are given, but for a ratio adjustment, which fits the rectangle to the ratio; a committed
+ * copy stamp is kept on the image, as one step. It develops, paints,
  * colour-manages and measures nothing: its images stay blank, and an image's area is the crop
  * area set on it, as the stand-in reads no image dimensions from files.
  */
@@ -37,6 +38,8 @@ dpp_err DppMWGetImageInfo(void *image, image_info *out);
 dpp_err DppMWWriteImageToStream(void *image, uint32_t type, uint32_t bytes_per_line, void *stream);
 dpp_err DppMWCreateMemoryStream(uint32_t size, void **out);
 dpp_err DppMWSeek(void *stream, int32_t offset, uint32_t origin);
+/* recipe.c */
+dpp_err DppMWSetRecipeWithIDEx(void *handle, uint64_t id, int32_t param, void *recipe);
 
 #define IMG_BGR8  13 /* DPPMWare.DppTargetImageType */
 #define IMG_BGR16 11
@@ -51,7 +54,7 @@ dpp_err DppMWSeek(void *stream, int32_t offset, uint32_t origin);
 /* the part-adjustment groups of an image: the slots of DPPMWare.DppPartAdjustmentDataInfo */
 #define LAYERS 6
 
-enum { STAMP, STAMP_LINE, DUST_LIGHT, DUST_DARK }; /* DppDustReductionType: Light 0, Dark 1 */
+enum { STAMP, STAMP_LINE, DUST_DARK, DUST_LIGHT }; /* the dust ones: DUST_DARK + DppDustReductionType */
 
 typedef struct {
     uint32_t kind;
@@ -597,13 +600,26 @@ EXPORT dpp_err DppMWCropRotateAdjustCircularMask(void *handle, circle current, c
     return DPP_ERR_OK;
 }
 
+/* the largest rectangle of the ratio handed in (width x to height y) inside the one given, on
+ * its centre; a free crop (ratio list 0) keeps it */
 EXPORT dpp_err DppMWCropRotateAdjustRatio(void *handle, uint32_t ratio_list, fpoint ratio, rect *io)
 {
-    (void)ratio_list;
-    (void)ratio;
     if (!get_preview(handle))
         return DPP_ERR_INVALID_HANDLE;
-    return io ? DPP_ERR_OK : DPP_ERR_INVALID_POINTER;
+    if (!io)
+        return DPP_ERR_INVALID_POINTER;
+    if (ratio_list == 0 || ratio.x <= 0 || ratio.y <= 0)
+        return DPP_ERR_OK;
+    double width = io->size.width, height = io->size.height;
+    if (width * ratio.y > height * ratio.x)
+        width = height * ratio.x / ratio.y;
+    else
+        height = width * ratio.y / ratio.x;
+    dpp_size fit = {(int32_t)(width + 0.5), (int32_t)(height + 0.5)};
+    io->at.x += (io->size.width - fit.width) / 2;
+    io->at.y += (io->size.height - fit.height) / 2;
+    io->size = fit;
+    return DPP_ERR_OK;
 }
 
 /* ---------------------------------------------------------------- copy stamp */
@@ -667,7 +683,7 @@ EXPORT dpp_err DppMWApplyDustReduction(void *handle, uint32_t mode, dpp_point at
     (void)area;
     if (mode > 1)
         return DPP_ERR_INVALID_PARAMETER;
-    return add_stamp(handle, mode ? DUST_DARK : DUST_LIGHT, at, at, size, out);
+    return add_stamp(handle, DUST_DARK + mode, at, at, size, out);
 }
 
 /* moves the applied stamps: undo (-1), redo (+1), revert (back to none), apply all */
@@ -740,32 +756,32 @@ EXPORT dpp_err DppMWGetCopyStampCapability(void *handle, int32_t *ddd, int32_t *
     return DPP_ERR_OK;
 }
 
-/* the applied stamps go to the image: its copy stamp data (copy stamps and lines) and dust delete
- * data (dust reductions), each a count followed by the stamps */
+/* the applied stamps go to the image as one step: its copy stamp data (copy stamps and lines) and
+ * dust delete data (dust reductions), each a count followed by the stamps */
 EXPORT dpp_err DppMWCommitCopyStamp(void *handle)
 {
     preview *p = get_preview(handle);
-    dpp_obj *image = NULL;
-    uint64_t id = 0;
     if (!p)
         return DPP_ERR_INVALID_HANDLE;
+    dpp_obj *recipe = dpp_new(&dpp_kind_recipe, sizeof(dpp_obj));
     dpp_lock();
-    dpp_preview_target(&p->base, &image, &id);
     for (int dust = 0; dust < 2; dust++) {
         dpp_buf b = {0};
         uint32_t n = 0;
         for (size_t i = 0; i < p->pos; i++)
-            n += (p->stamps[i].kind >= DUST_LIGHT) == dust;
+            n += (p->stamps[i].kind >= DUST_DARK) == dust;
         dpp_buf_u32(&b, n);
         for (size_t i = 0; i < p->pos; i++)
-            if ((p->stamps[i].kind >= DUST_LIGHT) == dust)
+            if ((p->stamps[i].kind >= DUST_DARK) == dust)
                 dpp_buf_put(&b, &p->stamps[i], sizeof p->stamps[i]);
         if (n)
-            DppMWSetPropertyDataWithID(image, id, dust ? PROP_DUST_DELETE_DATA : PROP_COPY_STAMP_DATA,
-                                       0, (int32_t)b.len, b.data);
+            dpp_prop_put(recipe, 0, dust ? PROP_DUST_DELETE_DATA : PROP_COPY_STAMP_DATA, b.data,
+                         (uint32_t)b.len);
         dpp_buf_free(&b);
     }
     p->pos = p->count = 0;
     dpp_unlock();
-    return DPP_ERR_OK;
+    dpp_err err = DppMWSetRecipeWithIDEx(handle, 0, 0, recipe);
+    dpp_release(recipe);
+    return err;
 }

@@ -125,6 +125,8 @@ namespace Selnevel.Tests
                 Assert.True(isUserCrop);
                 Assert.Equal(0u, crop.CropRotateAdjustWH(valid, new Rectangle(10, 20, 120, 60), out adjusted));
                 Assert.Equal(new Rectangle(10, 20, 120, 60), adjusted);
+                Assert.Equal(0u, crop.CropRotateAdjustRatio((uint)DPPMWare.DppImageCropRatioList.Ratio_1_1, 1, 1, new Rectangle(30, 40, 200, 120), out adjusted));
+                Assert.Equal(new Rectangle(70, 40, 120, 120), adjusted);
                 Assert.Equal(0u, crop.CropRotateClearCropInfo());
                 Assert.Equal(Rectangle.Empty, image.ImageCropArea);
                 list.Run(() => crop.Dispose());
@@ -147,10 +149,13 @@ namespace Selnevel.Tests
                 Assert.Equal(0u, stamp.CopyStampUndo());
                 Assert.Equal(0u, stamp.CopyStampGetCapability(out canDDD, out canRevert, out canUndo, out canRedo, out canApplyAll));
                 Assert.True(canUndo && canRedo && canRevert);
+                Assert.Equal(0u, stamp.CopyStampApplyDustReduction(true, new Point(9, 9)));
                 Assert.Equal(0u, stamp.CopyStampCommit());
 
                 Assert.Equal(1u, image.CopyStampData);
-                Assert.Null(image.DustDeleteData);
+                Assert.Equal(1u, image.DustDeleteData);
+                Assert.Equal(0u, image.Undo());
+                Assert.Null(image.CopyStampData);
                 list.Run(() => stamp.Dispose());
             }
         }
