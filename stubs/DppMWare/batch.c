@@ -16,6 +16,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 
 /* from core.c */
 dpp_err DppMWSetPropertyDataWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
@@ -491,7 +492,8 @@ EXPORT dpp_err DppMWExecuteBatchWrapper(void *handle)
 
 /* ---------------------------------------------------------------- save as */
 
-/* saves the image's file under another path: a copy, as the stand-in keeps no image data */
+/* saves the image's file under another path: a copy, as the stand-in keeps no image data; saved
+ * already when the path names the image's own file */
 EXPORT dpp_err DppMWSaveImageFileAs(void *process, uint64_t id, const wchar16 *path)
 {
     dpp_thumbnail *t = dpp_thumbnail_get(process);
@@ -507,8 +509,11 @@ EXPORT dpp_err DppMWSaveImageFileAs(void *process, uint64_t id, const wchar16 *p
         return DPP_ERR_INVALID_THUMBNAILID;
     char *dst = u16_to_utf8(path);
     dpp_err err = DPP_ERR_OK;
-    FILE *in = fopen(src, "rb"), *out = NULL;
-    if (!in) {
+    struct stat a, b;
+    FILE *in = NULL, *out = NULL;
+    if (stat(src, &a) == 0 && stat(dst, &b) == 0 && a.st_dev == b.st_dev && a.st_ino == b.st_ino) {
+        /* the image's own file: nothing to copy */
+    } else if (!(in = fopen(src, "rb"))) {
         err = DPP_ERR_FILE_NOT_FOUND;
     } else if (!(out = fopen(dst, "wb"))) {
         err = DPP_ERR_FILE_OPEN_ERROR;

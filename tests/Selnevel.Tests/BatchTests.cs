@@ -192,6 +192,8 @@ namespace Selnevel.Tests
                 Assert.Equal(0u, image.SaveAs(Path.Combine(dir, "copy.CR3")));
                 Assert.Equal("IMG_0001.CR3", File.ReadAllText(Path.Combine(dir, "copy.CR3")));
                 Assert.NotEqual(0u, image.SaveAs(Path.Combine(dir, "missing", "copy.CR3")));
+                Assert.Equal(0u, image.SaveAs(Path.Combine(dir, ".", "IMG_0001.CR3")));
+                Assert.Equal("IMG_0001.CR3", File.ReadAllText(Path.Combine(dir, "IMG_0001.CR3")));
             }
         }
 
