@@ -516,6 +516,10 @@ static int stop_thread(dpp_obj *o)
 
 /* ---------------------------------------------------------------- files */
 
+/* the pixel size of an image whose file tells none (README) */
+#define NOMINAL_WIDTH 6000
+#define NOMINAL_HEIGHT 4000
+
 static const struct {
     const char *ext;
     uint32_t type;
@@ -540,6 +544,54 @@ int dpp_file_exists(const char *utf8_path)
 {
     struct stat st;
     return stat(utf8_path, &st) == 0 && S_ISREG(st.st_mode);
+}
+
+static uint32_t get16(const uint8_t *p, int big)
+{
+    return big ? (uint32_t)p[0] << 8 | p[1] : (uint32_t)p[1] << 8 | p[0];
+}
+
+static uint32_t get32(const uint8_t *p, int big)
+{
+    return big ? get16(p, 1) << 16 | get16(p + 2, 1) : get16(p + 2, 0) << 16 | get16(p, 0);
+}
+
+dpp_size dpp_file_image_size(const char *utf8_path)
+{
+    uint8_t b[12] = {0};
+    uint32_t width = 0, height = 0;
+    FILE *f = fopen(utf8_path, "rb");
+    if (f && fread(b, 1, 4, f) == 4 && b[0] == 0xFF && b[1] == 0xD8) {
+        /* a JPEG: the segments (marker, length) up to the frame header SOFn, which holds the
+         * precision, the height and the width */
+        fseek(f, 2, SEEK_SET);
+        while (fread(b, 1, 4, f) == 4 && b[0] == 0xFF) {
+            if (b[1] >= 0xC0 && b[1] <= 0xCF && b[1] != 0xC4 && b[1] != 0xC8 && b[1] != 0xCC) {
+                if (fread(b, 1, 5, f) == 5) {
+                    height = get16(b + 1, 1);
+                    width = get16(b + 3, 1);
+                }
+                break;
+            }
+            fseek(f, (long)get16(b + 2, 1) - 2, SEEK_CUR);
+        }
+    } else if (f && (memcmp(b, "II*\0", 4) == 0 || memcmp(b, "MM\0*", 4) == 0)) {
+        /* a TIFF-based file: the ImageWidth and ImageLength entries of IFD0, each a SHORT or LONG */
+        int big = b[0] == 'M';
+        if (fread(b, 1, 4, f) == 4 && fseek(f, (long)get32(b, big), SEEK_SET) == 0 &&
+            fread(b, 1, 2, f) == 2)
+            for (uint32_t n = get16(b, big); n-- && fread(b, 1, 12, f) == 12;) {
+                uint32_t value = get16(b + 2, big) == 3 ? get16(b + 8, big) : get32(b + 8, big);
+                if (get16(b, big) == 0x100)
+                    width = value;
+                else if (get16(b, big) == 0x101)
+                    height = value;
+            }
+    }
+    if (f)
+        fclose(f);
+    return width && height ? (dpp_size){(int32_t)width, (int32_t)height}
+                           : (dpp_size){NOMINAL_WIDTH, NOMINAL_HEIGHT};
 }
 
 int dpp_mkdirs(const char *utf8_path)

@@ -1,8 +1,9 @@
 /*
  * Stand-in for the native image engine DppMWare.dll (see dppmw.h): develop processes, each for one
  * image file given by its path, and the fitting of an image into a view. A develop process keeps
- * what is set on it and hands it back; the images it makes are blank images of the size asked for.
- * It develops and decodes nothing.
+ * what is set on it and hands it back; its thumbnail shows the whole image, of the file's pixel
+ * size; the images it makes are blank images of the size asked for. It develops and decodes
+ * nothing.
  */
 #include "dppmw.h"
 
@@ -18,7 +19,22 @@ static void develop_destroy(dpp_obj *o)
     free(((develop_process *)o)->path);
 }
 
-static const dpp_kind kind_develop = {"develop process", develop_destroy};
+/* PropID_ThumbnailDisplayArea: the whole image */
+static dpp_err develop_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, dpp_buf *out)
+{
+    (void)id;
+    (void)param;
+    if (prop != 0x00030150U)
+        return DPP_ERR_PROPERTIES_UNAVAILABLE;
+    char *path = u16_to_utf8(((develop_process *)o)->path);
+    dpp_size size = dpp_file_image_size(path);
+    dpp_rect whole = {0, 0, size.width, size.height};
+    free(path);
+    dpp_buf_put(out, &whole, sizeof whole);
+    return DPP_ERR_OK;
+}
+
+static const dpp_kind kind_develop = {"develop process", develop_destroy, NULL, NULL, develop_get_prop};
 
 /* the callback and its context are kept; a develop process of this stand-in reports no progress */
 EXPORT dpp_err DppMWCreateDevelopProcess(const wchar16 *path, dpp_progress_cb callback, void *context,

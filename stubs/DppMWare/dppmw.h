@@ -354,6 +354,9 @@ dpp_script *dpp_script_load(const wchar16 *path, dpp_err *err);
 /* the file type of a path by its extension (DPPMWare.DppFileExtensionType), 0 when unsupported */
 uint32_t dpp_file_type(const char *utf8_path);
 int dpp_file_exists(const char *utf8_path);
+/* the pixel size of an image file: what the header of a JPEG (its SOFn) or a TIFF-based file (its
+ * IFD0) says, otherwise a nominal size */
+dpp_size dpp_file_image_size(const char *utf8_path);
 /* creates a folder and its parents */
 int dpp_mkdirs(const char *utf8_path);
 /* moves a file that a rename names (batch.c); done already when only the new path is there */

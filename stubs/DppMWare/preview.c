@@ -5,9 +5,9 @@
  * the handler it was handed, and develops every request into a blank image of the size asked
  * for. The crop and rotate and the copy stamp calls keep and return the rectangles and points
  * they are given, but for a ratio adjustment, which fits the rectangle to the ratio; a committed
- * copy stamp is kept on the image, as one step. It develops, paints,
- * colour-manages and measures nothing: its images stay blank, and an image's area is the crop
- * area set on it, as the stand-in reads no image dimensions from files.
+ * copy stamp is kept on the image, as one step. It develops, paints, colour-manages and measures
+ * nothing: its images stay blank. An image's full view is the pixel size of its file, and its
+ * crop area, while none is set, the whole image.
  */
 #include "dppmw.h"
 
@@ -112,46 +112,45 @@ static dpp_err image_prop(preview *p, uint32_t prop, int32_t param, dpp_buf *out
     return err;
 }
 
-/* the crop area of the image: the preview copy's own, or the image's */
-static int crop_area(preview *p, rect *out)
+/* the full view of the image and its crop area (the preview copy's own); 1 when a crop area is
+ * set, otherwise the crop area is the whole image */
+static int crop_area(preview *p, rect *out, dpp_size *full)
 {
-    dpp_buf b = {0};
-    dpp_err err;
+    dpp_obj *o = &p->base;
+    uint64_t id = 0;
+    *full = (dpp_size){0, 0};
+    DppMWGetPropertyDataWithID(p->thumb, p->id, PROP_FULLVIEW_SIZE, 0, sizeof *full, full);
+    *out = (rect){{0, 0}, *full};
     dpp_lock();
-    dpp_prop *own = p->own ? dpp_prop_find(&p->base, 0, PROP_IMAGE_CROP_AREA) : NULL;
-    if (own)
-        dpp_buf_put(&b, own->data, own->size);
+    dpp_preview_target(&p->base, &o, &id);
+    dpp_prop *set = dpp_prop_find(o, id, PROP_IMAGE_CROP_AREA);
+    if (set && set->size >= sizeof *out)
+        memcpy(out, set->data, sizeof *out);
     dpp_unlock();
-    err = own || p->own ? (own ? DPP_ERR_OK : DPP_ERR_PROPERTIES_UNAVAILABLE)
-                        : image_prop(p, PROP_IMAGE_CROP_AREA, 0, &b);
-    int found = err == DPP_ERR_OK && b.len >= sizeof *out;
-    if (found)
-        memcpy(out, b.data, sizeof *out);
-    dpp_buf_free(&b);
-    return found;
+    return set != NULL;
 }
 
-/* what is not set on the preview is the image's; the full view of an image is its crop area */
+/* what is not set on the preview is the image's; a copy without a crop area of its own shows the
+ * whole image */
 static dpp_err preview_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, dpp_buf *out)
 {
     preview *p = (preview *)o;
     rect crop;
+    dpp_size full;
     (void)id;
     if (!(p->own && dpp_is_recipe_prop(prop))) {
         dpp_err err = image_prop(p, prop, param, out);
         if (err != DPP_ERR_PROPERTIES_UNAVAILABLE)
             return err;
     }
-    if (prop == PROP_IS_IMAGE_CROPPED) {
-        int32_t cropped = crop_area(p, &crop);
+    if (prop != PROP_IS_IMAGE_CROPPED && prop != PROP_IMAGE_CROP_AREA)
+        return DPP_ERR_PROPERTIES_UNAVAILABLE;
+    int32_t cropped = crop_area(p, &crop, &full);
+    if (prop == PROP_IS_IMAGE_CROPPED)
         dpp_buf_put(out, &cropped, sizeof cropped);
-        return DPP_ERR_OK;
-    }
-    if (prop == PROP_FULLVIEW_SIZE && crop_area(p, &crop)) {
-        dpp_buf_put(out, &crop.size, sizeof crop.size);
-        return DPP_ERR_OK;
-    }
-    return DPP_ERR_PROPERTIES_UNAVAILABLE;
+    else
+        dpp_buf_put(out, &crop, sizeof crop);
+    return DPP_ERR_OK;
 }
 
 /* a copy's edits are its own; the others' go to the image they show */
@@ -500,16 +499,6 @@ EXPORT dpp_err DppMWCropRotateNotifyImageViewSize(void *handle, dpp_size view)
     return DPP_ERR_OK;
 }
 
-/* the full view, the valid rectangle (the crop area) and whether the user cropped: the crop area
- * set on the image, or nothing */
-static void crop_info(preview *p, dpp_size *full, rect *valid, int32_t *user_crop)
-{
-    rect crop = {{0, 0}, {0, 0}};
-    *user_crop = crop_area(p, &crop);
-    *valid = crop;
-    *full = crop.size;
-}
-
 EXPORT dpp_err DppMWCropRotateProcessCropRotateImage(void *handle, double angle, void **out_image,
                                                      dpp_size *out_full, rect *out_valid, int32_t *out_user_crop)
 {
@@ -523,7 +512,7 @@ EXPORT dpp_err DppMWCropRotateProcessCropRotateImage(void *handle, double angle,
     dpp_err err = blank_image(p->view.width, p->view.height, out_image);
     if (err != DPP_ERR_OK)
         return err;
-    crop_info(p, out_full, out_valid, out_user_crop);
+    *out_user_crop = crop_area(p, out_valid, out_full);
     return DPP_ERR_OK;
 }
 
@@ -534,7 +523,7 @@ EXPORT dpp_err DppMWCropRotateGetCropRotateInfo(void *handle, dpp_size *out_full
         return DPP_ERR_INVALID_HANDLE;
     if (!out_full || !out_valid || !out_user_crop)
         return DPP_ERR_INVALID_POINTER;
-    crop_info(p, out_full, out_valid, out_user_crop);
+    *out_user_crop = crop_area(p, out_valid, out_full);
     return DPP_ERR_OK;
 }
 
@@ -548,7 +537,7 @@ EXPORT dpp_err DppMWCropRotateGetCropRotateInfoEx(void *handle, double angle, dp
         return DPP_ERR_INVALID_HANDLE;
     if (!out_full || !out_image || !out_valid || !out_user_crop)
         return DPP_ERR_INVALID_POINTER;
-    crop_info(p, out_full, out_valid, out_user_crop);
+    *out_user_crop = crop_area(p, out_valid, out_full);
     *out_image = p->view;
     return DPP_ERR_OK;
 }

@@ -44,7 +44,8 @@ static int is_raw(uint32_t type)
 }
 
 /* what the file system tells about the file of an image: its path, its date (when it was last
- * written, in milliseconds since 1970) and its size (the number of bytes, in digits) */
+ * written, in milliseconds since 1970), its size (the number of bytes, in digits) and its pixel
+ * size, which is its full view and, while none is set on it, its crop area */
 static dpp_err file_prop(dpp_thumbnail *t, uint64_t id, uint32_t prop, dpp_buf *out)
 {
     struct stat st;
@@ -61,6 +62,13 @@ static dpp_err file_prop(dpp_thumbnail *t, uint64_t id, uint32_t prop, dpp_buf *
         dpp_buf_put(out, path, (u16len(path) + 1) * sizeof(wchar16));
     } else if (err == DPP_ERR_OK && prop == 0x00010007) {
         dpp_buf_u64(out, (uint64_t)st.st_mtim.tv_sec * 1000 + (uint64_t)st.st_mtim.tv_nsec / 1000000);
+    } else if (err == DPP_ERR_OK && (prop == 0x00030002 || prop == 0x00030100)) {
+        dpp_size size = dpp_file_image_size(file);
+        dpp_rect whole = {0, 0, size.width, size.height};
+        if (prop == 0x00030100)
+            dpp_buf_put(out, &whole, sizeof whole);
+        else
+            dpp_buf_put(out, &size, sizeof size);
     } else if (err == DPP_ERR_OK) {
         snprintf(digits, sizeof digits, "%lld", (long long)st.st_size);
         wchar16 *text = u16_from_utf8(digits);
@@ -94,6 +102,8 @@ static dpp_err thumbnail_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_
     case 0x00010300: /* PropID_FilePath */
     case 0x00010007: /* PropID_DateTimeInMillis */
     case 0x000F0705: /* PropID_FileSizeString */
+    case 0x00030002: /* PropID_FullviewSize */
+    case 0x00030100: /* PropID_ImageCropArea */
         return file_prop(t, id, prop, out);
     default:
         return DPP_ERR_PROPERTIES_UNAVAILABLE;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Selnevel.Dpp.Dsf;
 using Selnevel.Dpp.Dsf.Image;
@@ -13,15 +14,12 @@ namespace Selnevel.Tests
     [Collection("Engine")]
     public class PreviewTests
     {
-        /// <summary>
-        /// The first image of a new folder, cropped to 400 x 300: the stand-in reads no image
-        /// sizes from files, so the crop area is the image's area.
-        /// </summary>
+        /// <summary>The image of a new folder: a JPEG of 400 x 300, as its frame header (SOF0) says.</summary>
         static DSFImage Image(ImageList list)
         {
-            DSFImage image = list.List(EngineFixture.Folder("IMG_0001.CR3"))[0];
-            Assert.Equal(0u, image.SetPropertyDataWithID(DPPMWare.PropID_ImageCropArea, new DPPMWare.DppRect { size = new DPPMWare.DppSize { width = 400, height = 300 } }));
-            return image;
+            string dir = EngineFixture.Folder();
+            File.WriteAllBytes(Path.Combine(dir, "IMG_0001.JPG"), new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 1, 44, 1, 144, 1, 1, 0x11, 0 });
+            return list.List(dir)[0];
         }
 
         /// <summary>A preview of the image, made on the list's dispatcher as the application does.</summary>
@@ -69,7 +67,7 @@ namespace Selnevel.Tests
         {
             using (var list = new ImageList())
             {
-                DSFImage image = list.List(EngineFixture.Folder("IMG_0001.CR3"))[0];
+                DSFImage image = Image(list);
                 DSFPreviewProcess after = Open(list, image, DSFPreviewProcessType.Multi), before = null;
                 image.SetPropertyDataWithID(DPPMWare.PropID_Contrast, 2.0);
                 List<uint> different;
@@ -81,6 +79,9 @@ namespace Selnevel.Tests
                 Assert.Equal(new[] { DPPMWare.PropID_Contrast, DPPMWare.PropID_ColorTone }, different.OrderBy(id => id));
                 Assert.Null(before.Contrast);
                 Assert.Equal(2.0, after.Contrast);
+                before.DevelopmentParameter = after.DevelopmentParameter;
+                list.Run(() => Assert.Equal(0u, before.CreatePreviewImage()));
+                Assert.Equal(new Size(200, 150), before.PreviewSize);
                 list.Run(() => { after.Dispose(); before.Dispose(); });
             }
         }
@@ -128,7 +129,7 @@ namespace Selnevel.Tests
                 Assert.Equal(0u, crop.CropRotateAdjustRatio((uint)DPPMWare.DppImageCropRatioList.Ratio_1_1, 1, 1, new Rectangle(30, 40, 200, 120), out adjusted));
                 Assert.Equal(new Rectangle(70, 40, 120, 120), adjusted);
                 Assert.Equal(0u, crop.CropRotateClearCropInfo());
-                Assert.Equal(Rectangle.Empty, image.ImageCropArea);
+                Assert.Equal(new Rectangle(Point.Empty, fullview), image.ImageCropArea);
                 list.Run(() => crop.Dispose());
             }
         }
