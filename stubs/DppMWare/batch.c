@@ -492,6 +492,18 @@ EXPORT dpp_err DppMWExecuteBatchWrapper(void *handle)
 
 /* ---------------------------------------------------------------- save as */
 
+/* a batch saves an image whose sides a JPEG holds: 65535 pixels at the most */
+EXPORT dpp_err DppMWIsValidForBatchSave(void *process, uint64_t id, int32_t *out_valid)
+{
+    dpp_size size;
+    if (!out_valid)
+        return DPP_ERR_INVALID_POINTER;
+    dpp_err err = DppMWGetPropertyDataWithID(process, id, 0x00030002U /* PropID_FullviewSize */,
+                                             0, sizeof size, &size);
+    *out_valid = err == DPP_ERR_OK && size.width <= 65535 && size.height <= 65535;
+    return err;
+}
+
 /* saves the image's file under another path: a copy, as the stand-in keeps no image data; saved
  * already when the path names the image's own file */
 EXPORT dpp_err DppMWSaveImageFileAs(void *process, uint64_t id, const wchar16 *path)

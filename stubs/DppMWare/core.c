@@ -633,6 +633,12 @@ EXPORT dpp_err DppMWTerminate(void)
     return err;
 }
 
+/* the engine reads its resources again; the stand-in keeps none */
+EXPORT dpp_err DppMWRefreshResourceData(void)
+{
+    return DPP_ERR_OK;
+}
+
 EXPORT dpp_err DppMWRetain(void *ref)
 {
     dpp_obj *o = dpp_get(ref, NULL);

@@ -15,6 +15,7 @@ namespace Selnevel.Tests
             // Stopped already: the engine refuses a second stop, and DSF hands that on.
             Assert.Equal(DPPMWare.DPP_ERR_INVALID_SEQUENCE, DSF.Terminate());
             Assert.Equal(0u, DSF.Initialize());
+            Assert.Equal(0u, DPPMWare.DppMWRefreshResourceData());
         }
 
         [Fact]
