@@ -136,7 +136,6 @@ EXPORT dpp_err DppMWCreateNumberArray(void **out) { return create(&dpp_kind_numb
 EXPORT dpp_err DppMWCreateNumber64Array(void **out) { return create(&dpp_kind_number64_array, out); }
 EXPORT dpp_err DppMWCreatePathArray(void **out) { return create(&dpp_kind_path_array, out); }
 EXPORT dpp_err DppMWCreateStringArray(void **out) { return create(&dpp_kind_string_array, out); }
-EXPORT dpp_err DppMWCreateAFFrameArray(void **out) { return create(&dpp_kind_afframe_array, out); }
 EXPORT dpp_err DppMWCreatePointArray(void **out) { return create(&dpp_kind_point_array, out); }
 
 static dpp_err add(const void *handle, const dpp_kind *kind, const void *item)
@@ -177,11 +176,6 @@ static dpp_err add_text(void *array, const dpp_kind *kind, const wchar16 *s)
 EXPORT dpp_err DppMWAddPathArrayItem(void *array, const wchar16 *path)
 {
     return add_text(array, &dpp_kind_path_array, path);
-}
-
-EXPORT dpp_err DppMWAddStringArrayItem(void *array, const wchar16 *s)
-{
-    return add_text(array, &dpp_kind_string_array, s);
 }
 
 EXPORT dpp_err DppMWGetArrayCount(void *array, int32_t *out)

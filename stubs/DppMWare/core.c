@@ -722,8 +722,8 @@ static dpp_err get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_t param, d
     return DPP_ERR_PROPERTIES_UNAVAILABLE;
 }
 
-EXPORT dpp_err DppMWGetPropertySizeWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
-                                          uint32_t *out_type, int32_t *out_size)
+dpp_err DppMWGetPropertySizeWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
+                                   uint32_t *out_type, int32_t *out_size)
 {
     dpp_obj *o = dpp_get(ref, NULL);
     dpp_buf b = {0};
@@ -793,11 +793,6 @@ static dpp_obj *system_obj(void)
     return g_system;
 }
 
-EXPORT dpp_err DppMWSetSystemPropertyData(uint32_t prop, int32_t param, int32_t size, const void *data)
-{
-    return DppMWSetPropertyDataWithID(system_obj(), 0, prop, param, size, data);
-}
-
 EXPORT dpp_err DppMWGetSystemPropertyData(uint32_t prop, int32_t param, uint32_t size, void *out)
 {
     return DppMWGetPropertyDataWithID(system_obj(), 0, prop, param, (int32_t)size, out);
@@ -853,7 +848,7 @@ typedef struct {
     uint64_t id;
     uint32_t generation;  /* of the process when the snapshot was taken */
     uint32_t image_generation; /* of the image, when the process keeps one per ID */
-    void *afframes;       /* AF frame array handed to the snapshot, retained */
+    void *afframes;       /* its AF frame array (empty), made when first asked for */
 } snapshot;
 
 uint32_t (*dpp_image_generation)(dpp_obj *process, uint64_t id);
@@ -911,20 +906,6 @@ EXPORT dpp_err DppMWProcessSnapshotCompare(void *s1, void *s2, uint32_t type, in
     else
         *out_same = a->process == b->process && a->id == b->id &&
                     a->image_generation == b->image_generation;
-    return DPP_ERR_OK;
-}
-
-EXPORT dpp_err DppMWSetAFFrameArrayToSnapshot(void *snap, void *array)
-{
-    snapshot *s = (snapshot *)dpp_get(snap, &kind_snapshot_real);
-    dpp_obj *a = dpp_get(array, &dpp_kind_afframe_array);
-    if (!s || !a)
-        return DPP_ERR_INVALID_HANDLE;
-    dpp_retain(a);
-    dpp_obj *old = dpp_get(s->afframes, NULL);
-    s->afframes = a;
-    if (old)
-        dpp_release(old);
     return DPP_ERR_OK;
 }
 

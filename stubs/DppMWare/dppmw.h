@@ -183,7 +183,8 @@ void dpp_post_call(dpp_obj *o, void (*fn)(dpp_obj *o, void *arg), void *arg);
  * ID (NULL: the process's own generation) */
 extern uint32_t (*dpp_image_generation)(dpp_obj *process, uint64_t id);
 
-/* exports that other source files of the stand-in call too */
+/* exports that other source files of the stand-in call too, and DppMWGetPropertySizeWithID, which
+ * only they call (not exported) */
 dpp_err DppMWCreateProcessSnapshot(void *process, uint64_t id, void **out);
 dpp_err DppMWGetPropertySizeWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
                                    uint32_t *out_type, int32_t *out_size);

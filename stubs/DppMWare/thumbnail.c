@@ -347,27 +347,6 @@ EXPORT dpp_err DppMWGetThumbnailIDList(void *handle, void *out_array)
     return DPP_ERR_OK;
 }
 
-EXPORT dpp_err DppMWGetThumbnailCount(void *handle, uint32_t *out)
-{
-    dpp_thumbnail *t = dpp_thumbnail_get(handle);
-    if (!t)
-        return DPP_ERR_INVALID_HANDLE;
-    if (!out)
-        return DPP_ERR_INVALID_POINTER;
-    *out = (uint32_t)t->count;
-    return DPP_ERR_OK;
-}
-
-EXPORT dpp_err DppMWGetThumbnailProcessName(void *handle, wchar16 *out, uint32_t cch, uint64_t *out_attribute)
-{
-    dpp_thumbnail *t = dpp_thumbnail_get(handle);
-    if (!t)
-        return DPP_ERR_INVALID_HANDLE;
-    if (out_attribute)
-        *out_attribute = t->attribute;
-    return u16_copy_out(t->path, out, cch);
-}
-
 EXPORT dpp_err DppMWThumbnailProcessGetThumbnailPathAndExtensionTypeWithID(
     void *handle, uint64_t id, uint32_t cch, wchar16 *out, uint64_t *out_type)
 {
