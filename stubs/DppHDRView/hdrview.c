@@ -7,12 +7,14 @@
  * keeps the objects it hands out (factories, controllers with their overlay render, brushes, text
  * formats, bitmaps), checks the handles it is given, and answers 0 (success) or 1 (an error: a
  * handle it did not hand out, or one of another kind, or a missing argument), the codes the
- * library's wrappers expect. Render calls the overlay callback set on the controller's overlay
+ * library's wrappers expect, or NOT_FOUND for a bitmap from a path that names no file. Render calls the overlay callback set on the controller's overlay
  * render, as a renderer asks its caller to draw the overlay.
  */
+#include <iconv.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
+#include <sys/stat.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -21,6 +23,7 @@ typedef uint32_t result;
 
 #define OK 0U
 #define ERROR 1U
+#define NOT_FOUND 0x22U /* DPP_ERR_FILE_NOT_FOUND, as the engine stand-in answers a missing file */
 
 /* the structures of the library's signatures (DPPMWare.DppPoint, DppRect, DppRGB and
  * DppHDRView.DppHDRViewMetaData), passed by value */
@@ -116,6 +119,21 @@ static result release(void *handle, enum kind kind)
     return o ? OK : ERROR;
 }
 
+/* whether a path (UTF-16) names a file */
+static int file_exists(const wchar16 *path)
+{
+    char utf8[4096], *in = (char *)path, *o = utf8;
+    size_t in_left = 0, out_left = sizeof utf8 - 1;
+    struct stat st;
+    while (path[in_left / 2])
+        in_left += 2;
+    iconv_t cd = iconv_open("UTF-8", "UTF-16LE");
+    size_t done = iconv(cd, &in, &in_left, &o, &out_left);
+    iconv_close(cd);
+    *o = 0;
+    return done != (size_t)-1 && stat(utf8, &st) == 0 && S_ISREG(st.st_mode);
+}
+
 /* ---- factory ---- */
 
 EXPORT result DppHDRViewFactory_Create(void **out)
@@ -156,7 +174,13 @@ EXPORT result DppHDRViewFactory_CreateSolidColorBrushForOverlayRender(void *fact
 EXPORT result DppHDRViewFactory_CreateBitmapFromFileForOverlayRender(void *factory, void *overlay,
                                                                      const wchar16 *path, void **out)
 {
-    return make(factory, valid(overlay, OVERLAY) && path && *path, BITMAP, out);
+    result r = make(factory, valid(overlay, OVERLAY) && path && *path, BITMAP, out);
+    if (r == OK && !file_exists(path)) {
+        release(*out, BITMAP);
+        *out = NULL;
+        return NOT_FOUND;
+    }
+    return r;
 }
 
 EXPORT result DppHDRViewFactory_CreateBitmapFromHBitmapForOverlayRender(void *factory, void *overlay,

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native image engine DppMWare.dll (see dppmw.h): what the composite and tool
- * parts of the stand-in (composite.c, tools.c, tools_interim.c) share.
+ * parts of the stand-in (composite.c, tools.c) share.
  */
 #ifndef DPPMW_TOOLS_H
 #define DPPMW_TOOLS_H
