@@ -183,7 +183,8 @@ void dpp_post_call(dpp_obj *o, void (*fn)(dpp_obj *o, void *arg), void *arg);
  * ID (NULL: the process's own generation) */
 extern uint32_t (*dpp_image_generation)(dpp_obj *process, uint64_t id);
 
-/* exports that other source files of the stand-in call too */
+/* exports that other source files of the stand-in call too, and DppMWGetPropertySizeWithID, which
+ * only they call (not exported) */
 dpp_err DppMWCreateProcessSnapshot(void *process, uint64_t id, void **out);
 dpp_err DppMWGetPropertySizeWithID(void *ref, uint64_t id, uint32_t prop, int32_t param,
                                    uint32_t *out_type, int32_t *out_size);
@@ -354,6 +355,9 @@ dpp_script *dpp_script_load(const wchar16 *path, dpp_err *err);
 /* the file type of a path by its extension (DPPMWare.DppFileExtensionType), 0 when unsupported */
 uint32_t dpp_file_type(const char *utf8_path);
 int dpp_file_exists(const char *utf8_path);
+/* the pixel size of an image file: what the header of a JPEG (its SOFn) or a TIFF-based file (its
+ * IFD0) says, otherwise a nominal size */
+dpp_size dpp_file_image_size(const char *utf8_path);
 /* creates a folder and its parents */
 int dpp_mkdirs(const char *utf8_path);
 /* moves a file that a rename names (batch.c); done already when only the new path is there */
