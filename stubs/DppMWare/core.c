@@ -556,42 +556,81 @@ static uint32_t get32(const uint8_t *p, int big)
     return big ? get16(p, 1) << 16 | get16(p + 2, 1) : get16(p + 2, 0) << 16 | get16(p, 0);
 }
 
-dpp_size dpp_file_image_size(const char *utf8_path)
+/* what the header of an image file tells */
+typedef struct {
+    uint32_t width, height;
+    char model[64];
+} file_header;
+
+/* IFD0 of the TIFF structure at base (its byte order mark): the ImageWidth and ImageLength
+ * entries, each a SHORT or LONG, and the Model entry (ASCII) */
+static void read_tiff(FILE *f, long base, file_header *h)
 {
-    uint8_t b[12] = {0};
-    uint32_t width = 0, height = 0;
+    uint8_t b[12];
+    if (fseek(f, base, SEEK_SET) != 0 || fread(b, 1, 8, f) != 8 ||
+        (memcmp(b, "II*\0", 4) != 0 && memcmp(b, "MM\0*", 4) != 0))
+        return;
+    int big = b[0] == 'M';
+    if (fseek(f, base + (long)get32(b + 4, big), SEEK_SET) != 0 || fread(b, 1, 2, f) != 2)
+        return;
+    for (uint32_t n = get16(b, big); n-- && fread(b, 1, 12, f) == 12;) {
+        uint32_t tag = get16(b, big), count = get32(b + 4, big);
+        uint32_t value = get16(b + 2, big) == 3 ? get16(b + 8, big) : get32(b + 8, big);
+        size_t len = count < sizeof h->model ? count : sizeof h->model - 1;
+        if (tag == 0x100) {
+            h->width = value;
+        } else if (tag == 0x101) {
+            h->height = value;
+        } else if (tag == 0x110 && count <= 4) {
+            memcpy(h->model, b + 8, len);
+        } else if (tag == 0x110) {
+            long next = ftell(f);
+            if (fseek(f, base + (long)value, SEEK_SET) != 0 || fread(h->model, 1, len, f) != len)
+                memset(h->model, 0, sizeof h->model);
+            fseek(f, next, SEEK_SET);
+        }
+    }
+}
+
+static file_header read_header(const char *utf8_path)
+{
+    file_header h = {0};
+    uint8_t b[10];
     FILE *f = fopen(utf8_path, "rb");
-    if (f && fread(b, 1, 4, f) == 4 && b[0] == 0xFF && b[1] == 0xD8) {
+    if (f && fread(b, 1, 2, f) == 2 && b[0] == 0xFF && b[1] == 0xD8) {
         /* a JPEG: the segments (marker, length) up to the frame header SOFn, which holds the
-         * precision, the height and the width */
-        fseek(f, 2, SEEK_SET);
-        while (fread(b, 1, 4, f) == 4 && b[0] == 0xFF) {
+         * precision, the height and the width; an Exif segment (APP1) holds a TIFF structure */
+        for (long at = 2; fseek(f, at, SEEK_SET) == 0 && fread(b, 1, 4, f) == 4 && b[0] == 0xFF;
+             at += 2 + (long)get16(b + 2, 1)) {
             if (b[1] >= 0xC0 && b[1] <= 0xCF && b[1] != 0xC4 && b[1] != 0xC8 && b[1] != 0xCC) {
                 if (fread(b, 1, 5, f) == 5) {
-                    height = get16(b + 1, 1);
-                    width = get16(b + 3, 1);
+                    h.height = get16(b + 1, 1);
+                    h.width = get16(b + 3, 1);
                 }
                 break;
             }
-            fseek(f, (long)get16(b + 2, 1) - 2, SEEK_CUR);
+            if (b[1] == 0xE1 && fread(b + 4, 1, 6, f) == 6 && memcmp(b + 4, "Exif\0\0", 6) == 0)
+                read_tiff(f, at + 10, &h);
         }
-    } else if (f && (memcmp(b, "II*\0", 4) == 0 || memcmp(b, "MM\0*", 4) == 0)) {
-        /* a TIFF-based file: the ImageWidth and ImageLength entries of IFD0, each a SHORT or LONG */
-        int big = b[0] == 'M';
-        if (fread(b, 1, 4, f) == 4 && fseek(f, (long)get32(b, big), SEEK_SET) == 0 &&
-            fread(b, 1, 2, f) == 2)
-            for (uint32_t n = get16(b, big); n-- && fread(b, 1, 12, f) == 12;) {
-                uint32_t value = get16(b + 2, big) == 3 ? get16(b + 8, big) : get32(b + 8, big);
-                if (get16(b, big) == 0x100)
-                    width = value;
-                else if (get16(b, big) == 0x101)
-                    height = value;
-            }
+    } else if (f) {
+        /* a TIFF-based file */
+        read_tiff(f, 0, &h);
     }
     if (f)
         fclose(f);
-    return width && height ? (dpp_size){(int32_t)width, (int32_t)height}
-                           : (dpp_size){NOMINAL_WIDTH, NOMINAL_HEIGHT};
+    return h;
+}
+
+dpp_size dpp_file_image_size(const char *utf8_path)
+{
+    file_header h = read_header(utf8_path);
+    return h.width && h.height ? (dpp_size){(int32_t)h.width, (int32_t)h.height}
+                               : (dpp_size){NOMINAL_WIDTH, NOMINAL_HEIGHT};
+}
+
+void dpp_file_model(const char *utf8_path, char model[64])
+{
+    memcpy(model, read_header(utf8_path).model, 64);
 }
 
 int dpp_mkdirs(const char *utf8_path)

@@ -358,6 +358,8 @@ int dpp_file_exists(const char *utf8_path);
 /* the pixel size of an image file: what the header of a JPEG (its SOFn) or a TIFF-based file (its
  * IFD0) says, otherwise a nominal size */
 dpp_size dpp_file_image_size(const char *utf8_path);
+/* the camera model the IFD0 of a TIFF-based file or of a JPEG's Exif names, "" when none */
+void dpp_file_model(const char *utf8_path, char model[64]);
 /* creates a folder and its parents */
 int dpp_mkdirs(const char *utf8_path);
 /* moves a file that a rename names (batch.c); done already when only the new path is there */

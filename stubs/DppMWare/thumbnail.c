@@ -44,12 +44,13 @@ static int is_raw(uint32_t type)
 }
 
 /* what the file system tells about the file of an image: its path, its date (when it was last
- * written, in milliseconds since 1970), its size (the number of bytes, in digits) and its pixel
- * size, which is its full view and, while none is set on it, its crop area */
+ * written, in milliseconds since 1970), its size (the number of bytes, in digits), its pixel
+ * size, which is its full view and, while none is set on it, its crop area, and the camera model
+ * its header names */
 static dpp_err file_prop(dpp_thumbnail *t, uint64_t id, uint32_t prop, dpp_buf *out)
 {
     struct stat st;
-    char digits[32];
+    char text8[64];
     dpp_lock();
     dpp_image *image = dpp_thumbnail_image(t, id);
     wchar16 *path = image ? u16dup(image->path) : NULL;
@@ -70,8 +71,11 @@ static dpp_err file_prop(dpp_thumbnail *t, uint64_t id, uint32_t prop, dpp_buf *
         else
             dpp_buf_put(out, &size, sizeof size);
     } else if (err == DPP_ERR_OK) {
-        snprintf(digits, sizeof digits, "%lld", (long long)st.st_size);
-        wchar16 *text = u16_from_utf8(digits);
+        if (prop == 0x00010008)
+            dpp_file_model(file, text8);
+        else
+            snprintf(text8, sizeof text8, "%lld", (long long)st.st_size);
+        wchar16 *text = u16_from_utf8(text8);
         dpp_buf_put(out, text, (u16len(text) + 1) * sizeof(wchar16));
         free(text);
     }
@@ -102,6 +106,7 @@ static dpp_err thumbnail_get_prop(dpp_obj *o, uint64_t id, uint32_t prop, int32_
     case 0x00010300: /* PropID_FilePath */
     case 0x00010007: /* PropID_DateTimeInMillis */
     case 0x000F0705: /* PropID_FileSizeString */
+    case 0x00010008: /* PropID_ModelName */
     case 0x00030002: /* PropID_FullviewSize */
     case 0x00030100: /* PropID_ImageCropArea */
         return file_prop(t, id, prop, out);
