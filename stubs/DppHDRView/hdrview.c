@@ -7,8 +7,9 @@
  * keeps the objects it hands out (factories, controllers with their overlay render, brushes, text
  * formats, bitmaps), checks the handles it is given, and answers 0 (success) or 1 (an error: a
  * handle it did not hand out, or one of another kind, or a missing argument), the codes the
- * library's wrappers expect, or NOT_FOUND for a bitmap from a path that names no file. Render calls the overlay callback set on the controller's overlay
- * render, as a renderer asks its caller to draw the overlay.
+ * library's wrappers expect, or NOT_FOUND for a bitmap from a path that names no file. Render
+ * calls the overlay callback set on the controller's overlay render, as a renderer asks its
+ * caller to draw the overlay.
  */
 #include <iconv.h>
 #include <pthread.h>
