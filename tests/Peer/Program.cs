@@ -9,7 +9,9 @@ namespace Selnevel.Tests.Peer
     /// DSFRemoteConnection as an application uses it. Each payload is a batch event (a script path).
     ///   send PORT URL SCRIPT  sends one payload to the server at PORT/URL; exit code 0 when sent
     ///   serve PORT URL        serves at PORT/URL, prints "ready", then the script path of the first
-    ///                         payload received; exit code 0, or 1 when none came in 20 seconds
+    ///                         payload received, and serves on until its standard input closes, so
+    ///                         that the sender's call returns first; exit code 0, or 1 when none
+    ///                         came in 20 seconds
     /// </summary>
     static class Program
     {
@@ -37,6 +39,7 @@ namespace Selnevel.Tests.Peer
                     }
                 }
                 Console.WriteLine(received);
+                Console.In.ReadToEnd();
                 return 0;
             }
         }

@@ -19,7 +19,7 @@ namespace Selnevel.Tests
         static Process Peer(string arguments)
         {
             string peer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Peer.exe");
-            return Process.Start(new ProcessStartInfo("mono", "\"" + peer + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            return Process.Start(new ProcessStartInfo("mono", "\"" + peer + "\" " + arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
         }
 
         [Fact]
@@ -57,6 +57,7 @@ namespace Selnevel.Tests
                     Assert.Equal("ready", peer.StandardOutput.ReadLine());
 
                     Assert.True(connection.SendMessage(payload));
+                    peer.StandardInput.Close();
 
                     Assert.Equal("/scripts/b.script", peer.StandardOutput.ReadLine());
                     Assert.True(peer.WaitForExit(20000));
