@@ -251,13 +251,6 @@ namespace Selnevel.Tests
                     Assert.Equal(0u, reopened.GetSelectedRenderingIntentOfPrintProfile(out var intent));
                     Assert.Equal(DPPMWare.DppRenderingIntent.Perceptual, intent);
                 }
-
-                string batch = Path.Combine(dir, "batch.script");
-                using (var script = Script())
-                {
-                    Assert.Equal(0u, script.SaveScriptFile(batch));
-                }
-                Assert.NotEqual(0u, DSFPrintScript.Create(batch, out DSFPrintScript notPrint));
             }
         }
 

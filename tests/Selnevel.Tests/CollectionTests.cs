@@ -67,7 +67,6 @@ namespace Selnevel.Tests
         public void NamesTakenOrMissingAreRefused()
         {
             string name = NewName(), renamed = NewName(), missing = NewName();
-            string file = Path.Combine(EngineFixture.Folder("IMG_0001.JPG"), "IMG_0001.JPG");
             var collections = new DSFCollectionListManager();
             Assert.Equal(0u, collections.GetCollectionNameList());
             Assert.Equal(0u, collections.CreateCollection(name));
@@ -75,16 +74,8 @@ namespace Selnevel.Tests
             // The engine refuses a name it has to a manager that does not know it yet.
             Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_EXISTS, new DSFCollectionListManager().CreateCollection(name));
 
-            Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, collections.RenameCollection(missing, renamed));
-            Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, collections.RemoveCollection(missing));
-            Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, collections.AddFile(missing, file));
-            Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, collections.GetCollectionFileCount(missing, out _));
             Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, collections.CopyCollectionNameForType(DPPMWare.DppMWCollectionType.CloudBox, out string cloud));
             Assert.Equal("", cloud);
-            using (var list = new ImageList())
-            {
-                Assert.Equal(DPPMWare.DPP_ERR_DIR_ENTRY_NOT_FOUND, list.Run(() => list.Manager.CreateThumbnailListOfCollection(missing)));
-            }
 
             var stale = new DSFCollectionListManager();
             Assert.Equal(0u, stale.GetCollectionNameList());

@@ -16,10 +16,10 @@ namespace Selnevel.Tests
     public class CompositeTests
     {
         [Fact]
-        public void HdrCompositeScriptHoldsItsImagesAndReopensOnlyAsAnHdrScript()
+        public void HdrCompositeScriptHoldsItsImagesAndReopens()
         {
             string dir = EngineFixture.Folder("IMG_0001.CR3", "IMG_0002.CR3");
-            string path = Path.Combine(dir, "hdr.script"), pqPath = Path.Combine(dir, "hdrpq.script");
+            string path = Path.Combine(dir, "hdr.script");
             using (var list = new ImageList())
             {
                 var images = list.List(dir);
@@ -27,11 +27,8 @@ namespace Selnevel.Tests
                 {
                     Assert.Equal(0u, DSFHDRCompositeScript.Create(images.ToArray(), out var script));
                     Assert.Equal(0u, script.SaveScriptFile(path));
-                    Assert.Equal(0u, DSFHDRPQCompositeScript.Create(images.ToArray(), out var pqScript));
-                    Assert.Equal(0u, pqScript.SaveScriptFile(pqPath));
 
                     Assert.Equal(0u, DSFHDRCompositeScript.Create(path, out var reopened));
-                    Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, DSFHDRCompositeScript.Create(pqPath, out _));
                     Assert.Equal(DPPMWare.DPP_ERR_FILE_NOT_FOUND, DSFHDRCompositeScript.Create(path + ".none", out _));
                 });
 

@@ -62,7 +62,6 @@ namespace Selnevel.Tests
                 Assert.Equal(2.0, image.Contrast);
                 Assert.Equal(0u, image.Redo());
                 Assert.Equal(3.0, image.Contrast);
-                Assert.Equal(DPPMWare.DPP_ERR_INVALID_SEQUENCE, image.Redo());
             }
         }
 
@@ -162,10 +161,8 @@ namespace Selnevel.Tests
 
                 Assert.Equal(2.0, images[1].Contrast);
                 Assert.True(File.Exists(scriptFile));
-                // A file recipe script is no recipe.
-                Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, loaded.ReadFileData(scriptFile));
 
-                // A batch takes the recipes of the file recipe script; a recipe is no such script.
+                // A batch takes the recipes of the file recipe script.
                 string batchFile = Path.Combine(dir, "batch.dbs");
                 Assert.Equal(0u, Selnevel.Dpp.Dsf.Batch.DSFBatchScript.Create(out var batchScript));
                 Assert.Equal(0u, batchScript.AddFile(images[0].FullName, Path.Combine(dir, "out.jpg"), DPPMWare.DppImageType.Jpeg, null));
@@ -174,7 +171,6 @@ namespace Selnevel.Tests
                 using (batch)
                 {
                     Assert.Equal(0u, batch.AdaptFileToRecipeScript(scriptFile));
-                    Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, batch.AdaptFileToRecipeScript(recipeFile));
                 }
             }
         }

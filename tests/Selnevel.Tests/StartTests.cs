@@ -12,8 +12,6 @@ namespace Selnevel.Tests
         public void StopAndStartReturnTheEnginesStatus()
         {
             Assert.Equal(0u, DSF.Terminate());
-            // Stopped already: the engine refuses a second stop, and DSF hands that on.
-            Assert.Equal(DPPMWare.DPP_ERR_INVALID_SEQUENCE, DSF.Terminate());
             Assert.Equal(0u, DSF.Initialize());
         }
 

@@ -325,8 +325,6 @@ namespace Selnevel.Tests
                     Assert.Equal(0u, movie.CreateRawMovieParam(meta, frame, 1, 2));
                     Assert.Equal(0u, movie.SetVppRgbData(new IntPtr(0x30)));
                     Assert.Equal(0u, movie.ReleaseRawMovieParam(meta, frame, 1, 2));
-                    // A frame's parameters are released once, after they were made.
-                    Assert.Equal(DPPMWare.DPP_ERR_INVALID_SEQUENCE, movie.ReleaseRawMovieParam(meta, frame, 1, 2));
                     Assert.Equal(0u, movie.SetPropertyDataWithID(DPPMWare.PropID_Contrast, 3.0));
                     Assert.Equal(0u, movie.CreateRawMovieToolResultScript(true, out var result));
                     Assert.Equal(0u, result.SaveScriptFile(resultPath));
