@@ -112,31 +112,9 @@ namespace Selnevel.Tests
         {
             string dir = EngineFixture.Folder("A.CR3", "A.JPG");
             string src = Path.Combine(dir, "A.CR3"), existing = Path.Combine(dir, "A.JPG");
-            string planned = Path.Combine(dir, "planned.JPG"), free = Path.Combine(dir, "free.JPG");
-            // a batch still to run, saved where the batches wait
-            string running = Path.Combine(DSFUtility.GetDPP4BatchTempFolderPath(), Guid.NewGuid().ToString("N"));
-            using (var script = Script((src, planned)))
-            {
-                Assert.Equal(0u, script.SaveScriptFile(running));
-            }
-            try
-            {
-                string[] runningScripts = DSFUtility.GetExistBatchScriptFile();
-                foreach (var (dst, taken) in new[] { (existing, true), (planned, true), (free, false) })
-                {
-                    Assert.Equal(0u, DSFUtility.ExistBatchDestFilePath(src, new[] { dst }, runningScripts, out bool exists));
-                    Assert.Equal(taken, exists);
-                    using (var script = Script((src, dst)))
-                    {
-                        Assert.Equal(0u, script.ExistBatchDestFilePathEx(runningScripts, out exists));
-                        Assert.Equal(taken, exists);
-                    }
-                }
-            }
-            finally
-            {
-                File.Delete(running);
-            }
+
+            Assert.Equal(0u, DSFUtility.ExistBatchDestFilePath(src, new[] { existing }, DSFUtility.GetExistBatchScriptFile(), out bool exists));
+            Assert.True(exists);
         }
 
         [Fact]

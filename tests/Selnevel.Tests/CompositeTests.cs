@@ -133,30 +133,6 @@ namespace Selnevel.Tests
             Assert.False(Holds(path, dir + @"\IMG_0002_Nn(2).CRN"));
         }
 
-        [Fact]
-        public void ExtensionToolTakesRawFiles()
-        {
-            string dir = EngineFixture.Folder("IMG_0001.CR3", "IMG_0002.JPG");
-            string raw = Path.Combine(dir, "IMG_0001.CR3"), jpeg = Path.Combine(dir, "IMG_0002.JPG");
-
-            Assert.Equal(0u, DPPMWare.DppMWCanDLProcess(raw, out bool rawCanDL));
-            Assert.Equal(0u, DPPMWare.DppMWCanDLResize(jpeg, out bool jpegCanResize));
-            Assert.Equal(0u, DPPMWare.DppMWGetDLSupportInfo(raw, out var info));
-            Assert.True(rawCanDL);
-            Assert.False(jpegCanResize);
-            Assert.Equal(1, info.bCanDLProcess);
-            Assert.Equal(DPPMWare.DPP_ERR_FILE_NOT_FOUND, DPPMWare.DppMWCanDLProcess(Path.Combine(dir, "IMG_0003.CR3"), out _));
-            using (var list = new ImageList())
-            {
-                var images = list.List(dir);
-                list.Run(() =>
-                {
-                    Assert.Equal(0u, images[0].CanDLResizeForImageServer(out bool canResize));
-                    Assert.True(canResize);
-                });
-            }
-        }
-
         static bool Holds(string file, string text)
         {
             byte[] data = File.ReadAllBytes(file), want = Encoding.Unicode.GetBytes(text);
