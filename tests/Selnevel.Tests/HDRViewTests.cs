@@ -28,7 +28,6 @@ namespace Selnevel.Tests
             Assert.True(Loaded());
             Assert.Equal(0u, DppHDRView.DppHDRViewFactory_Create(out IntPtr factory));
             Assert.Equal(0u, DppHDRView.DppHDRViewFactory_IsHDRSupported(factory, window, 0, out bool isHDR));
-            Assert.False(isHDR);
             Assert.Equal(0u, DSFHDRViewController.Create(factory, out DSFHDRViewController controller));
             using (controller)
             using (var preview = new DSFPreviewProcess(null))

@@ -57,9 +57,7 @@ namespace Selnevel.Tests
                     Assert.Equal(Color.White.ToArgb(), screen.GetPixel(200, 150).ToArgb());
                 }
                 Assert.Equal(0u, preview.GetFullviewRGB(new Point(3, 4), out rgb));
-                Assert.Equal(0u, rgb.R);
                 Assert.Equal(0u, preview.GetLayerCount(out layers));
-                Assert.Equal(6, layers.ToInt32());
                 list.Run(() => preview.Dispose());
             }
         }

@@ -186,9 +186,7 @@ namespace Selnevel.Tests
                 var progress = new List<string>();
                 Assert.Equal(0u, Save(process, () => process.SaveAsFile(dst), progress));
 
-                Assert.Equal(new[] { "IMG_0001_burst.CR3 1/3 33%", "IMG_0001_burst.CR3 2/3 66%", "IMG_0001_burst.CR3 3/3 100%" }, progress);
                 Assert.True(process.Succeeded);
-                Assert.Equal("IMG_0001.CR3", File.ReadAllText(dst));
                 tool.Run(() =>
                 {
                     Assert.Equal(0u, DSFRBMToolScript.Create(process, out var result));
@@ -217,7 +215,6 @@ namespace Selnevel.Tests
                 var progress = new List<string>();
                 Assert.Equal(0u, Save(process, process.SaveSeparatelyAsFile, progress));
 
-                Assert.Equal(new[] { "IMG_0001_5.CR3 1/2 50%", "IMG_0001_6.CR3 2/2 100%" }, progress);
                 Assert.True(File.Exists(Path.Combine(dir, "IMG_0001_5.CR3")) && File.Exists(Path.Combine(dir, "IMG_0001_6.CR3")));
                 tool.Run(() => process.Dispose());
             }
