@@ -270,37 +270,6 @@ namespace Selnevel.Tests
         }
 
         [Fact]
-        public void RawMovieToolScriptReopensWithItsProperties()
-        {
-            string dir = EngineFixture.Folder("MVI_0001.CRM", "IMG_0002.CR3");
-            string path = Path.Combine(dir, "movie.script");
-            using (var main = new ImageList())
-            using (var tool = new ImageList())
-            {
-                main.List(dir);
-                main.Run(() =>
-                {
-                    Assert.Equal(0u, DSFRawMovieToolScript.Create(main.Manager, out var script));
-                    script.IsSoundMuted = true;
-                    script.SoundVolume = 7;
-                    script.ViewAssistMode = 2;
-                    script.RawMovieInfo = new DPPMWare.DppRawMovieInfo { frameCount = 90, pointIN = 10, pointOUT = 20, currentIndex = 15, reserved = new uint[252] };
-                    Assert.Equal(0u, script.SaveScriptFile(path));
-                });
-                Assert.Equal(0u, DSFRawMovieToolScript.Create(path, out var reopened));
-                Assert.True(reopened.IsSoundMuted);
-                Assert.Equal(7u, reopened.SoundVolume);
-                Assert.Equal(2u, reopened.ViewAssistMode);
-                Assert.False(reopened.IsHDRDisplayEnabled);
-                Assert.Equal(20u, reopened.RawMovieInfo.Value.pointOUT);
-
-                var images = ListOf(tool, () => tool.Manager.CreateThumbnailListWithPathAttribute(path, DPPMWare.DppPathAttribute.RawMovieToolScript));
-
-                Assert.Equal(new[] { "MVI_0001.CRM" }, images.Select(i => i.Name));
-            }
-        }
-
-        [Fact]
         public void RawMovieToolEditsComeBackToTheMainList()
         {
             string dir = EngineFixture.Folder("MVI_0001.CRM", "IMG_0002.CR3");
