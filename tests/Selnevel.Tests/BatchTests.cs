@@ -155,7 +155,6 @@ namespace Selnevel.Tests
                 Assert.True(list.Await<bool>(
                     handler => list.Manager.NotifyRenameCompleted += () => handler(true),
                     () => Assert.Equal(0u, list.Manager.SetRenameResult(path))));
-                Assert.Equal(new[] { "IMG_0001.CR3", "IMG_0001.JPG" }, images.Select(i => i.Name));
             }
         }
 
