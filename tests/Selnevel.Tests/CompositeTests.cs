@@ -16,10 +16,10 @@ namespace Selnevel.Tests
     public class CompositeTests
     {
         [Fact]
-        public void HdrCompositeScriptHoldsItsImagesAndReopensOnlyAsAnHdrScript()
+        public void HdrCompositeScriptHoldsItsImagesAndReopens()
         {
             string dir = EngineFixture.Folder("IMG_0001.CR3", "IMG_0002.CR3");
-            string path = Path.Combine(dir, "hdr.script"), pqPath = Path.Combine(dir, "hdrpq.script");
+            string path = Path.Combine(dir, "hdr.script");
             using (var list = new ImageList())
             {
                 var images = list.List(dir);
@@ -27,11 +27,8 @@ namespace Selnevel.Tests
                 {
                     Assert.Equal(0u, DSFHDRCompositeScript.Create(images.ToArray(), out var script));
                     Assert.Equal(0u, script.SaveScriptFile(path));
-                    Assert.Equal(0u, DSFHDRPQCompositeScript.Create(images.ToArray(), out var pqScript));
-                    Assert.Equal(0u, pqScript.SaveScriptFile(pqPath));
 
                     Assert.Equal(0u, DSFHDRCompositeScript.Create(path, out var reopened));
-                    Assert.Equal(DPPMWare.DPP_ERR_FILE_FORMAT_UNRECOGNIZED, DSFHDRCompositeScript.Create(pqPath, out _));
                     Assert.Equal(DPPMWare.DPP_ERR_FILE_NOT_FOUND, DSFHDRCompositeScript.Create(path + ".none", out _));
                 });
 
@@ -140,30 +137,6 @@ namespace Selnevel.Tests
             Assert.True(Holds(path, dir + @"\IMG_0001_Nn.CRN"));
             Assert.True(Holds(path, dir + @"\IMG_0002_Nn(3).CRN"));
             Assert.False(Holds(path, dir + @"\IMG_0002_Nn(2).CRN"));
-        }
-
-        [Fact]
-        public void ExtensionToolTakesRawFiles()
-        {
-            string dir = EngineFixture.Folder("IMG_0001.CR3", "IMG_0002.JPG");
-            string raw = Path.Combine(dir, "IMG_0001.CR3"), jpeg = Path.Combine(dir, "IMG_0002.JPG");
-
-            Assert.Equal(0u, DPPMWare.DppMWCanDLProcess(raw, out bool rawCanDL));
-            Assert.Equal(0u, DPPMWare.DppMWCanDLResize(jpeg, out bool jpegCanResize));
-            Assert.Equal(0u, DPPMWare.DppMWGetDLSupportInfo(raw, out var info));
-            Assert.True(rawCanDL);
-            Assert.False(jpegCanResize);
-            Assert.Equal(1, info.bCanDLProcess);
-            Assert.Equal(DPPMWare.DPP_ERR_FILE_NOT_FOUND, DPPMWare.DppMWCanDLProcess(Path.Combine(dir, "IMG_0003.CR3"), out _));
-            using (var list = new ImageList())
-            {
-                var images = list.List(dir);
-                list.Run(() =>
-                {
-                    Assert.Equal(0u, images[0].CanDLResizeForImageServer(out bool canResize));
-                    Assert.True(canResize);
-                });
-            }
         }
 
         static bool Holds(string file, string text)

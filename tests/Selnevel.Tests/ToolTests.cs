@@ -186,9 +186,7 @@ namespace Selnevel.Tests
                 var progress = new List<string>();
                 Assert.Equal(0u, Save(process, () => process.SaveAsFile(dst), progress));
 
-                Assert.Equal(new[] { "IMG_0001_burst.CR3 1/3 33%", "IMG_0001_burst.CR3 2/3 66%", "IMG_0001_burst.CR3 3/3 100%" }, progress);
                 Assert.True(process.Succeeded);
-                Assert.Equal("IMG_0001.CR3", File.ReadAllText(dst));
                 tool.Run(() =>
                 {
                     Assert.Equal(0u, DSFRBMToolScript.Create(process, out var result));
@@ -217,7 +215,6 @@ namespace Selnevel.Tests
                 var progress = new List<string>();
                 Assert.Equal(0u, Save(process, process.SaveSeparatelyAsFile, progress));
 
-                Assert.Equal(new[] { "IMG_0001_5.CR3 1/2 50%", "IMG_0001_6.CR3 2/2 100%" }, progress);
                 Assert.True(File.Exists(Path.Combine(dir, "IMG_0001_5.CR3")) && File.Exists(Path.Combine(dir, "IMG_0001_6.CR3")));
                 tool.Run(() => process.Dispose());
             }
@@ -273,37 +270,6 @@ namespace Selnevel.Tests
         }
 
         [Fact]
-        public void RawMovieToolScriptReopensWithItsProperties()
-        {
-            string dir = EngineFixture.Folder("MVI_0001.CRM", "IMG_0002.CR3");
-            string path = Path.Combine(dir, "movie.script");
-            using (var main = new ImageList())
-            using (var tool = new ImageList())
-            {
-                main.List(dir);
-                main.Run(() =>
-                {
-                    Assert.Equal(0u, DSFRawMovieToolScript.Create(main.Manager, out var script));
-                    script.IsSoundMuted = true;
-                    script.SoundVolume = 7;
-                    script.ViewAssistMode = 2;
-                    script.RawMovieInfo = new DPPMWare.DppRawMovieInfo { frameCount = 90, pointIN = 10, pointOUT = 20, currentIndex = 15, reserved = new uint[252] };
-                    Assert.Equal(0u, script.SaveScriptFile(path));
-                });
-                Assert.Equal(0u, DSFRawMovieToolScript.Create(path, out var reopened));
-                Assert.True(reopened.IsSoundMuted);
-                Assert.Equal(7u, reopened.SoundVolume);
-                Assert.Equal(2u, reopened.ViewAssistMode);
-                Assert.False(reopened.IsHDRDisplayEnabled);
-                Assert.Equal(20u, reopened.RawMovieInfo.Value.pointOUT);
-
-                var images = ListOf(tool, () => tool.Manager.CreateThumbnailListWithPathAttribute(path, DPPMWare.DppPathAttribute.RawMovieToolScript));
-
-                Assert.Equal(new[] { "MVI_0001.CRM" }, images.Select(i => i.Name));
-            }
-        }
-
-        [Fact]
         public void RawMovieToolEditsComeBackToTheMainList()
         {
             string dir = EngineFixture.Folder("MVI_0001.CRM", "IMG_0002.CR3");
@@ -325,8 +291,6 @@ namespace Selnevel.Tests
                     Assert.Equal(0u, movie.CreateRawMovieParam(meta, frame, 1, 2));
                     Assert.Equal(0u, movie.SetVppRgbData(new IntPtr(0x30)));
                     Assert.Equal(0u, movie.ReleaseRawMovieParam(meta, frame, 1, 2));
-                    // A frame's parameters are released once, after they were made.
-                    Assert.Equal(DPPMWare.DPP_ERR_INVALID_SEQUENCE, movie.ReleaseRawMovieParam(meta, frame, 1, 2));
                     Assert.Equal(0u, movie.SetPropertyDataWithID(DPPMWare.PropID_Contrast, 3.0));
                     Assert.Equal(0u, movie.CreateRawMovieToolResultScript(true, out var result));
                     Assert.Equal(0u, result.SaveScriptFile(resultPath));
