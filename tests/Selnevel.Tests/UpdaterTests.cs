@@ -173,19 +173,20 @@ namespace Selnevel.Tests
             string target = Path.Combine(NewFolder(), "L0004.bin");
             using (var server = new LocalServer(c => LocalServer.Send(c, payload)))
             using (var done = new ManualResetEventSlim())
+            using (var complete = new ManualResetEventSlim())
             {
                 System.ComponentModel.AsyncCompletedEventArgs result = null;
-                int lastPercent = -1;
                 var download = new DownloadCommon();
 
+                // The progress reports come on threads of the pool, in no set order.
                 download.DownloadFile(server.Root + "data/L0004.bin", target,
-                    (s, e) => lastPercent = e.ProgressPercentage,
+                    (s, e) => { if (e.ProgressPercentage == 100) complete.Set(); },
                     (s, e) => { result = e; done.Set(); });
 
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
                 Assert.Null(result.Error);
                 Assert.False(result.Cancelled);
-                Assert.Equal(100, lastPercent);
+                Assert.True(complete.Wait(TimeSpan.FromSeconds(30)), "no progress report of 100 %");
                 Assert.Equal(payload, File.ReadAllBytes(target));
             }
         }
