@@ -67,6 +67,9 @@ static dpp_err write_destination(const wchar16 *src, const wchar16 *dst)
 {
     char *s = u16_to_utf8(src), *d = u16_to_utf8(dst);
     dpp_err err = DPP_ERR_OK;
+    for (char *c = d; *c; c++)
+        if (*c == '\\')
+            *c = '/'; /* a Windows folder separator, as the engine takes it */
     if (!dpp_file_exists(s)) {
         err = DPP_ERR_FILE_NOT_FOUND;
     } else {

@@ -130,6 +130,7 @@ namespace Selnevel.Tests
                 {
                     Assert.Equal(0u, DSFExtensionDLToolScript.Create(list.Manager, images.ToArray(), out var script));
                     Assert.Equal(0u, script.SaveScriptFile(path));
+                    Assert.Equal(0u, script.Execute(path));
                 });
             }
 
@@ -137,6 +138,8 @@ namespace Selnevel.Tests
             Assert.True(Holds(path, dir + @"\IMG_0001_Nn.CRN"));
             Assert.True(Holds(path, dir + @"\IMG_0002_Nn(3).CRN"));
             Assert.False(Holds(path, dir + @"\IMG_0002_Nn(2).CRN"));
+            // Run, its outputs land in the folder beside their sources.
+            Assert.True(File.Exists(Path.Combine(dir, "IMG_0002_Nn(3).CRN")));
         }
 
         static bool Holds(string file, string text)
