@@ -1361,7 +1361,11 @@ namespace Selnevel.Dpp.Dsf
                 // The path is passed as a UTF-16 pointer, which is freed only after the native
                 // call has returned.
                 inProfileAndImage = Marshal.StringToHGlobalUni(path);
-                NativeMethods.DppMWApplySimulationProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                uint err = NativeMethods.DppMWApplySimulationProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                if (IsError(err))
+                {
+                    return err;
+                }
             }
             finally
             {
@@ -1382,7 +1386,11 @@ namespace Selnevel.Dpp.Dsf
             try
             {
                 inProfileAndImage = Marshal.StringToHGlobalUni(path);
-                NativeMethods.DppMWApplySimulationProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                uint err = NativeMethods.DppMWApplySimulationProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                if (IsError(err))
+                {
+                    return err;
+                }
             }
             finally
             {
@@ -1409,7 +1417,11 @@ namespace Selnevel.Dpp.Dsf
             try
             {
                 inProfileAndImage = Marshal.StringToHGlobalUni(path);
-                NativeMethods.DppMWApplyDeviceProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                uint err = NativeMethods.DppMWApplyDeviceProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                if (IsError(err))
+                {
+                    return err;
+                }
             }
             finally
             {
@@ -1435,7 +1447,11 @@ namespace Selnevel.Dpp.Dsf
             try
             {
                 inProfileAndImage = Marshal.StringToHGlobalUni(path);
-                NativeMethods.DppMWApplyDeviceProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                uint err = NativeMethods.DppMWApplyDeviceProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                if (IsError(err))
+                {
+                    return err;
+                }
             }
             finally
             {
@@ -1467,7 +1483,11 @@ namespace Selnevel.Dpp.Dsf
                 // The path is copied to unmanaged memory and freed in finally once the native call
                 // is done.
                 inProfileAndImage = Marshal.StringToHGlobalUni(path);
-                NativeMethods.DppMWApplyMonitorProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                uint err = NativeMethods.DppMWApplyMonitorProfile(ioImageRef, inRenderingIntent, inProfileAndImage);
+                if (IsError(err))
+                {
+                    return err;
+                }
             }
             finally
             {
