@@ -1014,6 +1014,7 @@ namespace Selnevel.Dpp.Dsf
       }
 
       outDevelopGamma = (DppRawGammaInfo)Marshal.PtrToStructure(outDevelopGammaIntPtr, typeof(DppRawGammaInfo));
+      ioDisplayGamma = (DppDispRawGammaInfo)Marshal.PtrToStructure(ioDisplayGammaIntPtr, typeof(DppDispRawGammaInfo));
 
     }
     finally
