@@ -300,7 +300,7 @@ namespace Selnevel.Dpp.Dsf
         public const uint PropID_ColorMoireReduction_Strength           = (0x00020670U);
         public const uint PropID_ShootingDistance                       = (0x00020701U);
         public const uint PropID_PeripheralIllumination                 = (0x00020702U);
-        public const uint PropID_IlluminationDistortion                 = (0x0FFFF702U);
+        public const uint PropID_IlluminationDistortion                 = (0xFFFF0702U);
         public const uint PropID_ChromaticAberration                    = (0x00020703U);
         public const uint PropID_ColorAberrationBlur                    = (0xFFFF0703U);
         public const uint PropID_ColorBlur                              = (0x00020704U);
