@@ -66,6 +66,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                     NativeDefinitions.SHFILEINFO sfi = new NativeDefinitions.SHFILEINFO();
                     NativeMethods.SHGetFileInfo(prefixPidl, 0, ref sfi,
                         NativeDefinitions.cbFileInfo, NativeDefinitions.SHGFI.SHGFI_DISPLAYNAME | NativeDefinitions.SHGFI.SHGFI_TYPENAME | NativeDefinitions.SHGFI.SHGFI_PIDL);
+                    Marshal.FreeCoTaskMem(prefixPidl);
                     if (this.typeName == sfi.szTypeName && this.Text == sfi.szDisplayName)
                     {
                         return true;
@@ -115,6 +116,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                     NativeDefinitions.SHFILEINFO sfi = new NativeDefinitions.SHFILEINFO();
                     NativeMethods.SHGetFileInfo(prefixPidl, 0, ref sfi,
                         NativeDefinitions.cbFileInfo, NativeDefinitions.SHGFI.SHGFI_DISPLAYNAME | NativeDefinitions.SHGFI.SHGFI_TYPENAME | NativeDefinitions.SHGFI.SHGFI_PIDL);
+                    Marshal.FreeCoTaskMem(prefixPidl);
                     if (this.typeName == sfi.szTypeName && this.Text == sfi.szDisplayName)
                     {
                         return true;
@@ -139,6 +141,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                     NativeDefinitions.SHFILEINFO sfi = new NativeDefinitions.SHFILEINFO();
                     NativeMethods.SHGetFileInfo(prefixPidl, 0, ref sfi,
                         NativeDefinitions.cbFileInfo, NativeDefinitions.SHGFI.SHGFI_DISPLAYNAME | NativeDefinitions.SHGFI.SHGFI_TYPENAME | NativeDefinitions.SHGFI.SHGFI_PIDL);
+                    Marshal.FreeCoTaskMem(prefixPidl);
                     if (this.typeName == sfi.szTypeName && this.Text == sfi.szDisplayName)
                     {
                         return true;
@@ -290,7 +293,10 @@ namespace Selnevel.Dpp.Dsf.Folder
 
                 // A path from the file system is tried first; for virtual items the parsing name
                 // fills the buffer instead.
-                if (!NativeMethods.SHGetPathFromIDList(this.GetFullItemIDList(), buffer) || buffer.Length == 0)
+                IntPtr fullItemIDList = this.GetFullItemIDList();
+                bool gotPath = NativeMethods.SHGetPathFromIDList(fullItemIDList, buffer);
+                PIDL.Free(fullItemIDList);
+                if (!gotPath || buffer.Length == 0)
                 {
                     if (parentFolder.ShellFolder.GetDisplayNameOf(pidlPtr, NativeDefinitions.SHGDNF.SHGDN_FORPARSING | NativeDefinitions.SHGDNF.SHGDN_FORADDRESSBAR, bufferPtr) == NativeDefinitions.S_OK)
                     {
@@ -417,9 +423,11 @@ namespace Selnevel.Dpp.Dsf.Folder
             int pidlSize = PIDL.GetItemIDListSize(pidl);
             // The buffer is sized for both parts, and the parent's items are copied in; the parent
             // list is rebuilt by recursion each call.
+            IntPtr parentIDList = this.Parent != null ? this.Parent.GetFullItemIDList() : IntPtr.Zero;
             result = this.GetFullItemIDList(
-                this.Parent != null ? this.Parent.GetFullItemIDList() : this.Pidl.Ptr,
+                this.Parent != null ? parentIDList : this.Pidl.Ptr,
                 pidlSize, this.IsDesktop);
+            PIDL.Free(parentIDList);
 
             int relativeSize = PIDL.GetItemIDListSize(result);
             // Appends the relative items right after the parent's; the bytes past them were zeroed
@@ -569,19 +577,29 @@ namespace Selnevel.Dpp.Dsf.Folder
                         while (folderEnum.Next(1, out pidlSubItem, out fetched) == NativeDefinitions.S_OK && fetched == 1)
                         {
                             Guid iid_sf = NativeDefinitions.IID_IShellFolder;
-                            // The bound interface is stored in this node's field, so each found
-                            // child overwrites this.shellFolderPtr.
-                            if (this.ShellFolder.BindToObject(pidlSubItem, IntPtr.Zero, ref iid_sf, out this.shellFolderPtr) == NativeDefinitions.S_OK)
+                            // The bound interface is kept in a local, so this node's field stays
+                            // as it is.
+                            IntPtr childFolderPtr = IntPtr.Zero;
+                            if (this.ShellFolder.BindToObject(pidlSubItem, IntPtr.Zero, ref iid_sf, out childFolderPtr) == NativeDefinitions.S_OK)
                             {
                                 isFolderItem = true;
                                 string newItemText = DSFFolder.GetText(pidlSubItem, this);
                                 if (this.Children.Find(delegate(DSFFolder f) { return (f != null && f.Text == newItemText); }) == null)
                                 {
-                                    DSFFolder folderItem = new DSFFolder(shellFolderPtr, pidlSubItem, this, folderManager);
+                                    DSFFolder folderItem = new DSFFolder(childFolderPtr, pidlSubItem, this, folderManager);
                                     if (DSFFolder.IsAvailableAddItem(folderItem))
                                     {
                                         newItems.Add(folderItem);
                                     }
+                                    else
+                                    {
+                                        DSFFolder.ReleaseChildFolder(folderItem);
+                                    }
+                                }
+                                else
+                                {
+                                    Marshal.Release(childFolderPtr);
+                                    Marshal.FreeCoTaskMem(pidlSubItem);
                                 }
                             }
                         }
@@ -705,23 +723,38 @@ namespace Selnevel.Dpp.Dsf.Folder
             return newFolder;
         }
 
+        private static void ReleaseChildFolder(DSFFolder folder)
+        {
+            Marshal.Release(folder.shellFolderPtr);
+            Marshal.FreeCoTaskMem(folder.Pidl.Ptr);
+        }
+
         private void AddChildFolder(IntPtr pidlSubItem, DSFFolderTreeManager folderManager)
         {
             DSFFolder newItem = CreateChildFolder(pidlSubItem, folderManager);
             if (newItem == null || newItem.IsZipFile)
             {
+                if (newItem != null)
+                {
+                    DSFFolder.ReleaseChildFolder(newItem);
+                }
                 return;
             }
 
             // Paths are compared case-insensitively to drop duplicates.
             if (Children.Exists(delegate(DSFFolder item) { return (item.Path.ToUpper() == newItem.Path.ToUpper()); }))
             {
+                DSFFolder.ReleaseChildFolder(newItem);
                 return;
             }
 
             if (DSFFolder.IsAvailableAddItem(newItem))
             {
                 this.Children.Add(newItem);
+            }
+            else
+            {
+                DSFFolder.ReleaseChildFolder(newItem);
             }
         }
 
