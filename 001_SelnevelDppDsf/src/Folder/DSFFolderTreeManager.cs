@@ -2013,7 +2013,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                                 {
                                     if (targetFolderItem == null)
                                     {
-                                        this.AddNewNode(targetNode, appendItem, false);
+                                        this.AddNewNode(targetNode, appendItem, true);
                                     }
                                     else
                                     {
@@ -2087,8 +2087,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                     targetFolder.ReleaseFolderEnum(folderEnum, enumPointer);
                 }
 
-                // Children are sorted on every exit path, because AddNewNode above inserted them
-                // unsorted.
+                // Children are sorted on every exit path.
                 targetFolder.Children.Sort();
             }
         }
