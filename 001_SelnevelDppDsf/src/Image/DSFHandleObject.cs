@@ -22,8 +22,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             get
             {
-                _ = ProcessHandle;
-                return true;
+                return ProcessHandle != IntPtr.Zero;
             }
         }
         #endregion
