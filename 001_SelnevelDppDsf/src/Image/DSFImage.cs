@@ -899,9 +899,9 @@ namespace Selnevel.Dpp.Dsf.Image
                 IntPtr pExifValueArray = IntPtr.Zero;
                 try
                 {
-                    // The value container here is created as a number array, unlike the other Exif
-                    // reads, which use a string array.
-                    retDPP = DSFUtility.CreateNumberArray(out pExifValueArray);
+                    // The value container here is created as a string array, like the other Exif
+                    // reads.
+                    retDPP = DSFUtility.CreateStringArray(out pExifValueArray);
                     if (DPPMWare.IsError(retDPP))
                     {
                         // A creation failure aborts the whole call. The finally block still runs
