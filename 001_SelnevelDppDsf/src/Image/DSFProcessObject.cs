@@ -2875,7 +2875,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     // The string array holds the item name at index 0 and its value at index 1.
                     if (exifIdList[i] < DSFUtility.DSF_MWCMN_EXIF_MULTI_MASK)
                     {
-                        err = DSFUtility.CreateNumberArray(out stringList);
+                        err = DSFUtility.CreateStringArray(out stringList);
                         if (DPPMWare.IsOK(err))
                         {
                             err = DPPMWare.DppMWGetExifStringWithID(ProcessHandle, thumbnailID, exifIdList[i], stringList);
@@ -2925,16 +2925,21 @@ namespace Selnevel.Dpp.Dsf.Image
 
                         Int32 exifIdCount = exifIdMultiList.Count;
                         string fmlInfo = string.Empty;
+                        err = DPPError.DPP_ERROR_NONE;
 
                         for (Int32 j = 0; j < exifIdCount; j++)
                         {
+                            if (stringList != IntPtr.Zero)
+                            {
+                                DPPMWare.DppMWRelease(stringList);
+                            }
                             stringList = IntPtr.Zero;
                             // The chain stops at the first failure; later items are skipped and
-                            // the whole entry gets a null value. Only the last array created is
-                            // released in finally, so each earlier one created in the loop is not.
+                            // the whole entry gets a null value. Each earlier array is released at
+                            // the start of the next pass, and the last one in finally.
                             if (DPPMWare.IsOK(err))
                             {
-                                err = DSFUtility.CreateNumberArray(out stringList);
+                                err = DSFUtility.CreateStringArray(out stringList);
                             }
 
                             if (DPPMWare.IsOK(err))
