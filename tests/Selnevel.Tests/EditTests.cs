@@ -135,6 +135,7 @@ namespace Selnevel.Tests
                 Assert.Equal(0u, images[0].GetRecipe(out copied));
                 Assert.Equal(0u, copied.GetSerializedData(out clipboard));
                 Assert.Equal(0u, DSFRecipe.Create(clipboard, out pasted));
+                Assert.NotEqual(0u, DSFRecipe.Create(new byte[] { 1, 2, 3, 4 }, out DSFRecipe notARecipe));
                 Assert.Equal(0u, images[1].SetRecipe(pasted));
 
                 Assert.Equal(2.0, images[1].Contrast);

@@ -848,8 +848,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             {
                 return err;
             }
-            this.SetDeserializedData(buf);
-            return (uint)DPPMWare.RetCode.OK;
+            return this.SetDeserializedData(buf);
         }
 
         /// <summary>
