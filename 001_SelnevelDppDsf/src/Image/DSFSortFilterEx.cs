@@ -1053,14 +1053,14 @@ namespace Selnevel.Dpp.Dsf.Image
 
             foreach (DSFImage info in baseList)
             {
-                // Walks every chain to find the clip being deleted. The cut happens at the head of
-                // the chain, through info.SetNextMovie.
-                for (DSFImage nextImage = info.NextMovie; nextImage != null; nextImage = nextImage.NextMovie)
+                // Walks every chain to find the clip being deleted. The cut happens at the clip
+                // just before it, through prevImage.SetNextMovie.
+                for (DSFImage prevImage = info, nextImage = info.NextMovie; nextImage != null; prevImage = nextImage, nextImage = nextImage.NextMovie)
                 {
                     if (nextImage.ThumbnailID == thumbnailID)
                     {
                         // 子供を保持用リストに登録したうえでリストから自分を削除する
-                        info.SetNextMovie(null);
+                        prevImage.SetNextMovie(null);
 
                         // The clip after the deleted one becomes its own entry, so the rest of the
                         // chain stays visible instead of being lost with the deleted link.
@@ -2126,7 +2126,7 @@ namespace Selnevel.Dpp.Dsf.Image
                         }
                         return -1;
                     }
-                    return 1;
+                    return (b.GetFullviewSizeAtCapturedCaption() != string.Empty) ? 1 : 0;
                 })
                 : new Comparison<DSFImage>((a, b) =>
                 {
@@ -2139,7 +2139,7 @@ namespace Selnevel.Dpp.Dsf.Image
                         }
                         return -1;
                     }
-                    return 1;
+                    return (a.GetFullviewSizeAtCapturedCaption() != string.Empty) ? 1 : 0;
                 });
         }
 
