@@ -30,9 +30,14 @@ namespace Selnevel.Dpp.Dsf.Image
 
         public object Clone()
         {
-            // This is a shallow copy, so the clone and the original share one FileOrder list, and
-            // editing its entries affects both.
-            return MemberwiseClone();
+            // This is a shallow copy, except that the clone gets its own FileOrder list, so
+            // editing its entries affects only one object.
+            DSFSortInfo clone = (DSFSortInfo)MemberwiseClone();
+            if (FileOrder != null)
+            {
+                clone.FileOrder = new List<string>(FileOrder);
+            }
+            return clone;
         }
 
         /// <summary>
