@@ -80,7 +80,11 @@ namespace Selnevel.Tests
                 before.DevelopmentParameter = after.DevelopmentParameter;
                 list.Run(() => Assert.Equal(0u, before.CreatePreviewImage()));
                 Assert.Equal(new Size(200, 150), before.PreviewSize);
-                list.Run(() => { after.Dispose(); before.Dispose(); });
+                list.Run(() => before.Dispose());
+                // A closed copy has nothing left to compare.
+                Assert.Equal(0u, after.GetDifferentPropertyID(before, out different));
+                Assert.Empty(different);
+                list.Run(() => after.Dispose());
             }
         }
 

@@ -2153,7 +2153,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				result = 0u;
 			}
-			else if (this.IsDisposing || this.disposed || previewProcess.IsDisposing || previewProcess.disposed)
+			else if (this.disposed || this.IsDisposing || previewProcess.disposed || previewProcess.IsDisposing)
 			{
 				result = 0u;
 			}
@@ -2214,7 +2214,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				result = 0u;
 			}
-			else if (this.IsDisposing || this.disposed)
+			else if (this.disposed || this.IsDisposing)
 			{
 				result = 0u;
 			}
@@ -2529,9 +2529,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 									{
 										if (dispatcherOperationStatus == DispatcherOperationStatus.Pending)
 										{
-											dispatcherOperation.Abort();
-											DppMWRelease(inSnapshot);
-											DppMWRelease(inProcessHandle);
+											if (dispatcherOperation.Abort())
+											{
+												DppMWRelease(inSnapshot);
+												DppMWRelease(inProcessHandle);
+											}
 										}
 										else
 										{
