@@ -248,9 +248,9 @@ namespace Selnevel.Dpp.Dsf
 		public struct DppPathList
 		{
 			public int count; //Core number of element(s)
-			[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeConst = 32)]
+			[MarshalAs(UnmanagedType.ByValArray, ArraySubType = UnmanagedType.LPWStr, SizeConst = 32)]
 			public string[] path;
-			[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeConst = 32)]
+			[MarshalAs(UnmanagedType.ByValArray, ArraySubType = UnmanagedType.LPWStr, SizeConst = 32)]
 			public string[] recipe;
 		}
 
