@@ -161,10 +161,10 @@ namespace Selnevel.Dpp.Dsf.ShellExDll {
 		int CompareIDs(IntPtr lParam, IntPtr pidl1, IntPtr pidl2);
 
 		/// <summary>
-		/// riid is passed by value here, unlike the ref Guid in the other methods.
+		/// riid is taken by value here but marshalled as a pointer to the GUID.
 		/// </summary>
 		[MethodImplAttribute(MethodImplOptions.PreserveSig)]
-		int CreateViewObject(IntPtr hwndOwner, Guid riid, out IntPtr ppv);
+		int CreateViewObject(IntPtr hwndOwner, [MarshalAs(UnmanagedType.LPStruct)] Guid riid, out IntPtr ppv);
 
 		/// <summary>
 		/// cidl must equal the length of apidl.
