@@ -711,12 +711,19 @@ namespace UpdaterDownloader
             }
             else
             {
-                // Only LOCAL_DIR mode reaches here. If the file is missing, FileStream throws
-                // rather than returning null.
-                FileStream fs = new FileStream(createLocalServerXmlPath(), FileMode.Open);
-                data = new byte[fs.Length];
-                fs.Read(data, 0, (int)fs.Length);
-                fs.Close();
+                // Only LOCAL_DIR mode reaches here. If the file is missing or unreadable, null is
+                // returned.
+                try
+                {
+                    FileStream fs = new FileStream(createLocalServerXmlPath(), FileMode.Open);
+                    data = new byte[fs.Length];
+                    fs.Read(data, 0, (int)fs.Length);
+                    fs.Close();
+                }
+                catch (Exception)
+                {
+                    data = null;
+                }
             }
             return data;
         }

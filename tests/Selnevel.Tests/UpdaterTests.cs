@@ -93,6 +93,10 @@ namespace Selnevel.Tests
             var urls32 = new List<string>();
             Assert.True(win32.getDataURL(win32.getXmlData(), urls32));
             Assert.Equal(new[] { "http://127.0.0.1/x86/L0008.bin" }, urls32);
+
+            var withoutList = new UpdaterChecker("DPP", "4.1.0", null, false, "2");
+            withoutList.SetConnectMode(UpdaterChecker.CONNECT_MODE.LOCAL_DIR, NewFolder());
+            Assert.Null(withoutList.getXmlData());
         }
 
         [Fact]
