@@ -139,6 +139,10 @@ namespace UpdaterDownloader
                 beforeProgressValue = 0.0;
                 timer.Start();
             }
+            else
+            {
+                this.updateStatus(STATUS.ERROR);
+            }
 
         }
 
@@ -384,7 +388,7 @@ namespace UpdaterDownloader
                 this.startButton.IsEnabled = true;
                 this.cancelButton.IsEnabled = false;
 
-                timer.Stop();
+                if (timer != null) timer.Stop();
             }
             else if (s == STATUS.COPY)
             {
