@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Selnevel.Tests
 {
-    /// <summary>The engine's debug output, log, console and key/value store (DPPMWare.6.cs).</summary>
+    /// <summary>The engine's debug output, log, console and key/value store (DPPMWare.RecipesDebugAndTypes.cs).</summary>
     [Collection("Engine")]
     public class DebugTests
     {
