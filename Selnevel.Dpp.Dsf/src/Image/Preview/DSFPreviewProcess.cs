@@ -158,9 +158,8 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			get
 			{
-				object obj = this.originalImageRectLock;
 				Rectangle result;
-				lock (obj)
+				lock (this.originalImageRectLock)
 				{
 					result = this.originalImageRect;
 				}
@@ -168,8 +167,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			set
 			{
-				object obj = this.originalImageRectLock;
-				lock (obj)
+				lock (this.originalImageRectLock)
 				{
 					this.originalImageRect = value;
 				}
@@ -406,12 +404,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					}
 				}
 				int num3 = 0;
-				object latestCreateIDLock = this.LatestCreateIDLock;
 				// The ID is bumped under the lock and passed to the native layer as the task
 				// context. PreviewProcessEvent clears isPropertyChanging only when the completed
 				// task carries the latest ID, so results from older requests do not clear the
 				// flag.
-				lock (latestCreateIDLock)
+				lock (this.LatestCreateIDLock)
 				{
 					this.LatestCreateID++;
 					num3 = this.LatestCreateID;
@@ -857,8 +854,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		private void PreviewCacheImage(Bitmap bitmap)
 		{
-			object obj = this.previewImageLock;
-			lock (obj)
+			lock (this.previewImageLock)
 			{
 				if (this.previewImage != null)
 				{
@@ -871,8 +867,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public void Draw(Graphics g, Rectangle rect)
 		{
-			object obj = this.previewImageLock;
-			lock (obj)
+			lock (this.previewImageLock)
 			{
 				if (this.previewImage != null)
 				{
@@ -908,8 +903,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		public void DrawToHDRView(DSFHDRViewController hdrViewController, Rectangle rect)
 		{
 			Rectangle destRect = rect;
-			object previewImageLock = this.previewImageLock;
-			lock (previewImageLock)
+			lock (this.previewImageLock)
 			{
 				if (this.previewImage != null && this.DevelopmentParameter != null && !this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None)
 				{
@@ -926,8 +920,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					}
 				}
 			}
-			object obj = this.imageObjectLock;
-			lock (obj)
+			lock (this.imageObjectLock)
 			{
 				if (hdrViewController != null)
 				{
@@ -2559,8 +2552,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 										this.SetUserSetImageCropInfo(dsfuserSetImageCropInfo);
 									}
 								}
-								object latestCreateIDLock = this.LatestCreateIDLock;
-								lock (latestCreateIDLock)
+								lock (this.LatestCreateIDLock)
 								{
 									// Only the result of the latest create request clears the
 									// property-changing flag.
