@@ -86,19 +86,18 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			get
 			{
-				object obj = this.previewImageLock;
-				bool flag = false;
+				bool lockTaken = false;
 				bool result;
 				try
 				{
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(this.previewImageLock, ref lockTaken);
 					result = (this.previewImage != null);
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
-						Monitor.Exit(obj);
+						Monitor.Exit(this.previewImageLock);
 					}
 				}
 				return result;
@@ -109,12 +108,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			get
 			{
-				object obj = this.previewImageLock;
-				bool flag = false;
+				bool lockTaken = false;
 				Size result;
 				try
 				{
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(this.previewImageLock, ref lockTaken);
 					if (this.previewImage != null)
 					{
 						if (this.DevelopmentParameter != null && !this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None)
@@ -133,9 +131,9 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
-						Monitor.Exit(obj);
+						Monitor.Exit(this.previewImageLock);
 					}
 				}
 				return result;
@@ -690,11 +688,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		protected uint PreviewCreateImage(IntPtr imageRef)
 		{
 			bool flag = false;
-			object obj = this.previewImageLock;
-			bool flag2 = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(obj, ref flag2);
+				Monitor.Enter(this.previewImageLock, ref lockTaken);
 				if (this.previewImage != null)
 				{
 					this.previewImage.Dispose();
@@ -752,18 +749,17 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			finally
 			{
-				if (flag2)
+				if (lockTaken)
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(this.previewImageLock);
 				}
 			}
 			// The HDR image object has its own lock, so the HDR view can read it without holding
 			// the bitmap lock.
-			obj = this.imageObjectLock;
-			flag2 = false;
+			lockTaken = false;
 			try
 			{
-				Monitor.Enter(obj, ref flag2);
+				Monitor.Enter(this.imageObjectLock, ref lockTaken);
 				if (this.imageObject != null)
 				{
 					this.imageObject.Dispose();
@@ -781,9 +777,9 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			finally
 			{
-				if (flag2)
+				if (lockTaken)
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(this.imageObjectLock);
 				}
 			}
 			return 0u;
