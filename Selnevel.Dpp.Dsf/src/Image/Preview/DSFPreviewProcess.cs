@@ -238,18 +238,18 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		public uint CopyPreviewProcess(out DSFPreviewProcess previewProcess)
 		{
 			previewProcess = new DSFPreviewProcess(null);
-			IntPtr intPtr;
-			uint num = DppMWCopyPreviewProcess(this.procHandle, previewProcess.PreviewEventHandler, IntPtr.Zero, out intPtr);
+			IntPtr newProcHandle;
+			uint err = DppMWCopyPreviewProcess(this.procHandle, previewProcess.PreviewEventHandler, IntPtr.Zero, out newProcHandle);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
 				previewProcess.Dispose();
 				previewProcess = null;
-				result = num;
+				result = err;
 			}
 			else
 			{
-				previewProcess.procHandle = intPtr;
+				previewProcess.procHandle = newProcHandle;
 				previewProcess.IsBeforeEdit = true;
 				previewProcess.RevertRecipeToCaptured();
 				result = 0u;
@@ -267,141 +267,141 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				return 97u;
 			}
-			IntPtr intPtr = IntPtr.Zero;
-			IntPtr intPtr2 = IntPtr.Zero;
+			IntPtr image = IntPtr.Zero;
+			IntPtr snapshot = IntPtr.Zero;
 			try
 			{
-				uint num = 2u;
+				uint err = 2u;
 				Size size = this.DevelopmentParameter.PreviewImageRect.Size.IsEmpty ? this.DevelopmentParameter.PreviewAreaSize : this.DevelopmentParameter.PreviewImageRect.Size;
 				this.InvalidImageSize = size;
-				num = this.UpdateDevelopParameterPreviewImageArea();
+				err = this.UpdateDevelopParameterPreviewImageArea();
 				if (this.DevelopmentParameter.PreviewImageRect.IsEmpty && this.IsSupportedFile && !this.IsInvalidImage)
 				{
-					return num;
+					return err;
 				}
-				num = this.CreateSnapshot(out intPtr2);
-				if (IsError(num))
+				err = this.CreateSnapshot(out snapshot);
+				if (IsError(err))
 				{
-					return num;
+					return err;
 				}
 				DppRect unpaddedViewScrollSrcDst = this.CalcUnpaddedViewScrollSrcDst(this.DevelopmentParameter);
 				if (!this.DevelopmentParameter.PreviewImageFit || !this.IsSupportedFile || this.IsMovieFile)
 				{
 					unpaddedViewScrollSrcDst = this.CorrectViewScrollSrcRect(unpaddedViewScrollSrcDst);
 				}
-				Size size2 = default(Size);
-				bool flag = true;
+				Size scrollDistance = default(Size);
+				bool fullRedraw = true;
 				if (this.DevelopmentParameter.PreviewAction == DSFPreviewActionType.Scroll)
 				{
-					size2 = new Size(Math.Abs(this.DevelopmentParameter.OffsetScroll.X), Math.Abs(this.DevelopmentParameter.OffsetScroll.Y));
+					scrollDistance = new Size(Math.Abs(this.DevelopmentParameter.OffsetScroll.X), Math.Abs(this.DevelopmentParameter.OffsetScroll.Y));
 					// Scrolling by at least a full view width or height, or scrolling while a
 					// property change is pending, leaves nothing reusable on screen, so the whole
 					// view is developed again.
-					flag = (size2.Width >= unpaddedViewScrollSrcDst.size.width || size2.Height >= unpaddedViewScrollSrcDst.size.height || this.isPropertyChanging);
+					fullRedraw = (scrollDistance.Width >= unpaddedViewScrollSrcDst.size.width || scrollDistance.Height >= unpaddedViewScrollSrcDst.size.height || this.isPropertyChanging);
 				}
 				bool isPartialScroll = false;
-				if (!flag)
+				if (!fullRedraw)
 				{
 					uint? hdrProcessMode = this.HDRProcessMode;
-					uint num2 = 1u;
+					uint hdrModeHdr = 1u;
 					// A partial scroll redraw is used only when the image is not HDR-processed
 					// (mode 1), not HEIF, and not in copy-stamp or brush mode; every other case
 					// takes the full develop path below.
-					isPartialScroll = (hdrProcessMode.GetValueOrDefault() != num2 || hdrProcessMode == null) && !base.IsHeifFile && this.ProcessType != DSFPreviewProcessType.CopyStamp && this.ProcessType != DSFPreviewProcessType.Brush;
+					isPartialScroll = (hdrProcessMode.GetValueOrDefault() != hdrModeHdr || hdrProcessMode == null) && !base.IsHeifFile && this.ProcessType != DSFPreviewProcessType.CopyStamp && this.ProcessType != DSFPreviewProcessType.Brush;
 				}
 				if (isPartialScroll)
 				{
-					Bitmap bitmap = null;
-					Bitmap bitmap2 = null;
-					IntPtr intPtr3 = IntPtr.Zero;
-					IntPtr intPtr4 = IntPtr.Zero;
+					Bitmap dxBitmap = null;
+					Bitmap dyBitmap = null;
+					IntPtr dxImage = IntPtr.Zero;
+					IntPtr dyImage = IntPtr.Zero;
 					try
 					{
 						// A vertical scroll develops a horizontal strip of height |dy|; its width
 						// is reduced by |dx| so it does not overlap the vertical strip developed
 						// next.
-						if (size2.Height != 0)
+						if (scrollDistance.Height != 0)
 						{
-							DppRect inViewRect2 = unpaddedViewScrollSrcDst;
+							DppRect dyViewRect = unpaddedViewScrollSrcDst;
 							// A negative X offset puts the newly exposed column on the left, so
 							// the horizontal strip starts to the right of it.
 							if (this.DevelopmentParameter.OffsetScroll.X < 0)
 							{
-								inViewRect2.point.x += size2.Width;
+								dyViewRect.point.x += scrollDistance.Width;
 							}
 							// A positive Y offset exposes rows at the bottom. For example, a view
 							// 600 high scrolled by 40 develops the strip from y = 560 with height
 							// 40.
 							if (this.DevelopmentParameter.OffsetScroll.Y > 0)
 							{
-								inViewRect2.point.y += inViewRect2.size.height - size2.Height;
+								dyViewRect.point.y += dyViewRect.size.height - scrollDistance.Height;
 							}
-							inViewRect2.size.width -= size2.Width;
-							inViewRect2.size.height = size2.Height;
-							num = DppMWProcessPreviewImageEx(this.procHandle, inViewRect2, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, intPtr2, out intPtr4);
-							if (IsError(num))
+							dyViewRect.size.width -= scrollDistance.Width;
+							dyViewRect.size.height = scrollDistance.Height;
+							err = DppMWProcessPreviewImageEx(this.procHandle, dyViewRect, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, snapshot, out dyImage);
+							if (IsError(err))
 							{
-								return num;
+								return err;
 							}
 						}
-						if (size2.Width != 0)
+						if (scrollDistance.Width != 0)
 						{
-							DppRect inViewRect3 = unpaddedViewScrollSrcDst;
+							DppRect dxViewRect = unpaddedViewScrollSrcDst;
 							// A positive X offset exposes columns at the right edge, so the strip
 							// starts at width minus |dx|.
 							if (this.DevelopmentParameter.OffsetScroll.X > 0)
 							{
-								inViewRect3.point.x += inViewRect3.size.width - size2.Width;
+								dxViewRect.point.x += dxViewRect.size.width - scrollDistance.Width;
 							}
-							inViewRect3.size.width = size2.Width;
-							num = DppMWProcessPreviewImageEx(this.procHandle, inViewRect3, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, intPtr2, out intPtr3);
-							if (IsError(num))
+							dxViewRect.size.width = scrollDistance.Width;
+							err = DppMWProcessPreviewImageEx(this.procHandle, dxViewRect, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, snapshot, out dxImage);
+							if (IsError(err))
 							{
-								return num;
+								return err;
 							}
 						}
 						// Both strip develops already return on error, so this branch is reached
-						// only if num was still an error from an earlier step.
-						if (IsError(num))
+						// only if err was still an error from an earlier step.
+						if (IsError(err))
 						{
 							this.PreviewCacheInvalidImage(0, 0);
 							this.EventPreviewReadyImage.Request(DSFDevelopQuality.High, true);
-							return num;
+							return err;
 						}
-						this.PreviewCreateBitmap(intPtr3, out bitmap);
-						this.PreviewCreateBitmap(intPtr4, out bitmap2);
+						this.PreviewCreateBitmap(dxImage, out dxBitmap);
+						this.PreviewCreateBitmap(dyImage, out dyBitmap);
 						// The strips are passed as (dy, dx) and match the PartialDraw parameter
 						// order. The bitmaps are disposed in the finally block right after this,
 						// so listeners have to copy them during the request.
-						this.EventPreviewSetScrollImage.Request(this.GetImageDevelopQuality(intPtr), bitmap2, bitmap);
+						this.EventPreviewSetScrollImage.Request(this.GetImageDevelopQuality(image), dyBitmap, dxBitmap);
 						this.EventPreviewSetScrollImageEX.Request();
 						return 0u;
 					}
 					finally
 					{
-						if (bitmap2 != null)
+						if (dyBitmap != null)
 						{
-							bitmap2.Dispose();
-							bitmap2 = null;
+							dyBitmap.Dispose();
+							dyBitmap = null;
 						}
-						if (bitmap != null)
+						if (dxBitmap != null)
 						{
-							bitmap.Dispose();
-							bitmap = null;
+							dxBitmap.Dispose();
+							dxBitmap = null;
 						}
-						if (intPtr3 != IntPtr.Zero)
+						if (dxImage != IntPtr.Zero)
 						{
-							DppMWRelease(intPtr3);
-							intPtr3 = IntPtr.Zero;
+							DppMWRelease(dxImage);
+							dxImage = IntPtr.Zero;
 						}
-						if (intPtr4 != IntPtr.Zero)
+						if (dyImage != IntPtr.Zero)
 						{
-							DppMWRelease(intPtr4);
-							intPtr4 = IntPtr.Zero;
+							DppMWRelease(dyImage);
+							dyImage = IntPtr.Zero;
 						}
 					}
 				}
-				int num3 = 0;
+				int createID = 0;
 				// The ID is bumped under the lock and passed to the native layer as the task
 				// context. PreviewProcessEvent clears isPropertyChanging only when the completed
 				// task carries the latest ID, so results from older requests do not clear the
@@ -409,7 +409,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				lock (this.LatestCreateIDLock)
 				{
 					this.LatestCreateID++;
-					num3 = this.LatestCreateID;
+					createID = this.LatestCreateID;
 					// ScrollEnd does not set the property-changing flag, so the next scroll can
 					// still use a partial redraw.
 					if (this.DevelopmentParameter.PreviewAction != DSFPreviewActionType.ScrollEnd)
@@ -420,47 +420,47 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				DppRect inViewRect = unpaddedViewScrollSrcDst;
 				if (this.ProcessType == DSFPreviewProcessType.CopyStamp || this.ProcessType == DSFPreviewProcessType.Brush)
 				{
-					Tuple<DppRect, DppRect, DppSize> tuple = this.CalcUnpaddedViewSrcDst(this.DevelopmentParameter);
-					tuple = this.CorrectViewSrcRect(tuple);
-					DppSize item = tuple.Item3;
+					Tuple<DppRect, DppRect, DppSize> viewSrcDst = this.CalcUnpaddedViewSrcDst(this.DevelopmentParameter);
+					viewSrcDst = this.CorrectViewSrcRect(viewSrcDst);
+					DppSize dstSize = viewSrcDst.Item3;
 					// When zoomed, the destination size is the source size scaled by the zoom
 					// ratio. For example, a 400x300 source at ratio 2.0 gives 800x600.
 					if (!this.DevelopmentParameter.PreviewImageFit)
 					{
-						item.width = (int)((float)tuple.Item1.size.width * this.DevelopmentParameter.PreviewImageRatio);
-						item.height = (int)((float)tuple.Item1.size.height * this.DevelopmentParameter.PreviewImageRatio);
+						dstSize.width = (int)((float)viewSrcDst.Item1.size.width * this.DevelopmentParameter.PreviewImageRatio);
+						dstSize.height = (int)((float)viewSrcDst.Item1.size.height * this.DevelopmentParameter.PreviewImageRatio);
 					}
-					num = DppMWProcessPreviewImage(this.procHandle, tuple.Item1, tuple.Item2, item, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, intPtr2, out intPtr);
+					err = DppMWProcessPreviewImage(this.procHandle, viewSrcDst.Item1, viewSrcDst.Item2, dstSize, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, IntPtr.Zero, snapshot, out image);
 				}
 				else
 				{
-					num = DppMWProcessPreviewImageEx(this.procHandle, inViewRect, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, new IntPtr(num3), intPtr2, out intPtr);
+					err = DppMWProcessPreviewImageEx(this.procHandle, inViewRect, (DppPreviewProcessAction)this.DevelopmentParameter.PreviewAction, 0, new IntPtr(createID), snapshot, out image);
 				}
-				if (IsError(num))
+				if (IsError(err))
 				{
-					return num;
+					return err;
 				}
 				// A null image with no error means nothing was developed, so the invalid-image
 				// placeholder is cached instead.
-				if (intPtr != IntPtr.Zero)
+				if (image != IntPtr.Zero)
 				{
 					if (this.processType != DSFPreviewProcessType.Navigator)
 					{
-						List<DSFAFFrameInfo> list = new List<DSFAFFrameInfo>();
-						DSFUserSetImageCropInfo dsfuserSetImageCropInfo = new DSFUserSetImageCropInfo();
-						num = DSFUtility.GetAFFrameInfoAndUserSetCropInfoFromSnapshot(intPtr2, false, out list, out dsfuserSetImageCropInfo);
-						if (IsError(num))
+						List<DSFAFFrameInfo> afFrameInfoList = new List<DSFAFFrameInfo>();
+						DSFUserSetImageCropInfo userSetCropInfo = new DSFUserSetImageCropInfo();
+						err = DSFUtility.GetAFFrameInfoAndUserSetCropInfoFromSnapshot(snapshot, false, out afFrameInfoList, out userSetCropInfo);
+						if (IsError(err))
 						{
-							return num;
+							return err;
 						}
-						this.SetAFFrameInfo(list);
-						this.SetUserSetImageCropInfo(dsfuserSetImageCropInfo);
+						this.SetAFFrameInfo(afFrameInfoList);
+						this.SetUserSetImageCropInfo(userSetCropInfo);
 					}
 					// The flag is cleared before the image is published, so a scroll that
 					// listeners trigger can take the partial path.
 					this.isPropertyChanging = false;
-					this.PreviewCreateImage(intPtr);
-					this.EventPreviewReadyImage.Request(this.GetImageDevelopQuality(intPtr), false);
+					this.PreviewCreateImage(image);
+					this.EventPreviewReadyImage.Request(this.GetImageDevelopQuality(image), false);
 					this.EventPreviewReadyImageEX.Request();
 				}
 				else
@@ -471,15 +471,15 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			finally
 			{
-				if (intPtr != IntPtr.Zero)
+				if (image != IntPtr.Zero)
 				{
-					DppMWRelease(intPtr);
-					intPtr = IntPtr.Zero;
+					DppMWRelease(image);
+					image = IntPtr.Zero;
 				}
-				if (intPtr2 != IntPtr.Zero)
+				if (snapshot != IntPtr.Zero)
 				{
-					DppMWRelease(intPtr2);
-					intPtr2 = IntPtr.Zero;
+					DppMWRelease(snapshot);
+					snapshot = IntPtr.Zero;
 				}
 			}
 			return 0u;
