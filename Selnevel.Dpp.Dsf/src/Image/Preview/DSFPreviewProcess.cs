@@ -501,11 +501,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					Size padded = p.PreviewAreaSize.Padded(p.PaddingType, p.PaddingSize);
 					// The image is centred in the padded area. For example, a padded width of 1000
 					// and a display width of 801 give a left offset of ceil(99.5) = 100.
-					int num = (int)Math.Ceiling((double)(((float)padded.Width - p.PreviewDisplayRect.Width) / 2f));
-					int num2 = (int)Math.Ceiling((double)(((float)padded.Height - p.PreviewDisplayRect.Height) / 2f));
-					Rectangle rectangle = new Rectangle(num, num2, p.PreviewImageRect.Width, p.PreviewImageRect.Height);
-					rectangle.Offset(p.PreviewImageRect.X - p.PreviewDisplayRect.X, p.PreviewImageRect.Y - p.PreviewDisplayRect.Y);
-					Rectangle rectangle2 = new Rectangle(Point.Empty, p.PreviewAreaSize);
+					int offsetX = (int)Math.Ceiling((double)(((float)padded.Width - p.PreviewDisplayRect.Width) / 2f));
+					int offsetY = (int)Math.Ceiling((double)(((float)padded.Height - p.PreviewDisplayRect.Height) / 2f));
+					Rectangle imageRect = new Rectangle(offsetX, offsetY, p.PreviewImageRect.Width, p.PreviewImageRect.Height);
+					imageRect.Offset(p.PreviewImageRect.X - p.PreviewDisplayRect.X, p.PreviewImageRect.Y - p.PreviewDisplayRect.Y);
+					Rectangle visibleArea = new Rectangle(Point.Empty, p.PreviewAreaSize);
 					DPPSplitPaddingType paddingType = p.PaddingType;
 					// Top and Left padding shift the visible area by the padding size; Right and
 					// Bottom padding leave its origin at zero.
@@ -513,15 +513,15 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					{
 						if (paddingType == DPPSplitPaddingType.Left)
 						{
-							rectangle2.Offset(p.PaddingSize, 0);
+							visibleArea.Offset(p.PaddingSize, 0);
 						}
 					}
 					else
 					{
-						rectangle2.Offset(0, p.PaddingSize);
+						visibleArea.Offset(0, p.PaddingSize);
 					}
-					Rectangle rectangle3 = Rectangle.Intersect(rectangle2, rectangle);
-					Rectangle rectangle4 = p.PreviewImageRect;
+					Rectangle visibleImageRect = Rectangle.Intersect(visibleArea, imageRect);
+					Rectangle clippedRect = p.PreviewImageRect;
 					paddingType = p.PaddingType;
 					// For Top and Left padding the clipped part is at the start, so the rect is
 					// moved to keep the trailing part that is still visible. For Right and Bottom
@@ -529,26 +529,26 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					switch (paddingType)
 					{
 					case DPPSplitPaddingType.Top:
-						rectangle4.Y += rectangle4.Height - rectangle3.Height;
-						rectangle4.Height = rectangle3.Height;
+						clippedRect.Y += clippedRect.Height - visibleImageRect.Height;
+						clippedRect.Height = visibleImageRect.Height;
 						break;
 					case DPPSplitPaddingType.Left:
-						rectangle4.X += rectangle4.Width - rectangle3.Width;
-						rectangle4.Width = rectangle3.Width;
+						clippedRect.X += clippedRect.Width - visibleImageRect.Width;
+						clippedRect.Width = visibleImageRect.Width;
 						break;
 					case DPPSplitPaddingType.Right:
-						rectangle4.Width = rectangle3.Width;
+						clippedRect.Width = visibleImageRect.Width;
 						break;
 					case DPPSplitPaddingType.Bottom:
-						rectangle4.Height = rectangle3.Height;
+						clippedRect.Height = visibleImageRect.Height;
 						break;
 					}
 					// Divides by the zoom ratio to turn view pixels into source-image pixels. At
 					// ratio 0.5, a view x of 200 becomes source x 400.
-					Rectangle rectangle5 = new Rectangle((int)((float)rectangle4.X / p.PreviewImageRatio), (int)((float)rectangle4.Y / p.PreviewImageRatio), (int)((float)rectangle4.Width / p.PreviewImageRatio), (int)((float)rectangle4.Height / p.PreviewImageRatio));
+					Rectangle srcRect = new Rectangle((int)((float)clippedRect.X / p.PreviewImageRatio), (int)((float)clippedRect.Y / p.PreviewImageRatio), (int)((float)clippedRect.Width / p.PreviewImageRatio), (int)((float)clippedRect.Height / p.PreviewImageRatio));
 					// The same rect is used for both view and source. The destination is the
 					// visible clipped size in view pixels.
-					result = Tuple.Create<DppRect, DppRect, DppSize>(rectangle5.ConvertToDppRect(), rectangle5.ConvertToDppRect(), rectangle3.Size.ConvertToDppSize());
+					result = Tuple.Create<DppRect, DppRect, DppSize>(srcRect.ConvertToDppRect(), srcRect.ConvertToDppRect(), visibleImageRect.Size.ConvertToDppSize());
 				}
 				else
 				{
@@ -581,44 +581,44 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				if (p.PaddingType != DPPSplitPaddingType.None)
 				{
 					Size padded = p.PreviewAreaSize.Padded(p.PaddingType, p.PaddingSize);
-					int num = (int)Math.Ceiling((double)(((float)padded.Width - p.PreviewDisplayRect.Width) / 2f));
-					int num2 = (int)Math.Ceiling((double)(((float)padded.Height - p.PreviewDisplayRect.Height) / 2f));
-					Rectangle rectangle = new Rectangle(num, num2, p.PreviewImageRect.Width, p.PreviewImageRect.Height);
-					rectangle.Offset(p.PreviewImageRect.X - p.PreviewDisplayRect.X, p.PreviewImageRect.Y - p.PreviewDisplayRect.Y);
-					Rectangle rectangle2 = new Rectangle(Point.Empty, p.PreviewAreaSize);
+					int offsetX = (int)Math.Ceiling((double)(((float)padded.Width - p.PreviewDisplayRect.Width) / 2f));
+					int offsetY = (int)Math.Ceiling((double)(((float)padded.Height - p.PreviewDisplayRect.Height) / 2f));
+					Rectangle imageRect = new Rectangle(offsetX, offsetY, p.PreviewImageRect.Width, p.PreviewImageRect.Height);
+					imageRect.Offset(p.PreviewImageRect.X - p.PreviewDisplayRect.X, p.PreviewImageRect.Y - p.PreviewDisplayRect.Y);
+					Rectangle visibleArea = new Rectangle(Point.Empty, p.PreviewAreaSize);
 					DPPSplitPaddingType paddingType = p.PaddingType;
 					if (paddingType != DPPSplitPaddingType.Top)
 					{
 						if (paddingType == DPPSplitPaddingType.Left)
 						{
-							rectangle2.Offset(p.PaddingSize, 0);
+							visibleArea.Offset(p.PaddingSize, 0);
 						}
 					}
 					else
 					{
-						rectangle2.Offset(0, p.PaddingSize);
+						visibleArea.Offset(0, p.PaddingSize);
 					}
-					Rectangle rectangle3 = Rectangle.Intersect(rectangle2, rectangle);
-					Rectangle rectangle4 = p.PreviewImageRect;
+					Rectangle visibleImageRect = Rectangle.Intersect(visibleArea, imageRect);
+					Rectangle clippedRect = p.PreviewImageRect;
 					paddingType = p.PaddingType;
 					switch (paddingType)
 					{
 					case DPPSplitPaddingType.Top:
-						rectangle4.Y += rectangle4.Height - rectangle3.Height;
-						rectangle4.Height = rectangle3.Height;
+						clippedRect.Y += clippedRect.Height - visibleImageRect.Height;
+						clippedRect.Height = visibleImageRect.Height;
 						break;
 					case DPPSplitPaddingType.Left:
-						rectangle4.X += rectangle4.Width - rectangle3.Width;
-						rectangle4.Width = rectangle3.Width;
+						clippedRect.X += clippedRect.Width - visibleImageRect.Width;
+						clippedRect.Width = visibleImageRect.Width;
 						break;
 					case DPPSplitPaddingType.Right:
-						rectangle4.Width = rectangle3.Width;
+						clippedRect.Width = visibleImageRect.Width;
 						break;
 					case DPPSplitPaddingType.Bottom:
-						rectangle4.Height = rectangle3.Height;
+						clippedRect.Height = visibleImageRect.Height;
 						break;
 					}
-					return new Rectangle((int)((float)rectangle4.X), (int)((float)rectangle4.Y), (int)((float)rectangle4.Width), (int)((float)rectangle4.Height)).ConvertToDppRect();
+					return new Rectangle((int)((float)clippedRect.X), (int)((float)clippedRect.Y), (int)((float)clippedRect.Width), (int)((float)clippedRect.Height)).ConvertToDppRect();
 				}
 				result = p.PreviewImageRect.ConvertToDppRect();
 			}
