@@ -627,46 +627,46 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		private Tuple<DppRect, DppRect, DppSize> CorrectViewSrcRect(Tuple<DppRect, DppRect, DppSize> viewSrcDst)
 		{
-			uint num = 96u;
-			DppRect inRect = default(DppRect);
+			uint err = 96u;
+			DppRect imageRect = default(DppRect);
 			if (this.ParentImage != null)
 			{
 				// Property 196864 is read as the image rect; it is taken from the parent image
 				// when there is one, otherwise from this process.
-				num = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out inRect);
+				err = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out imageRect);
 			}
 			else
 			{
-				num = this.GetPropertyDataWithID(196864u, out inRect);
+				err = this.GetPropertyDataWithID(196864u, out imageRect);
 			}
 			Tuple<DppRect, DppRect, DppSize> result;
 			// If the property cannot be read, the rect is used without clamping.
-			if (num != 0u)
+			if (err != 0u)
 			{
 				result = viewSrcDst;
 			}
 			else
 			{
-				Rectangle inRect2 = inRect.ConvertToRectangle();
-				result = Tuple.Create<DppRect, DppRect, DppSize>(viewSrcDst.Item1.ConvertToRectangle().CorrectInRect(inRect2, Point.Empty).ConvertToDppRect(), viewSrcDst.Item2.ConvertToRectangle().CorrectInRect(inRect2, Point.Empty).ConvertToDppRect(), viewSrcDst.Item3);
+				Rectangle imageBounds = imageRect.ConvertToRectangle();
+				result = Tuple.Create<DppRect, DppRect, DppSize>(viewSrcDst.Item1.ConvertToRectangle().CorrectInRect(imageBounds, Point.Empty).ConvertToDppRect(), viewSrcDst.Item2.ConvertToRectangle().CorrectInRect(imageBounds, Point.Empty).ConvertToDppRect(), viewSrcDst.Item3);
 			}
 			return result;
 		}
 
 		protected DppRect CorrectViewScrollSrcRect(DppRect viewSrcDst)
 		{
-			uint num = 96u;
-			DppRect inRect = default(DppRect);
+			uint err = 96u;
+			DppRect imageRect = default(DppRect);
 			if (this.ParentImage != null)
 			{
-				num = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out inRect);
+				err = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out imageRect);
 			}
 			else
 			{
-				num = this.GetPropertyDataWithID(196864u, out inRect);
+				err = this.GetPropertyDataWithID(196864u, out imageRect);
 			}
 			DppRect result;
-			if (num != 0u)
+			if (err != 0u)
 			{
 				result = viewSrcDst;
 			}
@@ -674,9 +674,9 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				// The image rect is in source pixels, so it is scaled by the zoom ratio (1 when
 				// fitting) before the view-space rect is clamped into it.
-				float num2 = this.DevelopmentParameter.PreviewImageFit ? 1f : this.DevelopmentParameter.PreviewImageRatio;
-				Rectangle inRect2 = new Rectangle((int)(inRect.point.x * num2), (int)(inRect.point.y * num2), (int)(inRect.size.width * num2), (int)(inRect.size.height * num2));
-				result = viewSrcDst.ConvertToRectangle().CorrectInRect(inRect2, Point.Empty).ConvertToDppRect();
+				float scale = this.DevelopmentParameter.PreviewImageFit ? 1f : this.DevelopmentParameter.PreviewImageRatio;
+				Rectangle imageBounds = new Rectangle((int)(imageRect.point.x * scale), (int)(imageRect.point.y * scale), (int)(imageRect.size.width * scale), (int)(imageRect.size.height * scale));
+				result = viewSrcDst.ConvertToRectangle().CorrectInRect(imageBounds, Point.Empty).ConvertToDppRect();
 			}
 			return result;
 		}
