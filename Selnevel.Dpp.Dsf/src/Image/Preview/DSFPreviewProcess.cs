@@ -687,7 +687,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		/// </summary>
 		protected uint PreviewCreateImage(IntPtr imageRef)
 		{
-			bool flag = false;
+			bool keepHdrImage = false;
 			bool lockTaken = false;
 			try
 			{
@@ -699,26 +699,25 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				}
 				if (imageRef != IntPtr.Zero)
 				{
-					uint result = 2u;
+					uint err = 2u;
 					this.IsConvertedToSDR = false;
-					using (DSFImageObject dsfimageObject = new DSFImageObject(imageRef))
+					using (DSFImageObject imageObj = new DSFImageObject(imageRef))
 					{
-						uint? hdrProcessMode = dsfimageObject.HDRProcessMode;
+						uint? hdrProcessMode = imageObj.HDRProcessMode;
 						this.EventUpdateIsHDRSupport.Request();
-						uint? num = hdrProcessMode;
-						uint num2 = 1u;
-						if (num.GetValueOrDefault() == num2 && num != null)
+						uint hdrModeHdr = 1u;
+						if (hdrProcessMode.GetValueOrDefault() == hdrModeHdr && hdrProcessMode != null)
 						{
 							// HDR output is converted to SDR whenever the display cannot show it
 							// or the mode draws on a GDI bitmap (navigator, brush, copy stamp,
 							// crop/rotate).
 							if (!this.IsHDRSupport || this.processType == DSFPreviewProcessType.Navigator || this.ProcessType == DSFPreviewProcessType.Brush || this.ProcessType == DSFPreviewProcessType.CopyStamp || this.ProcessType == DSFPreviewProcessType.CropRotate)
 							{
-								result = dsfimageObject.ConvertImageHDRToSDR();
-								this.IsConvertedToSDR = dsfimageObject.IsConvertedToSDR;
-								if (IsError(result))
+								err = imageObj.ConvertImageHDRToSDR();
+								this.IsConvertedToSDR = imageObj.IsConvertedToSDR;
+								if (IsError(err))
 								{
-									return result;
+									return err;
 								}
 								DSF.SetColorProfileImage(this, imageRef);
 							}
@@ -726,7 +725,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 							{
 								// The image is kept as HDR; the second block below builds the
 								// image object that DrawToHDRView hands to the HDR view.
-								flag = true;
+								keepHdrImage = true;
 							}
 						}
 						else
@@ -735,10 +734,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 							// only in Normal and Multi modes, and only on SDR images.
 							if (this.ProcessType == DSFPreviewProcessType.Normal || this.ProcessType == DSFPreviewProcessType.Multi)
 							{
-								result = this.SetWarningHighlightShadowImage(imageRef);
-								if (IsError(result))
+								err = this.SetWarningHighlightShadowImage(imageRef);
+								if (IsError(err))
 								{
-									return result;
+									return err;
 								}
 							}
 							DSF.SetColorProfileImage(this, imageRef);
@@ -765,7 +764,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					this.imageObject.Dispose();
 				}
 				this.imageObject = null;
-				if (flag)
+				if (keepHdrImage)
 				{
 					IntPtr image = IntPtr.Zero;
 					// In split layouts GetPartialImage crops this preview's half. Its own
@@ -790,14 +789,14 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			bitmap = null;
 			if (imageRef != IntPtr.Zero)
 			{
-				uint num = 2u;
+				uint err = 2u;
 				if (this.ProcessType == DSFPreviewProcessType.Normal ||
 					this.ProcessType == DSFPreviewProcessType.Multi)
 				{
-					num = this.SetWarningHighlightShadowImage(imageRef);
-					if (IsError(num))
+					err = this.SetWarningHighlightShadowImage(imageRef);
+					if (IsError(err))
 					{
-						return num;
+						return err;
 					}
 				}
 				DSF.SetColorProfileImage(this, imageRef);
@@ -836,14 +835,14 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			if (bitmap != null)
 			{
 				// The placeholder is redrawn at its scaled (DPI-adjusted) size, then cached.
-				int num = bitmap.ScaledWidth();
-				int num2 = bitmap.ScaledHeight();
-				Bitmap bitmap2 = new Bitmap(num, num2);
-				Graphics graphics = Graphics.FromImage(bitmap2);
+				int scaledWidth = bitmap.ScaledWidth();
+				int scaledHeight = bitmap.ScaledHeight();
+				Bitmap scaledBitmap = new Bitmap(scaledWidth, scaledHeight);
+				Graphics graphics = Graphics.FromImage(scaledBitmap);
 				graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
-				graphics.DrawImage(bitmap, 0, 0, num, num2);
+				graphics.DrawImage(bitmap, 0, 0, scaledWidth, scaledHeight);
 				graphics.Dispose();
-				bitmap = bitmap2;
+				bitmap = scaledBitmap;
 			}
 			this.PreviewCacheImage(bitmap);
 		}
