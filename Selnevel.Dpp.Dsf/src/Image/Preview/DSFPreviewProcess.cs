@@ -866,27 +866,27 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				if (this.previewImage != null)
 				{
-					Rectangle rectangle = rect;
+					Rectangle destRect = rect;
 					// With split padding while zoomed, the bitmap covers only the visible part, so
 					// it is anchored to the bottom or right edge of the area when the padding is
 					// on that side.
 					if (this.DevelopmentParameter != null && !this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None)
 					{
-						Rectangle rectangle2 = new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize);
-						rectangle = Rectangle.Intersect(rectangle2, rect);
-						rectangle.Size = this.previewImage.Size;
+						Rectangle areaRect = new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize);
+						destRect = Rectangle.Intersect(areaRect, rect);
+						destRect.Size = this.previewImage.Size;
 						if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Bottom)
 						{
-							rectangle.Offset(0, rectangle2.Bottom - rectangle.Bottom);
+							destRect.Offset(0, areaRect.Bottom - destRect.Bottom);
 						}
 						else if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Right)
 						{
-							rectangle.Offset(rectangle2.Right - rectangle.Right, 0);
+							destRect.Offset(areaRect.Right - destRect.Right, 0);
 						}
 					}
 					// Source and destination sizes are equal, so the bitmap is drawn without
 					// scaling.
-					g.DrawImage(this.previewImage, rectangle, new Rectangle(0, 0, rectangle.Size.Width, rectangle.Size.Height), GraphicsUnit.Pixel);
+					g.DrawImage(this.previewImage, destRect, new Rectangle(0, 0, destRect.Size.Width, destRect.Size.Height), GraphicsUnit.Pixel);
 				}
 			}
 		}
@@ -902,16 +902,16 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				if (this.previewImage != null && this.DevelopmentParameter != null && !this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None)
 				{
-					Rectangle rectangle = new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize);
-					destRect = Rectangle.Intersect(rectangle, rect);
+					Rectangle areaRect = new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize);
+					destRect = Rectangle.Intersect(areaRect, rect);
 					destRect.Size = this.previewImage.Size;
 					if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Bottom)
 					{
-						destRect.Offset(0, rectangle.Bottom - destRect.Bottom);
+						destRect.Offset(0, areaRect.Bottom - destRect.Bottom);
 					}
 					else if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Right)
 					{
-						destRect.Offset(rectangle.Right - destRect.Right, 0);
+						destRect.Offset(areaRect.Right - destRect.Right, 0);
 					}
 				}
 			}
@@ -931,88 +931,88 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		/// </summary>
 		public void PartialDraw(Graphics g, Rectangle rect, Bitmap dyImage, Bitmap dxImage, Bitmap oldImage)
 		{
-			Rectangle rectangle = rect;
-			Rectangle rectangle2 = default(Rectangle);
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
+			Rectangle drawRect = rect;
+			Rectangle areaRect = default(Rectangle);
+			bool isPaddedZoom = false;
+			bool negativeX = false;
+			bool negativeY = false;
 			if (this.DevelopmentParameter != null)
 			{
-				flag = (!this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None);
-				flag2 = (this.DevelopmentParameter.OffsetScroll.X < 0);
-				flag3 = (this.DevelopmentParameter.OffsetScroll.Y < 0);
+				isPaddedZoom = (!this.DevelopmentParameter.PreviewImageFit && this.DevelopmentParameter.PaddingType != DPPSplitPaddingType.None);
+				negativeX = (this.DevelopmentParameter.OffsetScroll.X < 0);
+				negativeY = (this.DevelopmentParameter.OffsetScroll.Y < 0);
 			}
-			if (flag)
+			if (isPaddedZoom)
 			{
-				rectangle2 = Rectangle.Intersect(new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize), rect);
-				rectangle = rectangle2;
-				rectangle.Size = oldImage.Size;
+				areaRect = Rectangle.Intersect(new Rectangle(Point.Empty, this.DevelopmentParameter.PreviewAreaSize), rect);
+				drawRect = areaRect;
+				drawRect.Size = oldImage.Size;
 				if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Bottom)
 				{
-					rectangle.Offset(0, rectangle2.Bottom - rectangle.Bottom);
+					drawRect.Offset(0, areaRect.Bottom - drawRect.Bottom);
 				}
 				else if (this.DevelopmentParameter.PaddingType == DPPSplitPaddingType.Right)
 				{
-					rectangle.Offset(rectangle2.Right - rectangle.Right, 0);
+					drawRect.Offset(areaRect.Right - drawRect.Right, 0);
 				}
 			}
 			// The strip widths give the scroll distance. A missing strip means no movement on that
 			// axis.
-			int num = (dxImage == null) ? 0 : dxImage.Width;
-			int num2 = (dyImage == null) ? 0 : dyImage.Height;
+			int dx = (dxImage == null) ? 0 : dxImage.Width;
+			int dy = (dyImage == null) ? 0 : dyImage.Height;
 			if (oldImage != null)
 			{
-				Rectangle rect2 = rectangle;
+				Rectangle oldDestRect = drawRect;
 				// By default the old frame's region after the exposed strips is copied to the
 				// origin. For a negative scroll the copy goes the other way: from the origin to
 				// offset +dx or +dy.
-				Rectangle rect3 = new Rectangle(rectangle.X + num, rectangle.Y + num2, oldImage.Width - rectangle.X - num, oldImage.Height - rectangle.Y - num2);
-				if (flag2)
+				Rectangle oldSrcRect = new Rectangle(drawRect.X + dx, drawRect.Y + dy, oldImage.Width - drawRect.X - dx, oldImage.Height - drawRect.Y - dy);
+				if (negativeX)
 				{
-					rect2.X += num;
-					rect3.X = rectangle.X;
+					oldDestRect.X += dx;
+					oldSrcRect.X = drawRect.X;
 				}
-				if (flag3)
+				if (negativeY)
 				{
-					rect2.Y += num2;
-					rect3.Y = rectangle.Y;
+					oldDestRect.Y += dy;
+					oldSrcRect.Y = drawRect.Y;
 				}
-				rect2.Width = rect3.Width;
-				rect2.Height = rect3.Height;
-				g.DrawImage(oldImage, rect2, rect3, GraphicsUnit.Pixel);
+				oldDestRect.Width = oldSrcRect.Width;
+				oldDestRect.Height = oldSrcRect.Height;
+				g.DrawImage(oldImage, oldDestRect, oldSrcRect, GraphicsUnit.Pixel);
 			}
 			// The strips are placed in the clipped area, not in the rect resized to the old image.
-			if (flag)
+			if (isPaddedZoom)
 			{
-				rectangle = rectangle2;
+				drawRect = areaRect;
 			}
 			if (dyImage != null)
 			{
-				Rectangle destRect = rectangle;
-				if (flag2)
+				Rectangle dyDestRect = drawRect;
+				if (negativeX)
 				{
-					destRect.X += num;
+					dyDestRect.X += dx;
 				}
 				// For a positive Y scroll the horizontal strip goes at the bottom. For example, a
 				// height of 600 and dy = 40 put it at y = 560.
-				if (!flag3)
+				if (!negativeY)
 				{
-					destRect.Y += rectangle.Height - num2;
+					dyDestRect.Y += drawRect.Height - dy;
 				}
-				destRect.Width -= num;
-				destRect.Height = num2;
-				g.DrawImage(dyImage, destRect, new Rectangle(0, 0, dyImage.Width, dyImage.Height), GraphicsUnit.Pixel);
+				dyDestRect.Width -= dx;
+				dyDestRect.Height = dy;
+				g.DrawImage(dyImage, dyDestRect, new Rectangle(0, 0, dyImage.Width, dyImage.Height), GraphicsUnit.Pixel);
 			}
 			if (dxImage != null)
 			{
-				Rectangle destRect2 = rectangle;
+				Rectangle dxDestRect = drawRect;
 				// For a positive X scroll the vertical strip goes at the right edge.
-				if (!flag2)
+				if (!negativeX)
 				{
-					destRect2.X += rectangle.Width - num;
+					dxDestRect.X += drawRect.Width - dx;
 				}
-				destRect2.Width = num;
-				g.DrawImage(dxImage, destRect2, new Rectangle(0, 0, dxImage.Width, dxImage.Height), GraphicsUnit.Pixel);
+				dxDestRect.Width = dx;
+				g.DrawImage(dxImage, dxDestRect, new Rectangle(0, 0, dxImage.Width, dxImage.Height), GraphicsUnit.Pixel);
 			}
 		}
 
