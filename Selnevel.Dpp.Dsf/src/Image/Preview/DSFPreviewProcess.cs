@@ -1019,23 +1019,23 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		public uint GetThumbnailID(out ulong thumbnailID)
 		{
 			thumbnailID = 0UL;
-			IntPtr zero = IntPtr.Zero;
+			IntPtr thumbnailHandle = IntPtr.Zero;
 			uint result;
 			try
 			{
-				uint num = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out zero, out thumbnailID);
-				if (num != 0u)
+				uint err = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out thumbnailHandle, out thumbnailID);
+				if (err != 0u)
 				{
 					thumbnailID = 0UL;
-					result = num;
+					result = err;
 					return result;
 				}
 			}
 			finally
 			{
 				// The thumbnail-process info handle is released even when the call fails.
-				DppMWRelease(zero);
-				zero = IntPtr.Zero;
+				DppMWRelease(thumbnailHandle);
+				thumbnailHandle = IntPtr.Zero;
 			}
 			result = 0u;
 			return result;
@@ -1049,62 +1049,62 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		protected uint CreateSnapshot(out IntPtr snapShot)
 		{
 			snapShot = IntPtr.Zero;
-			uint num = 2u;
+			uint err = 2u;
 			uint result;
-			if (IsError(num = DppMWCreateProcessSnapshot(this.procHandle, 0UL, out snapShot)))
+			if (IsError(err = DppMWCreateProcessSnapshot(this.procHandle, 0UL, out snapShot)))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
 				int developParameterPreviewRatio = this.GetDevelopParameterPreviewRatio();
-				if (IsError(num = DppMWSetPropertyDataWithIDValue(snapShot, 0UL, 197120u, 0, 4, (object)developParameterPreviewRatio)))
+				if (IsError(err = DppMWSetPropertyDataWithIDValue(snapShot, 0UL, 197120u, 0, 4, (object)developParameterPreviewRatio)))
 				{
-					result = num;
+					result = err;
 				}
 				else
 				{
-					DppSize propertyData = default(DppSize);
+					DppSize developSize = default(DppSize);
 					if (this.DevelopmentParameter.PreviewImageFit)
 					{
-						propertyData = this.DevelopmentParameter.DstSize;
+						developSize = this.DevelopmentParameter.DstSize;
 					}
 					else
 					{
-						DppRect propertyData2 = default(DppRect);
-						num = this.GetPropertyDataWithID(196864u, out propertyData2);
+						DppRect imageRect = default(DppRect);
+						err = this.GetPropertyDataWithID(196864u, out imageRect);
 						// If the image rect cannot be read, the full size falls back to zero and
 						// the develop size becomes 0x0.
-						if (IsError(num))
+						if (IsError(err))
 						{
-							propertyData2 = default(DppRect);
+							imageRect = default(DppRect);
 						}
-						this.imageFullSize = propertyData2.size;
+						this.imageFullSize = imageRect.size;
 						// Develop size is the full image size scaled by the zoom ratio. For
 						// example, 6000x4000 at 0.25 gives 1500x1000.
-						propertyData.width = Convert.ToInt32((float)this.imageFullSize.width * this.DevelopmentParameter.PreviewImageRatio);
-						propertyData.height = Convert.ToInt32((float)this.imageFullSize.height * this.DevelopmentParameter.PreviewImageRatio);
+						developSize.width = Convert.ToInt32((float)this.imageFullSize.width * this.DevelopmentParameter.PreviewImageRatio);
+						developSize.height = Convert.ToInt32((float)this.imageFullSize.height * this.DevelopmentParameter.PreviewImageRatio);
 					}
-					if (IsError(num = DppMWSetPropertyDataWithID<DppSize>(snapShot, 0UL, 197121u, 0, propertyData)))
+					if (IsError(err = DppMWSetPropertyDataWithID<DppSize>(snapShot, 0UL, 197121u, 0, developSize)))
 					{
-						result = num;
+						result = err;
 					}
 					else
 					{
-						DppRect propertyData3 = default(DppRect);
+						DppRect srcRect = default(DppRect);
 						if (this.DevelopmentParameter.PreviewImageFit)
 						{
-							propertyData3.point.x = 0;
-							propertyData3.point.y = 0;
-							propertyData3.size = propertyData;
+							srcRect.point.x = 0;
+							srcRect.point.y = 0;
+							srcRect.size = developSize;
 						}
 						else
 						{
-							propertyData3 = this.DevelopmentParameter.SrcRect;
+							srcRect = this.DevelopmentParameter.SrcRect;
 						}
-						if (IsError(num = DppMWSetPropertyDataWithID<DppRect>(snapShot, 0UL, 197122u, 0, propertyData3)))
+						if (IsError(err = DppMWSetPropertyDataWithID<DppRect>(snapShot, 0UL, 197122u, 0, srcRect)))
 						{
-							result = num;
+							result = err;
 						}
 						else
 						{
@@ -1130,22 +1130,22 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			else
 			{
-				uint num = 2u;
+				uint err = 2u;
 				// Refreshes the view, source and destination rects first, so the fresh snapshot
 				// reflects the current view.
-				num = this.UpdateDevelopParameterPreviewImageArea();
-				IntPtr zero = IntPtr.Zero;
-				bool flag = false;
+				err = this.UpdateDevelopParameterPreviewImageArea();
+				IntPtr currentSnapshot = IntPtr.Zero;
+				bool isSame = false;
 				bool result2;
 				try
 				{
-					num = this.CreateSnapshot(out zero);
-					if (IsError(num) || zero == IntPtr.Zero)
+					err = this.CreateSnapshot(out currentSnapshot);
+					if (IsError(err) || currentSnapshot == IntPtr.Zero)
 					{
 						result2 = false;
 						return result2;
 					}
-					if (IsError(num = DppMWProcessSnapshotCompare(zero, inSnapshot, DppProcessSnapshotCompareType.ProcessImage, ref flag)))
+					if (IsError(err = DppMWProcessSnapshotCompare(currentSnapshot, inSnapshot, DppProcessSnapshotCompareType.ProcessImage, ref isSame)))
 					{
 						result2 = false;
 						return result2;
@@ -1153,13 +1153,13 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (currentSnapshot != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(currentSnapshot);
+						currentSnapshot = IntPtr.Zero;
 					}
 				}
-				result = flag;
+				result = isSame;
 			}
 			return result;
 		}
@@ -1175,15 +1175,15 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			{
 				// A native quality code from 0 to 3 maps to Half, Low, Normal and High; a read
 				// error or an unknown code gives Normal.
-				uint inPropertyData = 2u;
-				uint num = DppMWGetPropertyDataWithID<uint>(image, 0UL, 983808u, 0, out inPropertyData);
-				if (IsError(num))
+				uint qualityCode = 2u;
+				uint err = DppMWGetPropertyDataWithID<uint>(image, 0UL, 983808u, 0, out qualityCode);
+				if (IsError(err))
 				{
 					result = DSFDevelopQuality.Normal;
 				}
 				else
 				{
-					switch (inPropertyData)
+					switch (qualityCode)
 					{
 					case 0u:
 						result = DSFDevelopQuality.Half;
@@ -1223,30 +1223,30 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			float previewImageRatio = this.DevelopmentParameter.PreviewImageRatio;
 			srcRect = default(DppRect);
 			dstSize = default(DppSize);
-			uint num = 2u;
+			uint err = 2u;
 			uint result;
 			if (this.DevelopmentParameter.PreviewImageFit)
 			{
-				DppRect propertyData = default(DppRect);
+				DppRect imageRect = default(DppRect);
 				if (this.ParentImage != null)
 				{
-					num = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out propertyData);
+					err = this.ParentImage.GetPropertyDataWithID<DppRect>(196864u, out imageRect);
 				}
 				else
 				{
-					num = this.GetPropertyDataWithID(196864u, out propertyData);
+					err = this.GetPropertyDataWithID(196864u, out imageRect);
 				}
-				if (IsError(num))
+				if (IsError(err))
 				{
-					result = num;
+					result = err;
 				}
 				else
 				{
 					// An empty image rect returns success and leaves the source and destination
 					// empty.
-					if (!propertyData.IsEmpty())
+					if (!imageRect.IsEmpty())
 					{
-						DppRect empty = default(DppRect);
+						DppRect fitRect = default(DppRect);
 						double scale = DPPPreviewRegistryScales.Scale100;
 						dstSize = previewAreaSize.ConvertToDppSize();
 						// The fit area is shrunk on every side by the margin, then enlarged by the
@@ -1263,19 +1263,19 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 							dstSize.height += this.DevelopmentParameter.PaddingSize;
 							break;
 						}
-						num = DppMWCalculateImageFitRect(dstSize, propertyData.size, out empty, ref scale);
-						if (IsError(num))
+						err = DppMWCalculateImageFitRect(dstSize, imageRect.size, out fitRect, ref scale);
+						if (IsError(err))
 						{
-							result = num;
+							result = err;
 							return result;
 						}
-						srcRect.point = propertyData.point;
-						srcRect.size = propertyData.size;
-						if (!empty.size.IsEmpty())
+						srcRect.point = imageRect.point;
+						srcRect.size = imageRect.size;
+						if (!fitRect.size.IsEmpty())
 						{
 							// Navigator keeps the whole area size; other modes use the fitted
 							// image size.
-							dstSize = ((this.processType == DSFPreviewProcessType.Navigator) ? dstSize : empty.size);
+							dstSize = ((this.processType == DSFPreviewProcessType.Navigator) ? dstSize : fitRect.size);
 						}
 					}
 					result = 0u;
@@ -1313,16 +1313,16 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		private bool SetOriginalImageArea()
 		{
-			DppRect inPropertyData = default(DppRect);
-			uint propertyDataWithID = this.GetPropertyDataWithID(196864u, out inPropertyData);
+			DppRect imageRect = default(DppRect);
+			uint err = this.GetPropertyDataWithID(196864u, out imageRect);
 			bool result;
-			if (IsError(propertyDataWithID) || inPropertyData.IsEmpty())
+			if (IsError(err) || imageRect.IsEmpty())
 			{
 				result = false;
 			}
 			else
 			{
-				this.OriginalImageRect = inPropertyData.ConvertToRectangle();
+				this.OriginalImageRect = imageRect.ConvertToRectangle();
 				result = true;
 			}
 			return result;
