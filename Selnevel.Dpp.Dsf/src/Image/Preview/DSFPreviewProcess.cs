@@ -1544,74 +1544,74 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public uint CropRotateProcessCropRotateImage(double arbitraryAngle, out Rectangle cropRect, out bool isUserCrop)
 		{
-			uint result = 2u;
+			uint err = 2u;
 			cropRect = Rectangle.Empty;
 			isUserCrop = false;
-			IntPtr intPtr = IntPtr.Zero;
-			uint result2;
+			IntPtr image = IntPtr.Zero;
+			uint result;
 			try
 			{
 				// Caches the full size, valid rect and user-crop flag, which
 				// CropRotateGetCropRotateInfo returns without calling into the native layer.
-				result = DppMWCropRotateProcessCropRotateImage(this.procHandle, arbitraryAngle, out intPtr, out this.imageFullSize, out this.validRect, out this.isUserCrop);
-				if (IsError(result))
+				err = DppMWCropRotateProcessCropRotateImage(this.procHandle, arbitraryAngle, out image, out this.imageFullSize, out this.validRect, out this.isUserCrop);
+				if (IsError(err))
 				{
-					result2 = result;
-					return result2;
+					result = err;
+					return result;
 				}
 				isUserCrop = this.isUserCrop;
 				cropRect = this.validRect.ConvertToRectangle();
-				this.SetPreviewImage(intPtr, this.RequestSize.ConvertToDppSize());
+				this.SetPreviewImage(image, this.RequestSize.ConvertToDppSize());
 			}
 			finally
 			{
-				if (intPtr != IntPtr.Zero)
+				if (image != IntPtr.Zero)
 				{
-					DppMWRelease(intPtr);
-					intPtr = IntPtr.Zero;
+					DppMWRelease(image);
+					image = IntPtr.Zero;
 				}
 			}
-			result2 = 0u;
-			return result2;
+			result = 0u;
+			return result;
 		}
 
 		public uint CropRotateGetCropRotateInfo(out Size fullviewSize, out Rectangle validRect, out bool isUserCrop)
 		{
-			uint num = 0u;
+			uint err = 0u;
 			fullviewSize = this.imageFullSize.ConvertToSize();
 			validRect = this.validRect.ConvertToRectangle();
 			isUserCrop = this.isUserCrop;
-			return num;
+			return err;
 		}
 
 		public uint CropRotateGetCropRotateInfo(double arbitraryAngle, out Size fullviewSize, out Size imageSize, out Rectangle validRect, out bool isUserCrop)
 		{
-			DppSize size = default(DppSize);
-			DppSize inImageSize = default(DppSize);
-			DppRect inValidRect = default(DppRect);
+			DppSize dppFullviewSize = default(DppSize);
+			DppSize dppImageSize = default(DppSize);
+			DppRect dppValidRect = default(DppRect);
 			isUserCrop = false;
-			uint result = DppMWCropRotateGetCropRotateInfoEx(this.procHandle, arbitraryAngle, out size, out inImageSize, out inValidRect, out isUserCrop);
-			fullviewSize = size.ConvertToSize();
-			imageSize = inImageSize.ConvertToSize();
-			validRect = inValidRect.ConvertToRectangle();
+			uint result = DppMWCropRotateGetCropRotateInfoEx(this.procHandle, arbitraryAngle, out dppFullviewSize, out dppImageSize, out dppValidRect, out isUserCrop);
+			fullviewSize = dppFullviewSize.ConvertToSize();
+			imageSize = dppImageSize.ConvertToSize();
+			validRect = dppValidRect.ConvertToRectangle();
 			return result;
 		}
 
 		public uint SetCropRectangle(Rectangle cropRect)
 		{
-			uint num = 2u;
+			uint err = 2u;
 			DppRect dppRect = cropRect.ConvertToDppRect();
 			// After a new crop rect is stored, the cached crop/rotate info is refreshed from the
 			// native layer.
-			num = this.SetPropertyDataWithID(196864u, (object)dppRect);
+			err = this.SetPropertyDataWithID(196864u, (object)dppRect);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
-			else if (IsError(num = DppMWCropRotateGetCropRotateInfo(this.procHandle, out this.imageFullSize, out this.validRect, out this.isUserCrop)))
+			else if (IsError(err = DppMWCropRotateGetCropRotateInfo(this.procHandle, out this.imageFullSize, out this.validRect, out this.isUserCrop)))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
@@ -1624,45 +1624,45 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			// This size is also used for the invalid-image placeholder after crop/rotate.
 			this.RequestSize = viewSize;
-			DppSize viewSize2 = viewSize.ConvertToDppSize();
-			return DppMWCropRotateNotifyImageViewSize(this.procHandle, viewSize2);
+			DppSize dppViewSize = viewSize.ConvertToDppSize();
+			return DppMWCropRotateNotifyImageViewSize(this.procHandle, dppViewSize);
 		}
 
 		public bool CropRotateCheckPosition(Point point, Rectangle cropRect)
 		{
-			bool result = false;
-			uint num = DppMWCropRotateCheckPosition(this.procHandle, point.ConvertToDppPoint(), out result);
-			bool result2;
-			if (IsError(num))
+			bool isOnImage = false;
+			uint err = DppMWCropRotateCheckPosition(this.procHandle, point.ConvertToDppPoint(), out isOnImage);
+			bool result;
+			if (IsError(err))
 			{
-				result2 = false;
+				result = false;
 			}
 			else
 			{
-				result2 = result;
+				result = isOnImage;
 			}
-			return result2;
+			return result;
 		}
 
 		public uint CropRotateAdjustPosition(Rectangle cropRect, Point fixedPoint, Point mousePoint, out Rectangle adjustRect)
 		{
 			adjustRect = Rectangle.Empty;
-			DppPoint dppPoint = mousePoint.ConvertToDppPoint();
-			uint num = DppMWCropRotateAdjustPosition(this.procHandle, fixedPoint.ConvertToDppPoint(), out dppPoint);
+			DppPoint adjustedPoint = mousePoint.ConvertToDppPoint();
+			uint err = DppMWCropRotateAdjustPosition(this.procHandle, fixedPoint.ConvertToDppPoint(), out adjustedPoint);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
 				DppRect dppRect = default(DppRect);
 				// Builds an inclusive rect between the fixed and adjusted points, with each side
 				// at least 8. For example, points (10,10) and (12,30) give 8x21.
-				dppRect.point.x = Math.Min(fixedPoint.X, dppPoint.x);
-				dppRect.point.y = Math.Min(fixedPoint.Y, dppPoint.y);
-				dppRect.size.width = Math.Abs(fixedPoint.X - dppPoint.x) + 1;
-				dppRect.size.height = Math.Abs(fixedPoint.Y - dppPoint.y) + 1;
+				dppRect.point.x = Math.Min(fixedPoint.X, adjustedPoint.x);
+				dppRect.point.y = Math.Min(fixedPoint.Y, adjustedPoint.y);
+				dppRect.size.width = Math.Abs(fixedPoint.X - adjustedPoint.x) + 1;
+				dppRect.size.height = Math.Abs(fixedPoint.Y - adjustedPoint.y) + 1;
 				if (dppRect.size.width < 8)
 				{
 					dppRect.size.width = 8;
@@ -1681,11 +1681,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			adjustRect = Rectangle.Empty;
 			DppRect dppRect = cropRect.ConvertToDppRect();
-			uint num = DppMWCropRotateAdjustXY(this.procHandle, currentCropRect.ConvertToDppRect(), out dppRect);
+			uint err = DppMWCropRotateAdjustXY(this.procHandle, currentCropRect.ConvertToDppRect(), out dppRect);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
@@ -1699,11 +1699,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			adjustRect = Rectangle.Empty;
 			DppRect dppRect = cropRect.ConvertToDppRect();
-			uint num = DppMWCropRotateAdjustWH(this.procHandle, currentCropRect.ConvertToDppRect(), out dppRect);
+			uint err = DppMWCropRotateAdjustWH(this.procHandle, currentCropRect.ConvertToDppRect(), out dppRect);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
@@ -1715,12 +1715,12 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public uint CropRotateAdjustCircularMask(DppCircularInfo circularInfo, out DppCircularInfo adjustCircularInfo)
 		{
-			uint num = DppMWCropRotateAdjustCircularMask(this.procHandle, circularInfo, out adjustCircularInfo);
+			uint err = DppMWCropRotateAdjustCircularMask(this.procHandle, circularInfo, out adjustCircularInfo);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
 				adjustCircularInfo = default(DppCircularInfo);
-				result = num;
+				result = err;
 			}
 			else
 			{
@@ -1739,11 +1739,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				y = ratioY
 			};
 			DppRect inCropRect = cropRect.ConvertToDppRect();
-			uint num = DppMWCropRotateAdjustRatio(this.procHandle, (DppImageCropRatioList)cropRatio, ratio, out inCropRect);
+			uint err = DppMWCropRotateAdjustRatio(this.procHandle, (DppImageCropRatioList)cropRatio, ratio, out inCropRect);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
