@@ -1767,38 +1767,38 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inSrcImageRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inSrcImageRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inSrcImageRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
 					DppPoint srcPoint = srcStampPoint.ConvertToDppPoint();
 					DppPoint dstPoint = dstStampPoint.ConvertToDppPoint();
-					num = DppMWApplyCopyStamp(this.procHandle, srcPoint, dstPoint, inSrcImageRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWApplyCopyStamp(this.procHandle, srcPoint, dstPoint, inSrcImageRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -1810,38 +1810,38 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inSrcImageRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inSrcImageRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inSrcImageRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
 					DppPoint srcPoint = srcStampPoint.ConvertToDppPoint();
 					DppPoint dstPoint = dstStampPoint.ConvertToDppPoint();
-					num = DppMWApplyLineCopyStamp(this.procHandle, srcPoint, dstPoint, inSrcImageRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWApplyLineCopyStamp(this.procHandle, srcPoint, dstPoint, inSrcImageRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -1853,38 +1853,38 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inAreaRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
 					DppDustReductionType mode = isDustReductionLight ? DppDustReductionType.Light : DppDustReductionType.Dark;
 					DppPoint position = dstStampPoint.ConvertToDppPoint();
-					num = DppMWApplyDustReduction(this.procHandle, mode, position, inAreaRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWApplyDustReduction(this.procHandle, mode, position, inAreaRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -1906,36 +1906,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inAreaRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
-					num = DppMWRevertCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWRevertCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -1947,36 +1947,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inAreaRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
-					num = DppMWUndoCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWUndoCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -1988,36 +1988,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inAreaRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
-					num = DppMWRedoCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWRedoCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -2029,36 +2029,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect inAreaRect = default(DppRect);
 			DppSize inDstImageSize = default(DppSize);
-			uint num = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
+			uint err = this.CopyStampCalcStampPositionDevelopArea(ref inAreaRect, ref inDstImageSize);
 			uint result;
-			if (IsError(num))
+			if (IsError(err))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr image = IntPtr.Zero;
 				try
 				{
-					num = DppMWApplyAllCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out zero);
-					if (IsError(num))
+					err = DppMWApplyAllCopyStamp(this.procHandle, inAreaRect, inDstImageSize, out image);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
-					num = this.SetPreviewImage(zero, inDstImageSize);
-					if (IsError(num))
+					err = this.SetPreviewImage(image, inDstImageSize);
+					if (IsError(err))
 					{
-						result = num;
+						result = err;
 						return result;
 					}
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (image != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(image);
+						image = IntPtr.Zero;
 					}
 				}
 				result = 0u;
@@ -2075,31 +2075,31 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		{
 			DppRect viewRect = default(DppRect);
 			DppRect srcRect = default(DppRect);
-			DppSize size = default(DppSize);
-			uint num = this.CalcPreviewRect(out viewRect, out srcRect, out size);
+			DppSize dstSize = default(DppSize);
+			uint err = this.CalcPreviewRect(out viewRect, out srcRect, out dstSize);
 			if (!this.DevelopmentParameter.PreviewImageFit)
 			{
-				DppRect propertyData = default(DppRect);
-				num = this.GetPropertyDataWithID(196864u, out propertyData);
-				if (!IsError(num))
+				DppRect imageRect = default(DppRect);
+				err = this.GetPropertyDataWithID(196864u, out imageRect);
+				if (!IsError(err))
 				{
 					// Clamps the right edge: source x 900 and width 200 with an image ending at
 					// 1000 give width 100.
-					if (srcRect.point.x + srcRect.size.width > propertyData.point.x + propertyData.size.width)
+					if (srcRect.point.x + srcRect.size.width > imageRect.point.x + imageRect.size.width)
 					{
-						srcRect.size.width = propertyData.point.x + propertyData.size.width - srcRect.point.x;
+						srcRect.size.width = imageRect.point.x + imageRect.size.width - srcRect.point.x;
 					}
-					if (srcRect.point.y + srcRect.size.height > propertyData.point.y + propertyData.size.height)
+					if (srcRect.point.y + srcRect.size.height > imageRect.point.y + imageRect.size.height)
 					{
-						srcRect.size.height = propertyData.point.y + propertyData.size.height - srcRect.point.y;
+						srcRect.size.height = imageRect.point.y + imageRect.size.height - srcRect.point.y;
 					}
 				}
-				size.width = (int)((float)srcRect.size.width * this.DevelopmentParameter.PreviewImageRatio);
-				size.height = (int)((float)srcRect.size.height * this.DevelopmentParameter.PreviewImageRatio);
+				dstSize.width = (int)((float)srcRect.size.width * this.DevelopmentParameter.PreviewImageRatio);
+				dstSize.height = (int)((float)srcRect.size.height * this.DevelopmentParameter.PreviewImageRatio);
 			}
 			srcImageRect = srcRect;
-			dstImageSize = size;
-			return num;
+			dstImageSize = dstSize;
+			return err;
 		}
 
 		public void SetWarningHighlightShadowInfo(DSFPreviewWarningHighlightShadowInfo highlightShadowInfo)
