@@ -2147,36 +2147,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr diffArray = IntPtr.Zero;
 				try
 				{
-					uint num = 2u;
-					if (IsError(num = DppMWCreateNumberArray(out zero)))
+					uint err = 2u;
+					if (IsError(err = DppMWCreateNumberArray(out diffArray)))
 					{
-						result = num;
+						result = err;
 					}
-					else if (IsError(num = DppMWCompareRecipes(this.ProcessHandle, previewProcess.procHandle, zero)))
+					else if (IsError(err = DppMWCompareRecipes(this.ProcessHandle, previewProcess.procHandle, diffArray)))
 					{
-						result = num;
+						result = err;
 					}
 					else
 					{
-						int num2 = 0;
-						if (IsError(num = DppMWGetArrayCount(zero, out num2)))
+						int count = 0;
+						if (IsError(err = DppMWGetArrayCount(diffArray, out count)))
 						{
-							result = num;
+							result = err;
 						}
 						else
 						{
-							for (int i = 0; i < num2; i++)
+							for (int i = 0; i < count; i++)
 							{
-								uint item = 0u;
-								if (IsError(num = DppMWGetNumberArrayItem(zero, (uint)i, out item)))
+								uint propertyID = 0u;
+								if (IsError(err = DppMWGetNumberArrayItem(diffArray, (uint)i, out propertyID)))
 								{
-									result = num;
+									result = err;
 									return result;
 								}
-								diffPropertyIDList.Add(item);
+								diffPropertyIDList.Add(propertyID);
 							}
 							result = 0u;
 						}
@@ -2184,10 +2184,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (diffArray != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(diffArray);
+						diffArray = IntPtr.Zero;
 					}
 				}
 			}
@@ -2208,36 +2208,36 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			else
 			{
-				IntPtr zero = IntPtr.Zero;
+				IntPtr diffArray = IntPtr.Zero;
 				try
 				{
-					uint num = 2u;
-					if (IsError(num = DppMWCreateNumberArray(out zero)))
+					uint err = 2u;
+					if (IsError(err = DppMWCreateNumberArray(out diffArray)))
 					{
-						result = num;
+						result = err;
 					}
-					else if (IsError(num = DppMWCompareRecipes(this.ProcessHandle, procHandle, zero)))
+					else if (IsError(err = DppMWCompareRecipes(this.ProcessHandle, procHandle, diffArray)))
 					{
-						result = num;
+						result = err;
 					}
 					else
 					{
-						int num2 = 0;
-						if (IsError(num = DppMWGetArrayCount(zero, out num2)))
+						int count = 0;
+						if (IsError(err = DppMWGetArrayCount(diffArray, out count)))
 						{
-							result = num;
+							result = err;
 						}
 						else
 						{
-							for (int i = 0; i < num2; i++)
+							for (int i = 0; i < count; i++)
 							{
-								uint item = 0u;
-								if (IsError(num = DppMWGetNumberArrayItem(zero, (uint)i, out item)))
+								uint propertyID = 0u;
+								if (IsError(err = DppMWGetNumberArrayItem(diffArray, (uint)i, out propertyID)))
 								{
-									result = num;
+									result = err;
 									return result;
 								}
-								diffPropertyIDList.Add(item);
+								diffPropertyIDList.Add(propertyID);
 							}
 							result = 0u;
 						}
@@ -2245,10 +2245,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				}
 				finally
 				{
-					if (zero != IntPtr.Zero)
+					if (diffArray != IntPtr.Zero)
 					{
-						DppMWRelease(zero);
-						zero = IntPtr.Zero;
+						DppMWRelease(diffArray);
+						diffArray = IntPtr.Zero;
 					}
 				}
 			}
@@ -2270,18 +2270,18 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			};
 			DppPoint dppPoint = mousePoint.ConvertToDppPoint();
 			uint result;
-			uint num;
-			if (IsError(num = DppMWGetFullviewRGB(this.procHandle, 0UL, dppPoint, out dppRGB)))
+			uint err;
+			if (IsError(err = DppMWGetFullviewRGB(this.procHandle, 0UL, dppPoint, out dppRGB)))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
 				if (dppRGB.bitsPerSample == 16u)
 				{
 					uint? hdrProcessMode = this.HDRProcessMode;
-					uint num2 = 1u;
-					if (hdrProcessMode.GetValueOrDefault() == num2 && hdrProcessMode != null)
+					uint hdrModeHdr = 1u;
+					if (hdrProcessMode.GetValueOrDefault() == hdrModeHdr && hdrProcessMode != null)
 					{
 						// In HDR, 16-bit samples are scaled to 10 bits ((v+1)/64-1, so 65535
 						// becomes 1023); otherwise to 8 bits ((v+1)/256-1, so 65535 becomes 255).
@@ -2322,9 +2322,9 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					}
 				}
 				uint? hdrProcessMode2 = this.HDRProcessMode;
-				num = 1u;
+				uint hdrModeHdrForClamp = 1u;
 				// Clamps the final value to 10 bits in HDR mode and to 8 bits otherwise.
-				if (hdrProcessMode2.GetValueOrDefault() == num && hdrProcessMode2 != null)
+				if (hdrProcessMode2.GetValueOrDefault() == hdrModeHdrForClamp && hdrProcessMode2 != null)
 				{
 					dppRGB.R = DPPUtility.Clamp<uint>(dppRGB.R, 0u, 1023u);
 					dppRGB.G = DPPUtility.Clamp<uint>(dppRGB.G, 0u, 1023u);
@@ -2350,14 +2350,14 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			uint result;
 			if (developImage)
 			{
-				ulong num = 0UL;
-				uint num2 = this.GetThumbnailID(out num);
-				if (IsError(num2))
+				ulong thumbnailID = 0UL;
+				uint err = this.GetThumbnailID(out thumbnailID);
+				if (IsError(err))
 				{
-					result = num2;
+					result = err;
 					return result;
 				}
-				this.EventPreviewImageChanged.Request(num);
+				this.EventPreviewImageChanged.Request(thumbnailID);
 			}
 			result = 0u;
 			return result;
@@ -2366,19 +2366,19 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		private uint GetImageFileType(out DSFFileType fileType)
 		{
 			fileType = DSFFileType.Invalid;
-			IntPtr zero = IntPtr.Zero;
+			IntPtr thumbnailHandle = IntPtr.Zero;
 			uint result;
 			try
 			{
-				uint num = 2u;
-				ulong num2 = 0UL;
-				if (IsError(num = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out zero, out num2)))
+				uint err = 2u;
+				ulong thumbnailID = 0UL;
+				if (IsError(err = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out thumbnailHandle, out thumbnailID)))
 				{
-					result = num;
+					result = err;
 				}
-				else if (IsError(num = this.GetFileType(zero, num2, out fileType)))
+				else if (IsError(err = this.GetFileType(thumbnailHandle, thumbnailID, out fileType)))
 				{
-					result = num;
+					result = err;
 				}
 				else
 				{
@@ -2387,8 +2387,8 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			finally
 			{
-				DppMWRelease(zero);
-				zero = IntPtr.Zero;
+				DppMWRelease(thumbnailHandle);
+				thumbnailHandle = IntPtr.Zero;
 			}
 			return result;
 		}
@@ -2415,34 +2415,34 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public override string GetFullName()
 		{
-			ulong num = 0UL;
-			IntPtr zero = IntPtr.Zero;
+			ulong thumbnailID = 0UL;
+			IntPtr thumbnailHandle = IntPtr.Zero;
 			string result;
 			try
 			{
-				uint num2 = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out zero, out num);
-				if (IsError(num2))
+				uint err = DppMWPreviewProcessCopyThumbnailProcessInfo(this.procHandle, out thumbnailHandle, out thumbnailID);
+				if (IsError(err))
 				{
 					result = string.Empty;
 				}
 				else
 				{
-					string inFilePath = string.Empty;
-					ulong num3 = 0UL;
-					num2 = DppMWThumbnailProcessGetThumbnailPathAndExtensionTypeWithID(zero, num, 1024, out inFilePath, out num3);
-					if (IsError(num2))
+					string filePath = string.Empty;
+					ulong extensionType = 0UL;
+					err = DppMWThumbnailProcessGetThumbnailPathAndExtensionTypeWithID(thumbnailHandle, thumbnailID, 1024, out filePath, out extensionType);
+					if (IsError(err))
 					{
 						result = string.Empty;
 					}
 					else
 					{
-						result = inFilePath;
+						result = filePath;
 					}
 				}
 			}
 			finally
 			{
-				DppMWRelease(zero);
+				DppMWRelease(thumbnailHandle);
 			}
 			return result;
 		}
@@ -2474,21 +2474,21 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				// before BeginInvoke.
 				Func<bool> processSnapshotValidation = delegate()
 				{
-					bool result4;
+					bool isValid;
 					try
 					{
-						result4 = this.IsProcessSnapshotValid(inSnapshot);
+						isValid = this.IsProcessSnapshotValid(inSnapshot);
 					}
 					catch
 					{
-						result4 = false;
+						isValid = false;
 					}
 					finally
 					{
 						DppMWRelease(inSnapshot);
 						DppMWRelease(inProcessHandle);
 					}
-					return result4;
+					return isValid;
 				};
 				if (!this.previewProcessEventExecuteThread.QueueUserWorkItem(inEvent, delegate(object o)
 				{
@@ -2539,12 +2539,12 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 								}
 								if (this.ProcessType != DSFPreviewProcessType.Navigator)
 								{
-									List<DSFAFFrameInfo> list = new List<DSFAFFrameInfo>();
-									DSFUserSetImageCropInfo dsfuserSetImageCropInfo = new DSFUserSetImageCropInfo();
-									if (DSFUtility.GetAFFrameInfoAndUserSetCropInfoFromSnapshot(inSnapshot, false, out list, out dsfuserSetImageCropInfo) == 0u)
+									List<DSFAFFrameInfo> afFrameInfoList = new List<DSFAFFrameInfo>();
+									DSFUserSetImageCropInfo userSetCropInfo = new DSFUserSetImageCropInfo();
+									if (DSFUtility.GetAFFrameInfoAndUserSetCropInfoFromSnapshot(inSnapshot, false, out afFrameInfoList, out userSetCropInfo) == 0u)
 									{
-										this.SetAFFrameInfo(list);
-										this.SetUserSetImageCropInfo(dsfuserSetImageCropInfo);
+										this.SetAFFrameInfo(afFrameInfoList);
+										this.SetUserSetImageCropInfo(userSetCropInfo);
 									}
 								}
 								lock (this.LatestCreateIDLock)
@@ -2609,11 +2609,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 
 		public uint CancelPreviewProcessing()
 		{
-			uint num = 2u;
+			uint err = 2u;
 			uint result;
-			if (IsError(num = DppMWCancelProcess(this.procHandle)))
+			if (IsError(err = DppMWCancelProcess(this.procHandle)))
 			{
-				result = num;
+				result = err;
 			}
 			else
 			{
@@ -2628,16 +2628,16 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 		/// </summary>
 		public uint GetPartialImage(IntPtr inImage, out IntPtr outImage)
 		{
-			uint num = 0u;
+			uint err = 0u;
 			outImage = inImage;
 			DppMWRetain(outImage);
 			if (this.layoutType == 2u || this.layoutType == 3u)
 			{
-				DppImageInfo dppImageInfo;
-				if (IsOK(num = DppMWGetImageInfo(inImage, out dppImageInfo)))
+				DppImageInfo imageInfo;
+				if (IsOK(err = DppMWGetImageInfo(inImage, out imageInfo)))
 				{
 					int developParameterPreviewRatio = this.GetDevelopParameterPreviewRatio();
-					if (dppImageInfo.width > 0u && dppImageInfo.height > 0u && developParameterPreviewRatio == 2)
+					if (imageInfo.width > 0u && imageInfo.height > 0u && developParameterPreviewRatio == 2)
 					{
 						DppRect cropRect = default(DppRect);
 						DppSize inCropImageSize = default(DppSize);
@@ -2650,11 +2650,11 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 							if (this.previewIndex == 0u)
 							{
 								inSrcPoint.x = 0;
-								inSrcPoint.y = (int)dppImageInfo.height / 2;
+								inSrcPoint.y = (int)imageInfo.height / 2;
 							}
-							inCropImageSize.width = (int)dppImageInfo.width;
-							inCropImageSize.height = (int)dppImageInfo.height / 2;
-							if (dppImageInfo.height % 2u == 0u)
+							inCropImageSize.width = (int)imageInfo.width;
+							inCropImageSize.height = (int)imageInfo.height / 2;
+							if (imageInfo.height % 2u == 0u)
 							{
 								inCropImageSize.height = inCropImageSize.height - 1;
 							}
@@ -2665,40 +2665,40 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 							// the right half.
 							if (this.previewIndex == 0u)
 							{
-								inSrcPoint.x = (int)dppImageInfo.width / 2;
+								inSrcPoint.x = (int)imageInfo.width / 2;
 								inSrcPoint.y = 0;
 							}
-							inCropImageSize.width = (int)dppImageInfo.width / 2;
-							inCropImageSize.height = (int)dppImageInfo.height;
-							if (dppImageInfo.width % 2u == 0u)
+							inCropImageSize.width = (int)imageInfo.width / 2;
+							inCropImageSize.height = (int)imageInfo.height;
+							if (imageInfo.width % 2u == 0u)
 							{
 								inCropImageSize.width = inCropImageSize.width - 1;
 							}
 						}
 						cropRect.size = inCropImageSize;
 						cropRect.point = inSrcPoint;
-						IntPtr intPtr = IntPtr.Zero;
-						num = DppMWPartialImage(inImage, cropRect, out intPtr);
-						if (IsOK(num) && intPtr != IntPtr.Zero)
+						IntPtr croppedImage = IntPtr.Zero;
+						err = DppMWPartialImage(inImage, cropRect, out croppedImage);
+						if (IsOK(err) && croppedImage != IntPtr.Zero)
 						{
 							// Retains the crop before the creation reference is released below, so
 							// one reference remains for the caller.
-							DppMWRetain(intPtr);
+							DppMWRetain(croppedImage);
 							DppMWRelease(outImage);
-							outImage = intPtr;
-							DppImageInfo dppImageInfo2;
-							num = DppMWGetImageInfo(outImage, out dppImageInfo2);
+							outImage = croppedImage;
+							DppImageInfo croppedImageInfo;
+							err = DppMWGetImageInfo(outImage, out croppedImageInfo);
 						}
-						DppMWRelease(intPtr);
+						DppMWRelease(croppedImage);
 					}
 				}
 			}
-			if (IsError(num))
+			if (IsError(err))
 			{
 				DppMWRelease(outImage);
 				outImage = IntPtr.Zero;
 			}
-			return num;
+			return err;
 		}
 
 		private Bitmap previewImage;
