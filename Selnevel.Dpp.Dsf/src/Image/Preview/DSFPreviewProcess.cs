@@ -1058,7 +1058,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			else
 			{
 				int developParameterPreviewRatio = this.GetDevelopParameterPreviewRatio();
-				if (IsError(err = DppMWSetPropertyDataWithIDValue(snapShot, 0UL, 197120u, 0, 4, (object)developParameterPreviewRatio)))
+				if (IsError(err = DppMWSetPropertyDataWithIDValue(snapShot, 0UL, 197120u, 0, 4, developParameterPreviewRatio)))
 				{
 					result = err;
 				}
@@ -1603,7 +1603,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			DppRect dppRect = cropRect.ConvertToDppRect();
 			// After a new crop rect is stored, the cached crop/rotate info is refreshed from the
 			// native layer.
-			err = this.SetPropertyDataWithID(196864u, (object)dppRect);
+			err = this.SetPropertyDataWithID(196864u, dppRect);
 			uint result;
 			if (IsError(err))
 			{
