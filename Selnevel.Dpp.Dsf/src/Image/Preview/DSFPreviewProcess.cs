@@ -265,7 +265,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 			}
 			if (this.procHandle == IntPtr.Zero || this.DevelopmentParameter == null)
 			{
-				return 97u;
+				return DPP_ERR_INVALID_HANDLE;
 			}
 			IntPtr image = IntPtr.Zero;
 			IntPtr snapshot = IntPtr.Zero;
