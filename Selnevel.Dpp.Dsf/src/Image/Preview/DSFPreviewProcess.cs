@@ -303,11 +303,10 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				if (!fullRedraw)
 				{
 					uint? hdrProcessMode = this.HDRProcessMode;
-					uint hdrModeHdr = 1u;
 					// A partial scroll redraw is used only when the image is not HDR-processed
 					// (mode 1), not HEIF, and not in copy-stamp or brush mode; every other case
 					// takes the full develop path below.
-					isPartialScroll = (hdrProcessMode.GetValueOrDefault() != hdrModeHdr || hdrProcessMode == null) && !base.IsHeifFile && this.ProcessType != DSFPreviewProcessType.CopyStamp && this.ProcessType != DSFPreviewProcessType.Brush;
+					isPartialScroll = (hdrProcessMode.GetValueOrDefault() != (uint)DppHDRProcessMode.HDR || hdrProcessMode == null) && !base.IsHeifFile && this.ProcessType != DSFPreviewProcessType.CopyStamp && this.ProcessType != DSFPreviewProcessType.Brush;
 				}
 				if (isPartialScroll)
 				{
@@ -705,8 +704,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					{
 						uint? hdrProcessMode = imageObj.HDRProcessMode;
 						this.EventUpdateIsHDRSupport.Request();
-						uint hdrModeHdr = 1u;
-						if (hdrProcessMode.GetValueOrDefault() == hdrModeHdr && hdrProcessMode != null)
+						if (hdrProcessMode.GetValueOrDefault() == (uint)DppHDRProcessMode.HDR && hdrProcessMode != null)
 						{
 							// HDR output is converted to SDR whenever the display cannot show it
 							// or the mode draws on a GDI bitmap (navigator, brush, copy stamp,
@@ -2280,8 +2278,7 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 				if (dppRGB.bitsPerSample == 16u)
 				{
 					uint? hdrProcessMode = this.HDRProcessMode;
-					uint hdrModeHdr = 1u;
-					if (hdrProcessMode.GetValueOrDefault() == hdrModeHdr && hdrProcessMode != null)
+					if (hdrProcessMode.GetValueOrDefault() == (uint)DppHDRProcessMode.HDR && hdrProcessMode != null)
 					{
 						// In HDR, 16-bit samples are scaled to 10 bits ((v+1)/64-1, so 65535
 						// becomes 1023); otherwise to 8 bits ((v+1)/256-1, so 65535 becomes 255).
@@ -2322,9 +2319,8 @@ namespace Selnevel.Dpp.Dsf.Image.Preview
 					}
 				}
 				uint? hdrProcessMode2 = this.HDRProcessMode;
-				uint hdrModeHdrForClamp = 1u;
 				// Clamps the final value to 10 bits in HDR mode and to 8 bits otherwise.
-				if (hdrProcessMode2.GetValueOrDefault() == hdrModeHdrForClamp && hdrProcessMode2 != null)
+				if (hdrProcessMode2.GetValueOrDefault() == (uint)DppHDRProcessMode.HDR && hdrProcessMode2 != null)
 				{
 					dppRGB.R = DPPUtility.Clamp<uint>(dppRGB.R, 0u, 1023u);
 					dppRGB.G = DPPUtility.Clamp<uint>(dppRGB.G, 0u, 1023u);
