@@ -55,7 +55,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (batchProcessHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint err = (uint)DPPMWare.DppMW.DppMWErrorDefine.DPP_MW_INTERNAL_ERROR;

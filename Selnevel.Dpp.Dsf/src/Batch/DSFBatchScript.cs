@@ -170,7 +170,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, RecipePathPropertyId, 0, recipeFilePath);
@@ -180,7 +180,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, JpegQualityPropertyId, 0, PropertyValueSize, (object)jpegQuality);
@@ -190,7 +190,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, ImageResolutionPropertyId, 0, PropertyValueSize, (object)imageResolution);
@@ -200,7 +200,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, IccProfileFlagPropertyId, 0, PropertyValueSize, (object)iccProfile);
@@ -210,7 +210,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithID<DPPMWare.DppSize>(scriptHandle, 0, OutputImageSizePropertyId, 0, imageSize);
@@ -220,7 +220,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
             return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, FixedAspectPropertyId, 0, PropertyValueSize, (object)fixedAspect);
         }
@@ -229,7 +229,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
             // Written as the int 1 or 0 to fit the 4-byte value size.
             var err = DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, SaveOnlyRawPropertyId, 0, PropertyValueSize, (object)(isSaveOnlyRAW ? 1 : 0));
@@ -240,7 +240,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             // The enum is cast to uint so that exactly 4 bytes are written.
@@ -251,7 +251,7 @@ namespace Selnevel.Dpp.Dsf.Batch
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, UpscaleImagePropertyId, 0, PropertyValueSize, (object)(doUpscaling ? 1 : 0));

@@ -255,7 +255,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
 		public UInt32 Execute() {
 			// 97 is returned when no batch handle was created.
 			if (batchProcessHandle == IntPtr.Zero) {
-				return 97U;
+				return DPPMWare.DPP_ERR_INVALID_HANDLE;
 			}
 
 			return DPPMWare.DppMWExecuteBatchTask(batchProcessHandle);

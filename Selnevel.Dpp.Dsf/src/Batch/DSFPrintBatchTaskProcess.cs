@@ -28,7 +28,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
 		public UInt32 SetPrintMode(UInt32 mode) {
 			// Same no-handle code 97 as Execute in the base class.
 			if (batchProcessHandle == IntPtr.Zero) {
-				return 97U;
+				return DPPMWare.DPP_ERR_INVALID_HANDLE;
 			}
 
 			// The mode is written as a 4-byte value to property 0x000B0001 of item 0.

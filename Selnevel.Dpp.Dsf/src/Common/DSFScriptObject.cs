@@ -57,7 +57,7 @@ namespace Selnevel.Dpp.Dsf.Common {
       // Without a script there is nothing to serialize, so a nonzero code is returned before any
       // file is created.
       if (scriptHandle == IntPtr.Zero) {
-        return 97u;
+        return DPPMWare.DPP_ERR_INVALID_HANDLE;
       }
 
       IntPtr scriptStreamHandle = IntPtr.Zero;

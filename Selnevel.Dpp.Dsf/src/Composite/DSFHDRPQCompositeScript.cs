@@ -119,7 +119,7 @@ namespace Selnevel.Dpp.Dsf.Composite
             {
                 // 97 is the code this layer returns for any call made on a script whose handle was
                 // never created or has been released.
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             Array.ForEach(images, image =>
@@ -148,7 +148,7 @@ namespace Selnevel.Dpp.Dsf.Composite
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             // Stores the auto-align flag as a bool property on the script handle.
@@ -160,12 +160,12 @@ namespace Selnevel.Dpp.Dsf.Composite
 
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWGetPropertyDataWithID<bool>(scriptHandle, 0, AutoAlignPropertyId, 0, out bAutoAlign);
@@ -175,7 +175,7 @@ namespace Selnevel.Dpp.Dsf.Composite
         {
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DstFilePathPropertyId, 0, path);
@@ -190,7 +190,7 @@ namespace Selnevel.Dpp.Dsf.Composite
 
             if (scriptHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             return DPPMWare.DppMWGetPropertyStringDataWithID(scriptHandle, 0, DstFilePathPropertyId, 0, out path);

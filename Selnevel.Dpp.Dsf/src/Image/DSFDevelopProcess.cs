@@ -74,7 +74,7 @@ namespace Selnevel.Dpp.Dsf.Image
             thumbnailImage = null;
             if (this.ProcessHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint result = 2;

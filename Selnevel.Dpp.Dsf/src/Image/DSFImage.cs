@@ -891,7 +891,7 @@ namespace Selnevel.Dpp.Dsf.Image
             if (ProcessHandle == IntPtr.Zero)
             {
                 // Without a process handle, the result is 97 and an empty list.
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
             for (int i = 0; i < exifIdList.Count; i++)
             {
@@ -1055,7 +1055,7 @@ namespace Selnevel.Dpp.Dsf.Image
             xmpInfoList = new List<string>();
             if (ProcessHandle == IntPtr.Zero)
             {
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             List<string> tmpXmpInfoList = new List<string>();

@@ -341,7 +341,7 @@ namespace Selnevel.Dpp.Dsf.Image
             if (this.ThumbnailProcessHandle == IntPtr.Zero)
             {
                 // 処理可能なハンドルがないので異常終了
-                return 97u;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             IntPtr snapshot = IntPtr.Zero;

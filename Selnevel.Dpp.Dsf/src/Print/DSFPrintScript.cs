@@ -169,7 +169,7 @@ namespace Selnevel.Dpp.Dsf.Print
             // failed Create or a Dispose.
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_PrintMode = 720897; //0xB0001
@@ -185,7 +185,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             // The same ID as in GetSelectedPrintProfilePath, so a path written here is read back
@@ -202,7 +202,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             // Reads and writes of the intent share this ID; the enum is stored as a 4-byte value.
@@ -218,7 +218,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = 720900; //0xB0004
@@ -233,7 +233,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut = 720901; //0xB0005
@@ -248,7 +248,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_SelectedMonitorProfilePath = 720902; //0xB0006
@@ -263,7 +263,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_PrintProofMode = 720903; //0xB0007
@@ -281,7 +281,7 @@ namespace Selnevel.Dpp.Dsf.Print
             path = string.Empty;
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_SelectedPrintProfilePath = 720898; //0xB0002
@@ -299,7 +299,7 @@ namespace Selnevel.Dpp.Dsf.Print
             intent = DPPMWare.DppRenderingIntent.Perceptual;
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             int propertyData = 0;
@@ -325,7 +325,7 @@ namespace Selnevel.Dpp.Dsf.Print
             path = string.Empty;
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = 720900; //0xB0004
@@ -341,7 +341,7 @@ namespace Selnevel.Dpp.Dsf.Print
             intent = DPPMWare.DppRenderingIntent.Perceptual;
             if (this.scriptHandle == IntPtr.Zero)
             {
-                return 97;
+                return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
             int propertyData = 0;

@@ -12,7 +12,7 @@ namespace Selnevel.Dpp.Dsf.Rename
     {
         private const uint ResultOk = 0u;
         private const uint ResultNg = 2u;
-        private const uint RenameScriptUninitError = 97u;
+        private const uint RenameScriptUninitError = DPPMWare.DPP_ERR_INVALID_HANDLE;
 
         private IntPtr scriptHandle = IntPtr.Zero;
         private bool disposed = false;
