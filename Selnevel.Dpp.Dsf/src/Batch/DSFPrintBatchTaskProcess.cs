@@ -32,7 +32,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
 			}
 
 			// The mode is written as a 4-byte value to property 0x000B0001 of item 0.
-			return DPPMWare.DppMWSetPropertyDataWithIDValue(batchProcessHandle, 0UL, (UInt32)(0x000B0001), 0, sizeof(Int32), mode);
+			return DPPMWare.DppMWSetPropertyDataWithIDValue(batchProcessHandle, 0UL, DPPMWare.PropID_PrintMode, 0, sizeof(Int32), mode);
 
 		}
 	}

@@ -27,7 +27,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 bool isMuted = false;
                 // Each property here maps to its own numbered ID, from 0x000F0745 to 0x000F074A,
                 // and RawMovieInfo uses 0x00020C42.
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F0745, 0, out isMuted);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_IsSoundMuted, 0, out isMuted);
                 if (DPPMWare.IsError(error))
                 {
                     return false;
@@ -44,7 +44,7 @@ namespace Selnevel.Dpp.Dsf.Composite
 
                 // Setters discard the native result code, so a rejected value is not reported to
                 // the caller.
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F0745, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_IsSoundMuted, 0, value);
             }
         }
         /// <summary>
@@ -60,7 +60,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 uint soundvolume = 0;
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F0746, 0, out soundvolume);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_SoundVolume, 0, out soundvolume);
                 if (DPPMWare.IsError(error))
                 {
                     return 0;
@@ -75,7 +75,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F0746, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_SoundVolume, 0, value);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 bool ViewingLUTStatus = false;
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F0747, 0, out ViewingLUTStatus);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_ViewingLUTStatus, 0, out ViewingLUTStatus);
                 if (DPPMWare.IsError(error))
                 {
                     return false;
@@ -107,7 +107,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F0747, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_ViewingLUTStatus, 0, value);
             }
         }
 
@@ -124,7 +124,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 uint ViewAssistMode = 0;
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F0748, 0, out ViewAssistMode);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_ViewAssistMode, 0, out ViewAssistMode);
                 if (DPPMWare.IsError(error))
                 {
                     return 0;
@@ -139,7 +139,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F0748, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_ViewAssistMode, 0, value);
             }
         }
         /// <summary>
@@ -155,7 +155,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 bool IsHDRDisplayEnabled = false;
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F0749, 0, out IsHDRDisplayEnabled);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_IsHDRDisplayEnabled, 0, out IsHDRDisplayEnabled);
                 if (DPPMWare.IsError(error))
                 {
                     return false;
@@ -170,7 +170,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F0749, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_IsHDRDisplayEnabled, 0, value);
             }
         }
         /// <summary>
@@ -186,7 +186,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 bool IsHDRIconRequired = false;
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x000F074A, 0, out IsHDRIconRequired);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_IsHDRIconRequired, 0, out IsHDRIconRequired);
                 if (DPPMWare.IsError(error))
                 {
                     return false;
@@ -201,7 +201,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x000F074A, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_VPP_IsHDRIconRequired, 0, value);
             }
         }
         /// <summary>
@@ -219,7 +219,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                 }
 
                 DPPMWare.DppRawMovieInfo rawMovieInfo = default(DPPMWare.DppRawMovieInfo);
-                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, 0x00020C42, 0, out rawMovieInfo);
+                uint error = DPPMWare.DppMWGetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_RAWMovieInfo, 0, out rawMovieInfo);
                 if (DPPMWare.IsError(error))
                 {
                     return default(DPPMWare.DppRawMovieInfo?);
@@ -239,7 +239,7 @@ namespace Selnevel.Dpp.Dsf.Composite
                     return;
                 }
 
-                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, 0x00020C42, 0, value);
+                DPPMWare.DppMWSetPropertyDataWithID(scriptHandle, 0, DPPMWare.PropID_RAWMovieInfo, 0, value);
             }
         }
 

@@ -80,7 +80,7 @@ namespace Selnevel.Dpp.Dsf.Image
             uint result = 2;
             DPPMWare.DppRect clipRect = new DPPMWare.DppRect();
             // Get thumbnail image rect
-            result = this.GetPropertyDataWithID(this.ProcessHandle, 196944u, out clipRect);
+            result = this.GetPropertyDataWithID(this.ProcessHandle, DPPMWare.PropID_ThumbnailDisplayArea, out clipRect);
             if (DPPMWare.IsError(result))
             {
                 return result;

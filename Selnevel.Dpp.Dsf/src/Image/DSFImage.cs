@@ -227,7 +227,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 int rating = 0;
-                uint retDPP = GetPropertyDataWithID(65792u, out rating);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_Rating, out rating);
                 // A failed read gives 0. Otherwise the value is limited to -1 through 5, and -1
                 // passes through as a valid rating.
                 return (DPPMWare.IsError(retDPP)) ? 0 : rating.Clamp(-1, 5);
@@ -242,7 +242,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 int check = 0;
-                uint retDPP = GetPropertyDataWithID(65793u, out check);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_Checkmark, out check);
                 return (DPPMWare.IsError(retDPP)) ? 0 : check.Clamp(0, 5);
             }
         }
@@ -255,7 +255,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 int psfRating = 0;
-                uint retDPP = GetPropertyDataWithID(65794u, out psfRating);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_PSFScore, out psfRating);
                 // Values above 4 are treated as no score and become 0. The Clamp afterwards only
                 // matters for negative values.
                 psfRating = psfRating > 4 ? 0 : psfRating;
@@ -389,7 +389,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 ulong photoDate = 0;
-                uint retDPP = GetPropertyDataWithID(65543u, out photoDate);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_DateTimeInMillis, out photoDate);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return 0;
@@ -406,7 +406,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 int subSecTime = 0;
-                uint retDPP = GetPropertyDataWithID(65550u, out subSecTime);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_SubSecTimeOriginal, out subSecTime);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return 0;
@@ -422,7 +422,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 string caption = string.Empty;
-                uint retDPP = GetPropertyStringDataWithID(65545u, out caption);
+                uint retDPP = GetPropertyStringDataWithID(DPPMWare.PropID_LensName, out caption);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return string.Empty;
@@ -439,7 +439,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 uint isoSpeeds = 0;
-                uint retDPP = GetPropertyDataWithID(65574u, out isoSpeeds);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_ISOSpeedRatings, out isoSpeeds);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return 0;
@@ -456,7 +456,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 DPPMWare.DppRational shutterSpeedVal = new DPPMWare.DppRational();
-                uint retDPP = GetPropertyDataWithID(65575u, out shutterSpeedVal);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_ShutterSpeedValue, out shutterSpeedVal);
                 // A zero or negative denominator returns 0 rather than dividing.
                 if (DPPMWare.IsError(retDPP) || (shutterSpeedVal.Denominator <= 0))
                 {
@@ -478,7 +478,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 // The return code is ignored. On failure the string is built from the default
                 // rational, for example "0/0", which CustomizeStringForTv passes through
                 // unchanged.
-                GetPropertyDataWithID(65575u, out shutterSpeedVal);
+                GetPropertyDataWithID(DPPMWare.PropID_ShutterSpeedValue, out shutterSpeedVal);
                 return shutterSpeedVal.Numerator.ToString() + "/" + shutterSpeedVal.Denominator.ToString();
             }
         }
@@ -491,7 +491,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 DPPMWare.DppRational apertureVal = new DPPMWare.DppRational();
-                uint retDPP = GetPropertyDataWithID(65576u, out apertureVal);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_ApertureValue, out apertureVal);
                 if (DPPMWare.IsError(retDPP) || (apertureVal.Denominator <= 0))
                 {
                     return 0;
@@ -512,7 +512,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 // The focal length is read only when a caption exists. Otherwise 0.0 is returned.
                 if (!caption.IsNullOrEmpty())
                 {
-                    uint retDPP = GetPropertyDataWithID(65577u, out focalLength);
+                    uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_FocalLength, out focalLength);
                     if (DPPMWare.IsError(retDPP))
                     {
                         return 0;
@@ -530,7 +530,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 DPPMWare.DppRect cropRect = new DPPMWare.DppRect();
-                uint retDPP = GetPropertyDataWithID(196864u, out cropRect);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_ImageCropArea, out cropRect);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return Rectangle.Empty;
@@ -547,7 +547,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 uint retAssist = 0;
-                uint retDPP = GetPropertyDataWithID(2094613u, out retAssist);
+                uint retDPP = GetPropertyDataWithID(DPPMWare.kDppPropID_Parse_ViewAssistType, out retAssist);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return DPPMWare.DppViewAssistType.Type_Unknown;
@@ -1133,7 +1133,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns>結果</returns>
         public uint SetRating(int rating, bool isValueChanging)
         {
-            return SetPropertyDataWithID(65792u, rating, isValueChanging);
+            return SetPropertyDataWithID(DPPMWare.PropID_Rating, rating, isValueChanging);
         }
 
         /// <summary>
@@ -1144,7 +1144,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns>結果</returns>
         public uint SetCheckmark(int check, bool isValueChanging)
         {
-            return SetPropertyDataWithID(65793u, check, isValueChanging);
+            return SetPropertyDataWithID(DPPMWare.PropID_Checkmark, check, isValueChanging);
         }
 
         /// <summary>
@@ -1966,7 +1966,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns>Return DPPMWare.IsError(retDPP)</returns>
         public uint GetFileBreakInfo(out DPPMWare.DppFileBreakInfo info)
         {
-            uint retDPP = GetPropertyDataWithID(984899u, out info);
+            uint retDPP = GetPropertyDataWithID(DPPMWare.PropID_FileBreakInfo, out info);
             DPPMWare.IsError(retDPP);
             return retDPP;
         }

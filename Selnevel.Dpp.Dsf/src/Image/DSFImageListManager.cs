@@ -1266,7 +1266,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     if (IsOK(this.EnterSyncMode(id)))
                     {
                         uint value = 0;
-                        uint err = DppMWGetPropertyDataWithID<uint>(this.ThumbnailProcessHandle, id, 65616u, 0, out value);
+                        uint err = DppMWGetPropertyDataWithID<uint>(this.ThumbnailProcessHandle, id, DPPMWare.PropID_LensDownloadID, 0, out value);
 
                         // レンズIDの取得に失敗したときは何もおこなわない
                         if (IsError(err))

@@ -37,7 +37,7 @@ namespace Selnevel.Dpp.Dsf.Image
             {
                 uint processMode = 0;
                 // Returns null when the property cannot be read, so null means unknown, not zero.
-                uint ret = this.GetPropertyDataWithID(66128u, out processMode);
+                uint ret = this.GetPropertyDataWithID(DPPMWare.PropID_HDRProcessMode, out processMode);
                 if (DPPMWare.IsError(ret))
                 {
                     return null;
@@ -55,7 +55,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 }
 
                 uint processMode = (uint)value;
-                uint ret = this.SetPropertyDataWithID(66128u, processMode);
+                uint ret = this.SetPropertyDataWithID(DPPMWare.PropID_HDRProcessMode, processMode);
                 DPPMWare.IsError(ret);
             }
         }
@@ -73,7 +73,7 @@ namespace Selnevel.Dpp.Dsf.Image
             get
             {
                 uint maxDRL = 0;
-                uint ret = this.GetPropertyDataWithID(69616u, out maxDRL);
+                uint ret = this.GetPropertyDataWithID(DPPMWare.PropID_CodeValueOfMaxDRL, out maxDRL);
                 if (DPPMWare.IsError(ret))
                 {
                     return null;
@@ -89,7 +89,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 }
 
                 uint maxDRL = (uint)value;
-                uint ret = this.SetPropertyDataWithID(69616u, maxDRL);
+                uint ret = this.SetPropertyDataWithID(DPPMWare.PropID_CodeValueOfMaxDRL, maxDRL);
                 DPPMWare.IsError(ret);
             }
         }

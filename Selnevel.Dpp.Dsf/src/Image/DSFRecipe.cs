@@ -409,8 +409,8 @@ namespace Selnevel.Dpp.Dsf.Image {
         }
 
         /// <summary>
-        /// True if any lens-correction setting in this list was modified, including the raw id
-        /// 132865u. The null and false cases follow IsAnyPropertiesModified.
+        /// True if any lens-correction setting in this list was modified, including the shooting
+        /// distance. The null and false cases follow IsAnyPropertiesModified.
         /// </summary>
         public bool? LensAdjustment
         {
@@ -425,7 +425,7 @@ namespace Selnevel.Dpp.Dsf.Image {
                     (uint)DPPMWare.PropID.BasicDistortion,
                     (uint)DPPMWare.PropID.BasicDistortionEffect,
                     (uint)DPPMWare.PropID.BasicDistortionEffectAdjustment,
-                    132865u,
+                    DPPMWare.PropID_ShootingDistance,
                     (uint)DPPMWare.PropID.BasicChromaticAberrationAdjustR,
                     (uint)DPPMWare.PropID.BasicChromaticAberrationAdjustB
                 );
@@ -635,18 +635,18 @@ namespace Selnevel.Dpp.Dsf.Image {
         }
 
         /// <summary>
-        /// Reports whether any of these raw property ids has its state on. Any failed read with
+        /// Reports whether any of these property ids has its state on. Any failed read with
         /// none on gives null, as in IsAnyPropertiesStateTrue.
         /// </summary>
         public bool? DPRawOptimizer
         {
             get
             {
-                return this.IsAnyPropertiesStateTrue(133904u
-                    , 133906u
-                    , 133920u
-                    , 133921u
-                    , 133936u);
+                return this.IsAnyPropertiesStateTrue(DPPMWare.PropID_DPFo_Shift
+                    , DPPMWare.PropID_DPFo_Strength
+                    , DPPMWare.PropID_DPBo_ViewPoint
+                    , DPPMWare.PropID_DPBo_ProcessRect
+                    , DPPMWare.PropID_DPGo_ProcessRect);
             }
         }
 

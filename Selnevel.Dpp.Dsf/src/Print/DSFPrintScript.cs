@@ -172,7 +172,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_PrintMode = 720897; //0xB0001
+            uint kDppMWOptionPrint_PrintMode = DPPMWare.PropID_PrintMode;
             // The value is written as 4 bytes; the same property ID is used for every mode value.
             return DPPMWare.DppMWSetPropertyDataWithIDValue(this.scriptHandle, 0, kDppMWOptionPrint_PrintMode, 0, 4, mode);
         }
@@ -190,7 +190,7 @@ namespace Selnevel.Dpp.Dsf.Print
 
             // The same ID as in GetSelectedPrintProfilePath, so a path written here is read back
             // there.
-            uint kDppMWOptionPrint_SelectedPrintProfilePath = 720898; //0xB0002
+            uint kDppMWOptionPrint_SelectedPrintProfilePath = DPPMWare.PropID_SelectedPrintProfilePath;
             return DPPMWare.DppMWSetPropertyDataWithID(this.scriptHandle, 0, kDppMWOptionPrint_SelectedPrintProfilePath, 0, printProfile);
         }
         /// <summary>
@@ -206,7 +206,7 @@ namespace Selnevel.Dpp.Dsf.Print
             }
 
             // Reads and writes of the intent share this ID; the enum is stored as a 4-byte value.
-            uint kDppMWOptionPrint_SelectedPrintProfileGigamut = 720899; //0xB0003
+            uint kDppMWOptionPrint_SelectedPrintProfileGigamut = DPPMWare.PropID_RenderingIntentOfPrintProfile;
             return DPPMWare.DppMWSetPropertyDataWithIDValue(this.scriptHandle, 0, kDppMWOptionPrint_SelectedPrintProfileGigamut, 0, 4, (uint)intent);
         }
         /// <summary>
@@ -221,7 +221,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = 720900; //0xB0004
+            uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = DPPMWare.PropID_SelectedCMYKProfilePath;
             return DPPMWare.DppMWSetPropertyDataWithID(this.scriptHandle, 0, kDppMWOptionPrint_SelectedCMYKPrintProfilePath, 0, cmykProfile);
         }
         /// <summary>
@@ -236,7 +236,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut = 720901; //0xB0005
+            uint kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut = DPPMWare.PropID_RenderingIntentOfCMYKProfile;
             return DPPMWare.DppMWSetPropertyDataWithIDValue(this.scriptHandle, 0, kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut, 0, 4, (uint)intent);
         }
         /// <summary>
@@ -251,7 +251,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_SelectedMonitorProfilePath = 720902; //0xB0006
+            uint kDppMWOptionPrint_SelectedMonitorProfilePath = DPPMWare.PropID_SelectedMonitorProfilePath;
             return DPPMWare.DppMWSetPropertyDataWithID(this.scriptHandle, 0, kDppMWOptionPrint_SelectedMonitorProfilePath, 0, monitorProfile);
         }
         /// <summary>
@@ -266,7 +266,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_PrintProofMode = 720903; //0xB0007
+            uint kDppMWOptionPrint_PrintProofMode = DPPMWare.PropID_PrintProofMode;
             return DPPMWare.DppMWSetPropertyDataWithIDValue(this.scriptHandle, 0, kDppMWOptionPrint_PrintProofMode, 0, 4, (uint)printProofMode);
         }
 
@@ -284,7 +284,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_SelectedPrintProfilePath = 720898; //0xB0002
+            uint kDppMWOptionPrint_SelectedPrintProfilePath = DPPMWare.PropID_SelectedPrintProfilePath;
             return DPPMWare.DppMWGetPropertyStringDataWithID(this.scriptHandle, 0, kDppMWOptionPrint_SelectedPrintProfilePath, 0, out path);
         }
         /// <summary>
@@ -303,7 +303,7 @@ namespace Selnevel.Dpp.Dsf.Print
             }
 
             int propertyData = 0;
-            uint kDppMWOptionPrint_SelectedPrintProfileGigamut = 720899; //0xB0003
+            uint kDppMWOptionPrint_SelectedPrintProfileGigamut = DPPMWare.PropID_RenderingIntentOfPrintProfile;
             uint ret = DPPMWare.DppMWGetPropertyDataWithID<int>(this.scriptHandle, 0, kDppMWOptionPrint_SelectedPrintProfileGigamut, 0, out propertyData);
             if(DPPMWare.IsError(ret))
             {
@@ -328,7 +328,7 @@ namespace Selnevel.Dpp.Dsf.Print
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = 720900; //0xB0004
+            uint kDppMWOptionPrint_SelectedCMYKPrintProfilePath = DPPMWare.PropID_SelectedCMYKProfilePath;
             return DPPMWare.DppMWGetPropertyStringDataWithID(this.scriptHandle, 0, kDppMWOptionPrint_SelectedCMYKPrintProfilePath, 0, out path);
         }
         /// <summary>
@@ -345,7 +345,7 @@ namespace Selnevel.Dpp.Dsf.Print
             }
 
             int propertyData = 0;
-            uint kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut = 720901; //0xB0005
+            uint kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut = DPPMWare.PropID_RenderingIntentOfCMYKProfile;
             uint ret = DPPMWare.DppMWGetPropertyDataWithID<int>(this.scriptHandle, 0, kDppMWOptionPrint_SelectedCMYKPrintProfileGigamut, 0, out propertyData);
             if (DPPMWare.IsError(ret))
             {
