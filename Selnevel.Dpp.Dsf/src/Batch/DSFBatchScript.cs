@@ -183,7 +183,7 @@ namespace Selnevel.Dpp.Dsf.Batch
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, JpegQualityPropertyId, 0, PropertyValueSize, (object)jpegQuality);
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, JpegQualityPropertyId, 0, PropertyValueSize, jpegQuality);
         }
 
         public uint SetImageResolution(uint imageResolution)
@@ -193,7 +193,7 @@ namespace Selnevel.Dpp.Dsf.Batch
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, ImageResolutionPropertyId, 0, PropertyValueSize, (object)imageResolution);
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, ImageResolutionPropertyId, 0, PropertyValueSize, imageResolution);
         }
 
         public uint SetICCProfile(int iccProfile)
@@ -203,7 +203,7 @@ namespace Selnevel.Dpp.Dsf.Batch
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, IccProfileFlagPropertyId, 0, PropertyValueSize, (object)iccProfile);
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, IccProfileFlagPropertyId, 0, PropertyValueSize, iccProfile);
         }
 
         public uint SetOutputImageSize(DPPMWare.DppSize imageSize)
@@ -222,7 +222,7 @@ namespace Selnevel.Dpp.Dsf.Batch
             {
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, FixedAspectPropertyId, 0, PropertyValueSize, (object)fixedAspect);
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, FixedAspectPropertyId, 0, PropertyValueSize, fixedAspect);
         }
 
         public uint SetSaveOnlyRAW(bool isSaveOnlyRAW)
@@ -232,7 +232,7 @@ namespace Selnevel.Dpp.Dsf.Batch
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
             // Written as the int 1 or 0 to fit the 4-byte value size.
-            var err = DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, SaveOnlyRawPropertyId, 0, PropertyValueSize, (object)(isSaveOnlyRAW ? 1 : 0));
+            var err = DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, SaveOnlyRawPropertyId, 0, PropertyValueSize, isSaveOnlyRAW ? 1 : 0);
             return err;
         }
 
@@ -244,7 +244,7 @@ namespace Selnevel.Dpp.Dsf.Batch
             }
 
             // The enum is cast to uint so that exactly 4 bytes are written.
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, SaveExifInfoLevelPropertyId, 0, PropertyValueSize, (object)(uint)exifInfoLevel);
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, SaveExifInfoLevelPropertyId, 0, PropertyValueSize, (uint)exifInfoLevel);
         }
 
         public uint SetUpscaling(bool doUpscaling)
@@ -254,7 +254,7 @@ namespace Selnevel.Dpp.Dsf.Batch
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, UpscaleImagePropertyId, 0, PropertyValueSize, (object)(doUpscaling ? 1 : 0));
+            return DPPMWare.DppMWSetPropertyDataWithIDValue(scriptHandle, 0, UpscaleImagePropertyId, 0, PropertyValueSize, doUpscaling ? 1 : 0);
         }
     }
 }

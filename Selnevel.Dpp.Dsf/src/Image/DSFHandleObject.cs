@@ -271,15 +271,15 @@ namespace Selnevel.Dpp.Dsf.Image
 
                 if (dataType == typeof(double))
                 {
-                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (object)(double)inPropertyData);
+                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (double)inPropertyData);
                 }
                 else if (dataType == typeof(int))
                 {
-                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (object)(int)inPropertyData);
+                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (int)inPropertyData);
                 }
                 else if (dataType == typeof(uint))
                 {
-                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (object)(uint)inPropertyData);
+                    ret = DPPMWare.DppMWSetPropertyDataWithIDValue(inProcess, inThumbnailId, inPropertyID, inParam, propertySize, (uint)inPropertyData);
                 }
                 else if (dataType == typeof(DPPMWare.DppRect))
                 {

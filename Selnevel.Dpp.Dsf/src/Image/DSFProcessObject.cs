@@ -2298,7 +2298,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 return ret;
             }
 
-            atCaptureInfo = Tuple.Create((uint)atCapturePictureStyleNo, atCapturePictureStyleName);
+            atCaptureInfo = Tuple.Create(atCapturePictureStyleNo, atCapturePictureStyleName);
 
             return DPPError.DPP_ERROR_NONE;
         }
@@ -3772,10 +3772,10 @@ namespace Selnevel.Dpp.Dsf.Image
             uint err = this.GetPropertyDataWithID((uint)DppMWPropID.DPP_MWPROP_CMN_RAW_KIND, out componentNumber);
             if (DPPMWare.IsError(err))
             {
-                return (UInt32)UInt32.MaxValue;
+                return UInt32.MaxValue;
             }
 
-            return (UInt32)componentNumber;
+            return componentNumber;
         }
 
         /// <summary>

@@ -231,7 +231,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get {
                 bool state;
                 
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicSharpnessMode, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicSharpnessMode, out state);
                 if (DPPMWare.IsError(err)) {
                     return null;
                 }
@@ -331,7 +331,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 bool state;
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicAutoLightingOptimizerMode, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicAutoLightingOptimizerMode, out state);
                 if (DPPMWare.IsError(err))
                 {
                     return null;
@@ -346,7 +346,7 @@ namespace Selnevel.Dpp.Dsf.Image {
         public bool? FaceReLighting {
             get {
                 bool val = false;
-                uint err = this.GetPropertyDataWithID((uint)DPPMWare.PropID.BasicFaceRelightingEnable, out val);
+                uint err = this.GetPropertyDataWithID(DPPMWare.PropID.BasicFaceRelightingEnable, out val);
                 if (DPPMWare.IsError(err)) {
                     return null;
                 }
@@ -390,7 +390,7 @@ namespace Selnevel.Dpp.Dsf.Image {
         {
             get
             {
-                return this.IsAnyPropertiesStateTrue((uint)DPPMWare.PropID.BasicColorMoireReductionStrength);
+                return this.IsAnyPropertiesStateTrue(DPPMWare.PropID.BasicColorMoireReductionStrength);
             }
         }
 
@@ -417,17 +417,17 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 return this.IsAnyPropertiesModified(
-                    (uint)DPPMWare.PropID.BasicDigitalLensOptimizer,
-                    (uint)DPPMWare.PropID.BasicDiffraction,
-                    (uint)DPPMWare.PropID.BasicPeripheralIllumination,
-                    (uint)DPPMWare.PropID.BasicChromaticAberration,
-                    (uint)DPPMWare.PropID.BasicColorBlur,
-                    (uint)DPPMWare.PropID.BasicDistortion,
-                    (uint)DPPMWare.PropID.BasicDistortionEffect,
-                    (uint)DPPMWare.PropID.BasicDistortionEffectAdjustment,
+                    DPPMWare.PropID.BasicDigitalLensOptimizer,
+                    DPPMWare.PropID.BasicDiffraction,
+                    DPPMWare.PropID.BasicPeripheralIllumination,
+                    DPPMWare.PropID.BasicChromaticAberration,
+                    DPPMWare.PropID.BasicColorBlur,
+                    DPPMWare.PropID.BasicDistortion,
+                    DPPMWare.PropID.BasicDistortionEffect,
+                    DPPMWare.PropID.BasicDistortionEffectAdjustment,
                     DPPMWare.PropID_ShootingDistance,
-                    (uint)DPPMWare.PropID.BasicChromaticAberrationAdjustR,
-                    (uint)DPPMWare.PropID.BasicChromaticAberrationAdjustB
+                    DPPMWare.PropID.BasicChromaticAberrationAdjustR,
+                    DPPMWare.PropID.BasicChromaticAberrationAdjustB
                 );
             }
         }
@@ -451,7 +451,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 bool state;
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicPeripheralIllumination, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicPeripheralIllumination, out state);
                 if (DPPMWare.IsError(err))
                 {
                     return null;
@@ -479,7 +479,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 bool state;
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicChromaticAberration, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicChromaticAberration, out state);
                 if (DPPMWare.IsError(err))
                 {
                     return null;
@@ -552,7 +552,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 bool state;
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicDistortion, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicDistortion, out state);
                 if (DPPMWare.IsError(err))
                 {
                     return null;
@@ -608,7 +608,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             get
             {
                 bool state;
-                uint err = GetPropertyStateWithID((uint)DPPMWare.PropID.BasicDigitalLensOptimizer, out state);
+                uint err = GetPropertyStateWithID(DPPMWare.PropID.BasicDigitalLensOptimizer, out state);
                 if (DPPMWare.IsError(err))
                 {
                     return null;
@@ -726,16 +726,16 @@ namespace Selnevel.Dpp.Dsf.Image {
         {
             get
             {
-                return this.IsAnyPropertiesModified((uint)DPPMWare.PropID.BasicTotalColorTone
-                    , (uint)DPPMWare.PropID.BasicTotalColorSaturation
-                    , (uint)DPPMWare.PropID.ColorAdjustRed
-                    , (uint)DPPMWare.PropID.ColorAdjustOrange
-                    , (uint)DPPMWare.PropID.ColorAdjustYellow
-                    , (uint)DPPMWare.PropID.ColorAdjustGreen
-                    , (uint)DPPMWare.PropID.ColorAdjustCyan
-                    , (uint)DPPMWare.PropID.ColorAdjustBlue
-                    , (uint)DPPMWare.PropID.ColorAdjustMagenta
-                    , (uint)DPPMWare.PropID.ColorAdjustPurple);
+                return this.IsAnyPropertiesModified(DPPMWare.PropID.BasicTotalColorTone
+                    , DPPMWare.PropID.BasicTotalColorSaturation
+                    , DPPMWare.PropID.ColorAdjustRed
+                    , DPPMWare.PropID.ColorAdjustOrange
+                    , DPPMWare.PropID.ColorAdjustYellow
+                    , DPPMWare.PropID.ColorAdjustGreen
+                    , DPPMWare.PropID.ColorAdjustCyan
+                    , DPPMWare.PropID.ColorAdjustBlue
+                    , DPPMWare.PropID.ColorAdjustMagenta
+                    , DPPMWare.PropID.ColorAdjustPurple);
             }
         }
 
@@ -1089,7 +1089,7 @@ namespace Selnevel.Dpp.Dsf.Image {
             foreach (var propID in propIDList)
             {
                 bool state = false;
-                uint err = this.GetPropertyStateWithID((uint)propID, out state);
+                uint err = this.GetPropertyStateWithID(propID, out state);
 
                 // Only an exact OK code counts here; any other code is treated as a failed read
                 // even if IsError would not call it an error.
@@ -1118,7 +1118,7 @@ namespace Selnevel.Dpp.Dsf.Image {
         /// </summary>
         public uint GetClickWhiteBalance(out DPPMWare.DppWBCoefs val)
         {
-            return DPPMWare.DppMWGetPropertyDataWithID(this.RecipeHandle, 0, (uint)DPPMWare.PropID.BasicWbCoefs, 0, out val);
+            return DPPMWare.DppMWGetPropertyDataWithID(this.RecipeHandle, 0, DPPMWare.PropID.BasicWbCoefs, 0, out val);
         }
         #endregion
     }

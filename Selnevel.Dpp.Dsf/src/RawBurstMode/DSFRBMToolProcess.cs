@@ -42,7 +42,7 @@ namespace Selnevel.Dpp.Dsf.RawBurstMode {
                 return info;
             }
             set {
-                this.SetPropertyDataWithID((uint)DPPMWare.DppPropID.DPP_PROPID_RAW_BURST_MODE_INFO, (object)value);
+                this.SetPropertyDataWithID((uint)DPPMWare.DppPropID.DPP_PROPID_RAW_BURST_MODE_INFO, value);
             }
         }
 
