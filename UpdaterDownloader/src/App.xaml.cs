@@ -102,70 +102,70 @@ namespace UpdaterDownloader
             string line;
             while ((line = file.ReadLine()) != null)
             {
-                Match m1 = Regex.Match(line, "DisplayName: (.+)");
-                Match m2 = Regex.Match(line, "Name: (\\w+)");
-                Match m3 = Regex.Match(line, "Version: ([\\d.]+)");
-                Match m4 = Regex.Match(line, "OS: (\\w+)");
-                Match m5 = Regex.Match(line, "Debug: (\\w+)");
-                Match m6 = Regex.Match(line, "Force: (\\w+)");
-                Match m7 = Regex.Match(line, "SaveDir: (.+)");
-                Match m8 = Regex.Match(line, "Dir: (.+)");
-                Match m9 = Regex.Match(line, "Url: (.+)");
-                Match m10 = Regex.Match(line, "Win32: (\\w+)");
-                Match m11 = Regex.Match(line, "GenVersion: (\\w+)");
+                Match displayNameMatch = Regex.Match(line, "DisplayName: (.+)");
+                Match nameMatch = Regex.Match(line, "Name: (\\w+)");
+                Match versionMatch = Regex.Match(line, "Version: ([\\d.]+)");
+                Match osMatch = Regex.Match(line, "OS: (\\w+)");
+                Match debugMatch = Regex.Match(line, "Debug: (\\w+)");
+                Match forceMatch = Regex.Match(line, "Force: (\\w+)");
+                Match saveDirMatch = Regex.Match(line, "SaveDir: (.+)");
+                Match dirMatch = Regex.Match(line, "Dir: (.+)");
+                Match urlMatch = Regex.Match(line, "Url: (.+)");
+                Match win32Match = Regex.Match(line, "Win32: (\\w+)");
+                Match genVersionMatch = Regex.Match(line, "GenVersion: (\\w+)");
 
                 // DisplayName comes first because "Name: (\w+)" also matches a "DisplayName:"
                 // line. Each line sets at most one setting, the first branch that matches.
-                if (m1.Success)
+                if (displayNameMatch.Success)
                 {
-                    displayName = m1.Groups[1].Value;
+                    displayName = displayNameMatch.Groups[1].Value;
                 }
-                else if (m2.Success)
+                else if (nameMatch.Success)
                 {
-                    appName = m2.Groups[1].Value;
+                    appName = nameMatch.Groups[1].Value;
                     if (null == displayName)
                     {
                         displayName = appName;
                     }
                 }
-                else if( m11.Success )
+                else if( genVersionMatch.Success )
                 {
-                    genVersion = m11.Groups[1].Value;
+                    genVersion = genVersionMatch.Groups[1].Value;
                 }
-                else if (m3.Success)
+                else if (versionMatch.Success)
                 {
-                    appVersion = m3.Groups[1].Value;
+                    appVersion = versionMatch.Groups[1].Value;
                 }
-                else if (m4.Success)
+                else if (osMatch.Success)
                 {
-                    osVer = m4.Groups[1].Value;
+                    osVer = osMatch.Groups[1].Value;
                 }
-                else if (m5.Success)
+                else if (debugMatch.Success)
                 {
                     // Only the exact text "true" or "1" enables the flag. "True" or "yes" leave it
                     // false.
-                    isDebug = ((m5.Groups[1].Value == "true") || (m5.Groups[1].Value == "1"));
+                    isDebug = ((debugMatch.Groups[1].Value == "true") || (debugMatch.Groups[1].Value == "1"));
                 }
-                else if (m6.Success)
+                else if (forceMatch.Success)
                 {
-                    forceMode = ((m6.Groups[1].Value == "true") || (m6.Groups[1].Value == "1"));
+                    forceMode = ((forceMatch.Groups[1].Value == "true") || (forceMatch.Groups[1].Value == "1"));
                 }
-                else if (m10.Success)
+                else if (win32Match.Success)
                 {
-                    isWin32 = ((m10.Groups[1].Value == "true") || (m10.Groups[1].Value == "1"));
+                    isWin32 = ((win32Match.Groups[1].Value == "true") || (win32Match.Groups[1].Value == "1"));
                 }
-                else if (m7.Success)
+                else if (saveDirMatch.Success)
                 {
-                    saveDir = m7.Groups[1].Value;
+                    saveDir = saveDirMatch.Groups[1].Value;
                 }
-                else if (m8.Success)
+                else if (dirMatch.Success)
                 {
-                    connectUrl = m8.Groups[1].Value;
+                    connectUrl = dirMatch.Groups[1].Value;
                     mode = UpdaterChecker.CONNECT_MODE.LOCAL_DIR;
                 }
-                else if (m9.Success)
+                else if (urlMatch.Success)
                 {
-                    connectUrl = m9.Groups[1].Value;
+                    connectUrl = urlMatch.Groups[1].Value;
                     mode = UpdaterChecker.CONNECT_MODE.LOCAL_SERVER;
                 }
 
@@ -377,7 +377,7 @@ namespace UpdaterDownloader
                 Environment.Exit(0);
             }
 
-            List<String> urlList2;
+            List<String> downloadUrlList;
             String DefaultSaveDir;
             if (null == saveDir)
             {
@@ -387,7 +387,7 @@ namespace UpdaterDownloader
 
             }
 
-            urlList2 = new List<String>();
+            downloadUrlList = new List<String>();
 
             for (int i = 0; i < urlList.Count; i++)
             {
@@ -409,16 +409,16 @@ namespace UpdaterDownloader
                 // it is left out of the download list.
                 if (null != DownloadCommon.getDownloadFilePath(urlList[i], saveDir, forceMode, forceFileList))
                 {
-                    urlList2.Add(urlList[i]);
+                    downloadUrlList.Add(urlList[i]);
                 }
             }
 
             // Nothing is asked or shown when every file is already saved.
-            if (0 < urlList2.Count)
+            if (0 < downloadUrlList.Count)
             {
                 if (ConfirmMessage(displayName + "(Data)", appVersion))
                 {
-                    var downloaderWindow = new DownloadMainWindow(displayName + "(Data) " + appVersion, urlList2, saveDir);
+                    var downloaderWindow = new DownloadMainWindow(displayName + "(Data) " + appVersion, downloadUrlList, saveDir);
                     var result = downloaderWindow.ShowDialog();
                     if (result.HasValue)
                     {
@@ -578,12 +578,12 @@ namespace UpdaterDownloader
             // ".../data/L0005.bin" with dir "C:\save" gives "C:\save\L0005.bin". A null or empty
             // dir falls back to TemporaryDir.
             string file = System.IO.Path.GetFileNameWithoutExtension(url);
-            string path0 = saveDir + file + ".bin";
+            string savePath = saveDir + file + ".bin";
 
 
             if( null != forceFileList )
             { 
-                string fileName = System.IO.Path.GetFileName(path0);
+                string fileName = System.IO.Path.GetFileName(savePath);
 
                 for (int i = 0; i < forceFileList.Count; i++)
                 {
@@ -596,7 +596,7 @@ namespace UpdaterDownloader
                 }
             }
 
-            if (System.IO.File.Exists(path0))
+            if (System.IO.File.Exists(savePath))
             {
                 if (!bForce)
                 {
@@ -604,7 +604,7 @@ namespace UpdaterDownloader
                 }
             }
 
-            return path0;
+            return savePath;
         }
 
         /// <summary>
@@ -757,7 +757,7 @@ namespace UpdaterDownloader
                     {
                         string id = null;
                         string ver = null;
-                        string ver2 = null;
+                        string genVer = null;
                         while (reader.MoveToNextAttribute())
                         {
                             string attr_name = reader.Name;
@@ -773,18 +773,18 @@ namespace UpdaterDownloader
                             }
                             if (attr_name == "GenVersion")
                             {
-                                ver2 = attr_val;
+                                genVer = attr_val;
                             }
                         }
                         if (null != id)
                         {
-                            if ((null != ver) && (null != ver2))
+                            if ((null != ver) && (null != genVer))
                             {
                                 // All three must match exactly as strings: "1.0" does not equal
-                                // "1.0.0". When no GenVersion was given, ver2.Equals(null) is
+                                // "1.0.0". When no GenVersion was given, genVer.Equals(null) is
                                 // false, so no component can match.
                                 if ((id == ComponentID) &&
-                                     (ver2.Equals(GenVersion)) &&
+                                     (genVer.Equals(GenVersion)) &&
                                     (ver.Equals(AppVersion))
                                        )
                                 {
