@@ -421,13 +421,13 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             get
             {
-                string caption = string.Empty;
-                uint retDPP = GetPropertyStringDataWithID(DPPMWare.PropID_LensName, out caption);
+                string lensName = string.Empty;
+                uint retDPP = GetPropertyStringDataWithID(DPPMWare.PropID_LensName, out lensName);
                 if (DPPMWare.IsError(retDPP))
                 {
                     return string.Empty;
                 }
-                return caption;
+                return lensName;
             }
         }
 

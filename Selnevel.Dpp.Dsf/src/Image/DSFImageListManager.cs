@@ -2333,17 +2333,17 @@ namespace Selnevel.Dpp.Dsf.Image
                         {
                             double div;
                             int index = imageInfos[i].Item1.IndexOf("/");
-                            string s1 = imageInfos[i].Item1;
-                            string s2 = (imageInfos[i].Item1 == string.Empty) ? "0" : "1";
+                            string numerator = imageInfos[i].Item1;
+                            string denominator = (imageInfos[i].Item1 == string.Empty) ? "0" : "1";
                             if (index != -1)
                             {
-                                s1 = imageInfos[i].Item1.Substring(0, index);
-                                s2 = imageInfos[i].Item1.Substring(index + 1);
+                                numerator = imageInfos[i].Item1.Substring(0, index);
+                                denominator = imageInfos[i].Item1.Substring(index + 1);
                             }
 
-                            if (s2 != "0")
+                            if (denominator != "0")
                             {
-                                div = double.Parse(s1, this.culture) / double.Parse(s2, this.culture);
+                                div = double.Parse(numerator, this.culture) / double.Parse(denominator, this.culture);
                             }
                             else
                             {
