@@ -297,7 +297,7 @@ namespace Selnevel.Dpp.Dsf
             {
                 List<Tuple<uint, string>> aPlugInPrintLst = new List<Tuple<uint, string>>();
 
-                uint result = 2u;
+                uint result = DPP_ERR_INTERNAL_ERROR;
 
                 // Both engine arrays are created here and must be released with DppMWRelease. The
                 // finally block does this even if a later step fails.

@@ -1261,10 +1261,10 @@ namespace Selnevel.Dpp.Dsf
             outPathNameList = new List<Tuple<string, string>>();
             if (getArrayFunc == null)
             {
-                return 2;
+                return DPP_ERR_INTERNAL_ERROR;
             }
 
-            uint err = 2;
+            uint err = DPP_ERR_INTERNAL_ERROR;
             IntPtr inPathArray = IntPtr.Zero;
             IntPtr inNameArray = IntPtr.Zero;
             IntPtr inProfilePath = IntPtr.Zero;

@@ -89,7 +89,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
       }
 
       // Returned as is when no batch handle exists yet; the cancel flags are still set below.
-      uint error = 2u;
+      uint error = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
       if (batchProcessHandle != IntPtr.Zero) {
         error = DPPMWare.DppMWCancelProcess(batchProcessHandle);

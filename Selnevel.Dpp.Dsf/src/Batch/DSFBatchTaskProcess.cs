@@ -83,7 +83,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
 			// The first image supplies the thumbnail process handle for the whole batch, so it
 			// must be present and open.
 			if (images == null || images.Length == 0 || images[0] == null || images[0].ThumbnailProcessHandle == IntPtr.Zero) {
-				return 2U;
+				return DPPMWare.DPP_ERR_INTERNAL_ERROR;
 			}
 
 			// サムネイル処理ハンドル
@@ -145,7 +145,7 @@ namespace Selnevel.Dpp.Dsf.Batch {
 			try {
 
 				// Starts as an error code so an early exit never reports success by default.
-				UInt32 ret = 2U;
+				UInt32 ret = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
 				//====================
 				// サムネイルID配列の取得

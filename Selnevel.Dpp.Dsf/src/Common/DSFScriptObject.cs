@@ -63,7 +63,7 @@ namespace Selnevel.Dpp.Dsf.Common {
       IntPtr scriptStreamHandle = IntPtr.Zero;
 
       try {
-        uint error = 2u;
+        uint error = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
         // Create script file.
         error = DPPMWare.DppMWCreateFileStream(

@@ -1078,7 +1078,7 @@ namespace Selnevel.Dpp.Dsf.Folder
             if (folderPath.IsNullOrEmpty())
             {
                 // An empty path returns error code 2 without calling the bookmark functions.
-                return 2u;
+                return DPPMWare.DPP_ERR_INTERNAL_ERROR;
             }
 
             var errNo = DPPMWare.DppMWAddFolderToBookmark(folderPath);
@@ -1107,7 +1107,7 @@ namespace Selnevel.Dpp.Dsf.Folder
                 return DPPMWare.DppMWRemoveFolderFromBookmark(folderPath);
             }
 
-            return 2u;
+            return DPPMWare.DPP_ERR_INTERNAL_ERROR;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             // Set before the SDK call, so GetFullName reports the path even if creation fails.
             this.FilePath = filePath;
-            uint result = 2;
+            uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             IntPtr handle = IntPtr.Zero;
             try
             {
@@ -77,7 +77,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 return DPPMWare.DPP_ERR_INVALID_HANDLE;
             }
 
-            uint result = 2;
+            uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             DPPMWare.DppRect clipRect = new DPPMWare.DppRect();
             // Get thumbnail image rect
             result = this.GetPropertyDataWithID(this.ProcessHandle, DPPMWare.PropID_ThumbnailDisplayArea, out clipRect);

@@ -778,7 +778,7 @@ namespace Selnevel.Dpp.Dsf.Image
 
             // This is the initial error code. It is returned only if the first array creation is
             // somehow skipped.
-            uint retDPP = 2u;
+            uint retDPP = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             IntPtr pExifIDArray = IntPtr.Zero;
             IntPtr pExifValueArray = IntPtr.Zero;
 
@@ -895,7 +895,7 @@ namespace Selnevel.Dpp.Dsf.Image
             }
             for (int i = 0; i < exifIdList.Count; i++)
             {
-                uint retDPP = 2u;
+                uint retDPP = DPPMWare.DPP_ERR_INTERNAL_ERROR;
                 IntPtr pExifValueArray = IntPtr.Zero;
                 try
                 {
@@ -956,7 +956,7 @@ namespace Selnevel.Dpp.Dsf.Image
         public string GetExifInfoPersonal(uint inExifID)
         {
             string caption = "-";
-            uint retDPP = 2u;
+            uint retDPP = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             // 文字列
             IntPtr pValueArray = IntPtr.Zero;
             retDPP = DSFUtility.CreateStringArray(out pValueArray);
@@ -1066,7 +1066,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 IntPtr pValueArray = IntPtr.Zero;
                 try
                 {
-                    uint retDPP = 2u;
+                    uint retDPP = DPPMWare.DPP_ERR_INTERNAL_ERROR;
                     // 文字列
                     retDPP = DSFUtility.CreateStringArray(out pValueArray);
                     if (DPPMWare.IsError(retDPP))

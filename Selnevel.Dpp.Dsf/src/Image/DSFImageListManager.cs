@@ -326,7 +326,7 @@ namespace Selnevel.Dpp.Dsf.Image
             // A null image returns 2u without touching the process.
             if (image == null)
             {
-                return 2u;
+                return DPPMWare.DPP_ERR_INTERNAL_ERROR;
             }
 
             // A request already in flight or finished is not sent again. The flag is cleared in
@@ -348,7 +348,7 @@ namespace Selnevel.Dpp.Dsf.Image
 
             try
             {
-                uint err = 2u;
+                uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
                 // request Size
                 image.RequestSize = new Size(thumbnailSize, thumbnailSize);
@@ -483,7 +483,7 @@ namespace Selnevel.Dpp.Dsf.Image
                         DppMWRelease(imageRef);
                         imageRef = IntPtr.Zero;
                     }
-                    return 2u;
+                    return DPPMWare.DPP_ERR_INTERNAL_ERROR;
                 }
             }
             catch
@@ -513,7 +513,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns></returns>
         public uint CreateThumbnailList(string folderPath, bool createFromExpCompositeScript = false, bool forceCreate = false)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
@@ -570,7 +570,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns></returns>
         public uint CreateThumbnailListOfCollection(string collectionName)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
@@ -613,7 +613,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns></returns>
         public uint CreateThumbnailListForRBMTool(string scriptPath)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
@@ -651,7 +651,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// </summary>
         public uint CreateThumbnailListForFocusStackingTool(string scriptPath)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DSFDispatcher.Invoke(Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
@@ -688,7 +688,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// </summary>
         public uint CreateThumbnailListWithPathAttribute(string scriptPath, DppPathAttribute pathAttribute)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DSFDispatcher.Invoke(this.Dispatcher, DispatcherPriority.Send, (Action)(() =>
             {
@@ -728,7 +728,7 @@ namespace Selnevel.Dpp.Dsf.Image
         /// <returns></returns>
         public uint CreateThumbnailListWithPathAttributeSync(string scriptPath, DppPathAttribute pathAttribute)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             if (!scriptPath.IsNullOrEmpty() && scriptPath != this.thumbnailFolderPath)
             {
@@ -1135,7 +1135,7 @@ namespace Selnevel.Dpp.Dsf.Image
 
         public uint GetHistogramData(DSFImage image, uint histoW, uint histoH)
         {
-            uint err = 2u;
+            uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             if (image == null)
             {
@@ -1450,7 +1450,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 return 96u;                
             }
 
-            uint result = 2u;
+            uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             IntPtr dataRef = IntPtr.Zero;
 
@@ -1566,7 +1566,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 return 96u;
             }
 
-            uint result = 2u;
+            uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             IntPtr dataRef = IntPtr.Zero;
 
@@ -2576,7 +2576,7 @@ namespace Selnevel.Dpp.Dsf.Image
 
             try
             {
-                uint err = 2u;
+                uint err = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
                 // プロセススナップショット作成
                 err = DppMWCreateProcessSnapshot(this.ThumbnailProcessHandle, compareConditionThumbnailID, out currentSnapShot);
@@ -3644,7 +3644,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     DppMWRelease(inSnapshot);
                     DppMWRelease(inDataRef);
                     DppMWRelease(inProcessHandle);
-                    return 2u;
+                    return DPPMWare.DPP_ERR_INTERNAL_ERROR;
                 }
             }
             // RAWヒストグラム・ガンマデータ取得完了
@@ -3738,7 +3738,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     DppMWRelease(inSnapshot);
                     DppMWRelease(inDataRef);
                     DppMWRelease(inProcessHandle);
-                    return 2u;
+                    return DPPMWare.DPP_ERR_INTERNAL_ERROR;
                 }
             }
             // サムネイルプロパティ変更
@@ -3757,7 +3757,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 }
                 catch
                 {
-                    return 2u;
+                    return DPPMWare.DPP_ERR_INTERNAL_ERROR;
                 }
                 finally
                 {

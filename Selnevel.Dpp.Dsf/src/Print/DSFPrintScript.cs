@@ -33,7 +33,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             // Starts as an error code so that the finally block treats an exception thrown before
             // the first SDK call as a failure and disposes the object.
-            uint returnVal = 2;
+            uint returnVal = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             IntPtr ptr = IntPtr.Zero;
 
             try
@@ -92,7 +92,7 @@ namespace Selnevel.Dpp.Dsf.Print
         {
             // Starts as an error code so that an exception thrown before the first SDK call still
             // leads to disposal in the finally block.
-            uint returnVal = 2;
+            uint returnVal = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             IntPtr hSelectedThumbnailIDList = IntPtr.Zero;
 
             try

@@ -11,7 +11,7 @@ namespace Selnevel.Dpp.Dsf.Rename
     public class DSFRenameScript : IDisposable
     {
         private const uint ResultOk = 0u;
-        private const uint ResultNg = 2u;
+        private const uint ResultNg = DPPMWare.DPP_ERR_INTERNAL_ERROR;
         private const uint RenameScriptUninitError = DPPMWare.DPP_ERR_INVALID_HANDLE;
 
         private IntPtr scriptHandle = IntPtr.Zero;

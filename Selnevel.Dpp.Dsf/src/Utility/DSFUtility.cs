@@ -256,7 +256,7 @@ namespace Selnevel.Dpp.Dsf.Utility
         public static uint GetExifItemName(uint exifID, out string exifItemName)
         {
             //戻り値
-            uint ret = 2u;
+            uint ret = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             exifItemName = string.Empty;
             //出力引数
             IntPtr numArray = IntPtr.Zero;
@@ -379,9 +379,9 @@ namespace Selnevel.Dpp.Dsf.Utility
             outPoints = new Point[0];
             // At least two points are needed to interpolate. With fewer points, or null, the
             // method returns 2u with an empty result.
-            if (points == null || points.Length < 2) { return 2u; }
+            if (points == null || points.Length < 2) { return DPPMWare.DPP_ERR_INTERNAL_ERROR; }
 
-            uint result = 2u;
+            uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
             IntPtr inPointArray = IntPtr.Zero;
             IntPtr outPointArray = IntPtr.Zero;
             try
@@ -438,7 +438,7 @@ namespace Selnevel.Dpp.Dsf.Utility
             catch
             {
                 outPoints = new Point[0];
-                return 2u;
+                return DPPMWare.DPP_ERR_INTERNAL_ERROR;
             }
             finally
             {
@@ -1181,7 +1181,7 @@ namespace Selnevel.Dpp.Dsf.Utility
             afFrameInfoList = new List<DSFAFFrameInfo>();
             userSetImageCropInfo = new DSFUserSetImageCropInfo();
 
-            uint ret = 2u;
+            uint ret = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
             DPPMWare.DppSize fullviewSize = new DPPMWare.DppSize();
             DPPMWare.DppRect imageCropArea = new DPPMWare.DppRect();
@@ -1286,7 +1286,7 @@ namespace Selnevel.Dpp.Dsf.Utility
 
             try
             {
-                uint ret = 2u;
+                uint ret = DPPMWare.DPP_ERR_INTERNAL_ERROR;
 
                 ret = DPPMWare.DppMWCreatePathArray(out dstFilePathArray);
                 if (DPPMWare.IsError(ret))
