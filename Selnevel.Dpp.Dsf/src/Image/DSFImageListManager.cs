@@ -529,7 +529,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     // not apply to it.
                     if (!DPPUtility.DirectoryExists(folderPath) && !createFromExpCompositeScript)
                     {
-                        err = 64u;
+                        err = DPPMWare.DPP_ERR_DIR_NOT_FOUND;
                         // A missing folder still raises the completion event with an empty list,
                         // so the view clears.
                         this.NotifyCompleteThumbnailList(new List<DSFImage>(), false, true);
@@ -1063,7 +1063,7 @@ namespace Selnevel.Dpp.Dsf.Image
             // Negative or reversed ranges return 99u without changing anything.
             if (startIndex > endIndex || startIndex < 0 || endIndex < 0)
             {
-                return 99u;
+                return DPPMWare.DPP_ERR_INVALID_INDEX;
             }
             // Casting uint.MaxValue to int gives -1, which never equals a valid start, so the
             // first call always goes through.
@@ -1447,7 +1447,7 @@ namespace Selnevel.Dpp.Dsf.Image
             // An empty or null list returns 96u before any array is created.
             if(thumbnailIDList == null || thumbnailIDList.Count == 0)
             {
-                return 96u;                
+                return DPPMWare.DPP_ERR_INVALID_PARAMETER;                
             }
 
             uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
@@ -1563,7 +1563,7 @@ namespace Selnevel.Dpp.Dsf.Image
             // Nothing to signal for an empty or null list; returns 96u.
             if (selectThumbnailIDList == null || selectThumbnailIDList.Count == 0)
             {
-                return 96u;
+                return DPPMWare.DPP_ERR_INVALID_PARAMETER;
             }
 
             uint result = DPPMWare.DPP_ERR_INTERNAL_ERROR;
@@ -2506,7 +2506,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     img.ThumbnailID == thumbnailID && img.ImageFullSize.Width > 0 && img.ImageFullSize.Height > 0);
             if (image == null)
             {
-                return 13u;
+                return DPPMWare.DPP_ERR_DATA_NOT_FOUND;
             }
 
             DppRect imageSize = new DppRect();
