@@ -858,21 +858,21 @@ namespace Selnevel.Dpp.Dsf.Image {
         /// </summary>
         public uint SetDeserializedData(Byte[] buf)
         {
-            var bufgc = System.Runtime.InteropServices.GCHandle.Alloc(buf, System.Runtime.InteropServices.GCHandleType.Pinned);
-            IntPtr streamm = IntPtr.Zero;
+            var pinnedBuf = System.Runtime.InteropServices.GCHandle.Alloc(buf, System.Runtime.InteropServices.GCHandleType.Pinned);
+            IntPtr stream = IntPtr.Zero;
 
             try
             {
                 uint err = (uint)DPPMWare.RetCode.NG;
                 // The memory stream wraps the pinned bytes in place. It must be released before
-                // bufgc.Free, as the finally block does, so the engine never sees memory that has
+                // pinnedBuf.Free, as the finally block does, so the engine never sees memory that has
                 // been unpinned.
-                err = DPPMWare.DppMWCreateMemoryStreamFromPointer(bufgc.AddrOfPinnedObject(), (uint)buf.Length, out streamm);
+                err = DPPMWare.DppMWCreateMemoryStreamFromPointer(pinnedBuf.AddrOfPinnedObject(), (uint)buf.Length, out stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
-                err = DPPMWare.DppMWDeserialize(streamm, this.ProcessHandle);
+                err = DPPMWare.DppMWDeserialize(stream, this.ProcessHandle);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
@@ -880,14 +880,14 @@ namespace Selnevel.Dpp.Dsf.Image {
             }
             finally
             {
-                // The stream is released only if it was created; a failed create leaves streamm at
+                // The stream is released only if it was created; a failed create leaves stream at
                 // IntPtr.Zero, so nothing is released twice.
-                if (streamm != IntPtr.Zero)
+                if (stream != IntPtr.Zero)
                 {
-                    DPPMWare.DppMWRelease(streamm);
-                    streamm = IntPtr.Zero;
+                    DPPMWare.DppMWRelease(stream);
+                    stream = IntPtr.Zero;
                 }
-                bufgc.Free();
+                pinnedBuf.Free();
             }
             return (uint)DPPMWare.RetCode.OK;
         }
@@ -900,50 +900,50 @@ namespace Selnevel.Dpp.Dsf.Image {
         {
             buf = null;
 
-            IntPtr streamm = IntPtr.Zero;
+            IntPtr stream = IntPtr.Zero;
             try
             {
                 uint err = (uint)DPPMWare.RetCode.NG;
-                err = DPPMWare.DppMWCreateMemoryStream(1024, out streamm);
+                err = DPPMWare.DppMWCreateMemoryStream(1024, out stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
 
-                err = DPPMWare.DppMWSerialize(this.ProcessHandle, streamm);
+                err = DPPMWare.DppMWSerialize(this.ProcessHandle, stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
 
-                IntPtr pointerm = IntPtr.Zero;
-                err = DPPMWare.DppMWGetPointer(streamm, out pointerm);
+                IntPtr dataPointer = IntPtr.Zero;
+                err = DPPMWare.DppMWGetPointer(stream, out dataPointer);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
 
                 uint length = 0;
-                err = DPPMWare.DppMWGetLength(streamm, out length);
+                err = DPPMWare.DppMWGetLength(stream, out length);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
 
 
-                // The copy has to happen before the finally releases the stream, because pointerm
+                // The copy has to happen before the finally releases the stream, because dataPointer
                 // points into memory that stream owns.
                 buf = new Byte[length];
                 // length is cast to int, so a stream over int.MaxValue bytes would not copy
                 // correctly. A zero length gives an empty array, not null.
-                System.Runtime.InteropServices.Marshal.Copy(pointerm, buf, 0, (int)length);
+                System.Runtime.InteropServices.Marshal.Copy(dataPointer, buf, 0, (int)length);
             }
             finally
             {
-                if (streamm != IntPtr.Zero)
+                if (stream != IntPtr.Zero)
                 {
-                    DPPMWare.DppMWRelease(streamm);
-                    streamm = IntPtr.Zero;
+                    DPPMWare.DppMWRelease(stream);
+                    stream = IntPtr.Zero;
                 }
             }
             return (uint)DPPMWare.RetCode.OK;
@@ -960,16 +960,16 @@ namespace Selnevel.Dpp.Dsf.Image {
                 return (uint)DPPMWare.RetCode.ErrBadParam;
             }
 
-            IntPtr streamm = IntPtr.Zero;
+            IntPtr stream = IntPtr.Zero;
             try
             {
                 uint err = (uint)DPPMWare.RetCode.NG;
-                err = DPPMWare.DppMWCreateFileStream(fileName, DPPMWare.DppFileCreateDisposition.OpenExisting, DPPMWare.DppAccess.Read, out streamm);
+                err = DPPMWare.DppMWCreateFileStream(fileName, DPPMWare.DppFileCreateDisposition.OpenExisting, DPPMWare.DppAccess.Read, out stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
-                err = DPPMWare.DppMWDeserialize(streamm, this.ProcessHandle);
+                err = DPPMWare.DppMWDeserialize(stream, this.ProcessHandle);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
@@ -977,10 +977,10 @@ namespace Selnevel.Dpp.Dsf.Image {
             }
             finally
             {
-                if (streamm != IntPtr.Zero)
+                if (stream != IntPtr.Zero)
                 {
-                    DPPMWare.DppMWRelease(streamm);
-                    streamm = IntPtr.Zero;
+                    DPPMWare.DppMWRelease(stream);
+                    stream = IntPtr.Zero;
                 }
             }
             return (uint)DPPMWare.RetCode.OK;
@@ -997,16 +997,16 @@ namespace Selnevel.Dpp.Dsf.Image {
                 return (uint)DPPMWare.RetCode.ErrBadParam;
             }
 
-            IntPtr streamm = IntPtr.Zero;
+            IntPtr stream = IntPtr.Zero;
             try
             {
                 uint err = (uint)DPPMWare.RetCode.NG;
-                err = DPPMWare.DppMWCreateFileStream(fileName, DPPMWare.DppFileCreateDisposition.CreateAlways, DPPMWare.DppAccess.Write, out streamm);
+                err = DPPMWare.DppMWCreateFileStream(fileName, DPPMWare.DppFileCreateDisposition.CreateAlways, DPPMWare.DppAccess.Write, out stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
                 }
-                err = DPPMWare.DppMWSerialize(this.ProcessHandle, streamm);
+                err = DPPMWare.DppMWSerialize(this.ProcessHandle, stream);
                 if (DPPMWare.IsError(err))
                 {
                     return err;
@@ -1014,9 +1014,9 @@ namespace Selnevel.Dpp.Dsf.Image {
             }
             finally
             {
-                if (streamm != IntPtr.Zero)
+                if (stream != IntPtr.Zero)
                 {
-                    DPPMWare.DppMWRelease(streamm);
+                    DPPMWare.DppMWRelease(stream);
                 }
             }
             return (uint)DPPMWare.RetCode.OK;
