@@ -1080,11 +1080,11 @@ namespace Selnevel.Dpp.Dsf.Image
                         return;
                     }
                     // 取得
-                    string tmp_strInfo;
-                    retDPP = DSFUtility.CopyStringArrayItem(pValueArray, 0, out tmp_strInfo);
+                    string xmpInfo;
+                    retDPP = DSFUtility.CopyStringArrayItem(pValueArray, 0, out xmpInfo);
                     if (DPPMWare.IsOK(retDPP))
                     {
-                        tmpXmpInfoList.Add(tmp_strInfo);
+                        tmpXmpInfoList.Add(xmpInfo);
                     }
                     else
                     {
@@ -1935,9 +1935,9 @@ namespace Selnevel.Dpp.Dsf.Image
             // The input must contain "/", or Substring throws. Values below one second come back
             // unchanged, for example "1/250".
             int index = str.IndexOf("/");
-            double num = double.Parse(str.Substring(0, index));
-            double denum = double.Parse(str.Substring(index + 1));
-            if (num < denum)
+            double numerator = double.Parse(str.Substring(0, index));
+            double denominator = double.Parse(str.Substring(index + 1));
+            if (numerator < denominator)
             {
                 return str;
             }
@@ -1945,7 +1945,7 @@ namespace Selnevel.Dpp.Dsf.Image
             {
                 //"3/1"⇒"3"に一回変えて（Tv値はTv値が小数点表記になるのを防ぐ）、
                 //そこからInch表記に変えている。
-                double tmpTv = num / denum;
+                double tmpTv = numerator / denominator;
                 string tmpTvStr = tmpTv.ToString();
                 // The check looks for "." only. In a locale that uses a comma, ToString emits a
                 // comma and no inch mark is substituted for it.

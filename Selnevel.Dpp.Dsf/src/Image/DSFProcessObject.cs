@@ -1280,15 +1280,15 @@ namespace Selnevel.Dpp.Dsf.Image
         {
             get
             {
-                var toltalColorSaturation = 0.0;
-                var ret = GetPropertyDataWithID((uint)DppMWPropID.DPP_MWPROP_WHITE_BALANCE_CORRECTION_LEVEL, out toltalColorSaturation);
+                var totalColorSaturation = 0.0;
+                var ret = GetPropertyDataWithID((uint)DppMWPropID.DPP_MWPROP_WHITE_BALANCE_CORRECTION_LEVEL, out totalColorSaturation);
 
                 if (DPPMWare.IsError(ret))
                 {
                     return null;
                 }
 
-                return toltalColorSaturation;
+                return totalColorSaturation;
             }
         }
 

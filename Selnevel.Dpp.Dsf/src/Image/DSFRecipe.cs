@@ -819,13 +819,13 @@ namespace Selnevel.Dpp.Dsf.Image {
         /// </summary>
         private uint Create()
         {
-            IntPtr recipem = IntPtr.Zero;
-            var err = DPPMWare.DppMWCreateRecipe(out recipem);
+            IntPtr recipeHandle = IntPtr.Zero;
+            var err = DPPMWare.DppMWCreateRecipe(out recipeHandle);
             if (DPPMWare.IsError(err))
             {
                 return err;
             }
-            this.procHandle = recipem;
+            this.procHandle = recipeHandle;
             return (uint)DPPMWare.RetCode.OK;
         }
 
@@ -1030,14 +1030,14 @@ namespace Selnevel.Dpp.Dsf.Image {
             recipe = null;
             uint err = (uint)DPPMWare.RetCode.NG;
 
-            IntPtr recipem = IntPtr.Zero;
-            err = DPPMWare.DppMWGetGroupRecipe(this.ProcessHandle, 0, propertyGroupIDs, out recipem);
+            IntPtr recipeHandle = IntPtr.Zero;
+            err = DPPMWare.DppMWGetGroupRecipe(this.ProcessHandle, 0, propertyGroupIDs, out recipeHandle);
             if (DPPMWare.IsError(err))
             {
                 return err;
             }
 
-            err = Create(recipem, out recipe);
+            err = Create(recipeHandle, out recipe);
             if (DPPMWare.IsError(err))
             {
                 return err;

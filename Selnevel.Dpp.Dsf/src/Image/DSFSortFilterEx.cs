@@ -1518,7 +1518,7 @@ namespace Selnevel.Dpp.Dsf.Image
                 {
                     using (var binWriter = new BinaryWriter(stream))
                     {
-                        bool finded = false;
+                        bool found = false;
                         SortManageInfo manageInfo = new SortManageInfo();
                         if (!exists)
                         {
@@ -1557,7 +1557,7 @@ namespace Selnevel.Dpp.Dsf.Image
                                             {
                                                 this.SaveSortedDataFileToPath(manageInfo, fullNameList);
                                             }
-                                            finded = true;
+                                            found = true;
                                         }
                                         this.SaveManageItem(binWriter, manageInfo);
                                     }
@@ -1565,7 +1565,7 @@ namespace Selnevel.Dpp.Dsf.Image
                             }
                         }
 
-                        if (!finded)
+                        if (!found)
                         {
                             // A new folder gets an MD5 of its UTF-16 path as the 16-byte hash, a
                             // fresh UUID and a time stamp. UUID plus time name its custom-order
