@@ -1402,7 +1402,7 @@ namespace Selnevel.Dpp.Dsf.Image
                     //拡大縮小時の補完方法を設定
                     InterpolationMode mode = g.InterpolationMode;
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
-                    // The destination rectangle is scaled with a factor of 96 before drawing.
+                    // The destination rectangle is scaled to 96 dpi, at which it stays as it is.
                     // NearestNeighbor is set only for this single call, and the caller's mode is
                     // restored on the next line.
                     g.DrawImage(thumbnailBitmap, thumbnailRect.Scale(96.0f), 0, 0, thumbnailSize.Width, thumbnailSize.Height, GraphicsUnit.Pixel, attr);
