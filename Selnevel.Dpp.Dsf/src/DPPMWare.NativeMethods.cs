@@ -1797,15 +1797,15 @@ namespace Selnevel.Dpp.Dsf
                 IntPtr outProfileStringArray);
 
             /// <summary>
-            /// outPath is a managed string filled in by native code. inStringLength must not exceed
-            /// the capacity of that string, and the result is read back from the same instance.
+            /// outPath is filled in by native code. inStringLength must not exceed the capacity of
+            /// that StringBuilder, and the result is read back from the same instance.
             /// </summary>
             [DllImport("DppMWare.dll")]
             public static extern uint
                 DppMWCopyColorSpaceProfilePath(
                 DppColorSpace inColorSpace,
                 uint inStringLength,
-                string outPath);
+                StringBuilder outPath);
 
             [DllImport("DppMWare.dll")]
             public static extern uint DppMWGetImageColorSpace(

@@ -270,7 +270,7 @@ namespace Selnevel.Dpp.Dsf
         public const uint PropID_Sharpness                              = (0x00020311U);
         public const uint PropID_AutoRawGamma                           = (0x00020350U);
         public const uint PropID_RGBGammaInfo                           = (0x00020400U);
-        public const uint PropID_RawGammaInfoDefault                    = (0x00020401U);
+        public const uint PropID_RawGammaInfoDefault                    = (0xFFFF0302U);
         public const uint PropID_ClickShadowPoint                       = (0x00020401U);
         public const uint PropID_ClickGrayPoint                         = (0x00020402U);
         public const uint PropID_ClickHilightPoint                      = (0x00020403U);
@@ -589,10 +589,10 @@ namespace Selnevel.Dpp.Dsf
         public const uint PropertyGroupID_RawImageResizeModeForRecipe   = (0x00000010U);
         /// <summary>
         /// PartAdjustment sits at 0x11F, in the file-information range, while
-        /// PartAdjustmentForRecipe is in the low range.
+        /// PartAdjustmentForRecipe keeps the low byte 0x1F in the low range.
         /// </summary>
         public const uint PropertyGroupID_PartAdjustment                = (0x0000011FU);
-        public const uint PropertyGroupID_PartAdjustmentForRecipe       = (0x0000000FU);
+        public const uint PropertyGroupID_PartAdjustmentForRecipe       = (0x0000001FU);
         public const uint PropertyGroupID_HDRProcessMode                = (0x00000011U);
         public const uint PropertyGroupID_Clarity                       = (0x00000012U);
         public const uint PropertyGroupID_RawMovie                      = (0x00000013U);
